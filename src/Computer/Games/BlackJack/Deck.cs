@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using Computer.Games.ScriptableObjects;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Computer.Games.BlackJack
+{
+    /// <summary>
+    /// Hands out pooled card images. Each drawn card gets its own material copy with a rising
+    /// render queue, so cards drawn later render over earlier ones until ResetRenderQueue.
+    /// </summary>
+    public class Deck : MonoBehaviour
+    {
+        [SerializeField]
+        private Image cardPrefab;
+        [SerializeField]
+        private CardHolder cardHolder;
+
+        private List<Image> _imagePool = new List<Image>();
+
+        /// <summary>
+        /// The first card drawn after a reset uses 3010, the next 3011, and so on.
+        /// </summary>
+        private int _currentRenderQueue = 3010;
+
+        public void Init()
+        {
+            Image cardImage = GetComponent<Image>();
+            Material _material = Instantiate(cardImage.material);
+            // The deck image sits at 3900, above card queues until 890 cards have been drawn
+            // without a reset.
+            _material.renderQueue = 3900;
+            cardImage.material = _material;
+        }
+
+        public void ResetRenderQueue()
+        {
+            _currentRenderQueue = 3010;
+        }
+
+        public CardData DrawCard(CardSuit cardSuit = CardSuit.None, CardValue cardValue = CardValue.None)
+        {
+            CardData cardData = cardSuit == CardSuit.None ? cardHolder.GetARandomCard() : cardHolder.GetSpecificCard(cardSuit, cardValue);
+            Image CardImage = GetImage();
+            cardData.SetCardImage(CardImage);
+
+            // The image's material is copied before its renderQueue is changed, so the new queue
+            // applies to this image only and is not shared.
+            InstanceMaterial(CardImage);
+            
+            return cardData;
+        }
+
+        private void InstanceMaterial(Image CardImage)
+        {
+            Material _material = Instantiate(CardImage.material);
+            _material.renderQueue = _currentRenderQueue;
+            _currentRenderQueue++;
+            CardImage.material = _material;
+        }
+
+        public void DiscardCard(CardData cardData)
+        {
+            Image image = cardData.CardImage;
+            image.gameObject.SetActive(false);
+            // A reused image starts at the prefab's anchored position, and the hand's tween moves
+            // it from there.
+            image.rectTransform.anchoredPosition = cardPrefab.rectTransform.anchoredPosition;
+            _imagePool.Add(image);
+        }
+
+        private Image GetImage()
+        {
+            if (_imagePool.Count == 0)
+            {
+                return Instantiate(cardPrefab.gameObject, transform).GetComponent<Image>();
+            }
+            // Pooled images are reused from the front of the list and turned back on.
+            Image image = _imagePool[0];
+            _imagePool.RemoveAt(0);
+            image.gameObject.SetActive(true);
+            return image;
+        }
+    }
+}

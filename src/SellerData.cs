@@ -1,0 +1,18 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "SellerData", menuName = "Data/Seler Data")]
+public class SellerData : ScriptableObject
+{
+    public Seller data = new Seller(true);
+
+    /// <summary>
+    /// Shallow copy: the clone shares the same Seller object and DialogueData as the source.
+    /// </summary>
+    public SellerData Clone()
+    {
+        var newCloneSellerClass = (SellerData)MemberwiseClone();
+        return newCloneSellerClass;
+    }
+
+    public DialogueData dialogueData;
+}

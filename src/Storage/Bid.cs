@@ -1,0 +1,9 @@
+namespace Storage
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class Bid
+    {
+    }
+}

@@ -1,0 +1,79 @@
+using UnityEngine;
+
+namespace Storage
+{
+    /// <summary>
+    /// One placement cell; objects stack upward until their total height passes the limit.
+    /// </summary>
+    public class Grid
+    {
+        private Vector3 position;
+        public bool isOccupied;
+        private readonly float _maxHeight;
+        private readonly float _defaultHeight;
+
+        private float _height;
+
+        public Vector3 GetPosition()
+        {
+            float height = position.y;
+            // The stacked height is added on top of the cell's base height.
+            return new Vector3(position.x, height + _height, position.z);
+        }
+
+        public Grid(Vector3 pos, float maxHeight)
+        {
+            position = pos;
+            isOccupied = false;
+            _maxHeight = maxHeight;
+            _defaultHeight = pos.y;
+        }
+
+        /// <summary>
+        /// Returns false and marks the cell occupied once the stack goes past the maximum; the
+        /// height is kept even then.
+        /// </summary>
+        public bool IncreaseHeight(float height)
+        {
+            _height += height;
+            if (_height > _maxHeight)
+            {
+                isOccupied = true;
+                return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// The height never falls below the cell's base y.
+        /// </summary>
+        public void DecreaseHeight(float height)
+        {
+            _height -= height;
+            if (_height <= _defaultHeight)
+            {
+                _height = _defaultHeight;
+            }
+
+            if (_height <= _maxHeight)
+            {
+                isOccupied = false;
+            }
+        }
+        
+        public bool HeightWithinBounds(float height)
+        {
+            return height + _height <= _maxHeight;
+        }
+
+        /// <summary>
+        /// Only the translation is applied; the rotation arguments are ignored.
+        /// </summary>
+        public void UpdatePosition(Vector3 referencePosition, Vector3 currentPosition, Quaternion referenceRotation,
+            Quaternion currentRotation)
+        {
+            position += currentPosition - referencePosition;
+        }
+    }
+}

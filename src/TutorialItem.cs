@@ -1,0 +1,14 @@
+using System;
+using Managers.UI;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+/// <summary>
+/// Pairs a scene object with its isPoint flag.
+/// </summary>
+[Serializable]
+public class TutorialItem
+{
+    public bool isPoint;
+    public GameObject tutorialObject;
+}
