@@ -1,4 +1,5 @@
 using Assets.SimpleLocalization.Scripts;
+using Managers;
 using UnityEngine;
 using UnityEngine.UI;
 

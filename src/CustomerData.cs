@@ -1,3 +1,4 @@
+using Managers;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "CustomerData", menuName = "Data/Customer Data")]

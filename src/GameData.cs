@@ -1,3 +1,4 @@
+using Managers;
 using Storage;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Managers;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using Cinemachine;
 using DG.Tweening;
 using Managers;
 using Storage;
-using Unity.VisualScripting;
 using UnityEngine;
 
 /// <summary>

@@ -1,3 +1,4 @@
+using Managers;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "SellerData", menuName = "Data/Seler Data")]

@@ -1,5 +1,6 @@
 using Assets.SimpleLocalization;
 using Assets.SimpleLocalization.Scripts;
+using Managers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SimpleJSON;
 
 /// <summary>
 /// A serializable list of message strings. It starts empty rather than null.

@@ -1,5 +1,4 @@
 using System;
-using Managers.UI;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

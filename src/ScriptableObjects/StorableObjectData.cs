@@ -1,3 +1,4 @@
+using Managers;
 using Storage;
 using UnityEngine;
 

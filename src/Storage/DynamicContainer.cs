@@ -14,13 +14,13 @@ namespace Storage
             base.Init();
             // The grid is sized from the renderer bounds, so rend must be assigned before Init
             // runs.
-            BoundsData bound = rend.GetBoundsData();
+            BoundsData bound = Helpers.GetBoundsData(rend);
             _gridController.Init(bound);
         }
 
         public BoundsData GetBoundsData()
         {
-            return rend.GetBoundsData();
+            return Helpers.GetBoundsData(rend);
         }
 
         private void Update()

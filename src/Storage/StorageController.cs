@@ -1,5 +1,3 @@
-using CompanyStorage.Controller;
-using CompanyStorage.Controller.CarScript;
 using DG.Tweening;
 using Managers;
 using ScriptableObjects;
@@ -9,12 +7,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Unity.VisualScripting;
-using Unity.VisualScripting.YamlDotNet.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
-using Helpers = SerializeHelper.Helpers;
 using Random = UnityEngine.Random;
 
 namespace Storage

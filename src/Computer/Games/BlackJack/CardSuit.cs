@@ -1,0 +1,11 @@
+namespace Computer.Games.BlackJack
+{
+    public enum CardSuit
+    {
+        None,
+        Clubs,
+        Diamonds,
+        Hearts,
+        Spades
+    }
+}

@@ -1,0 +1,13 @@
+namespace Computer.Games.BlackJack
+{
+    public enum ChipType
+    {
+        One,
+        Five,
+        Ten,
+        Twenty,
+        Fifty,
+        Hundred,
+        FiveHundred
+    }
+}

@@ -1,0 +1,8 @@
+namespace Computer.Games.BlackJack
+{
+    public enum PlayerType
+    {
+        Dealer,
+        Player
+    }
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Sound effects played through SoundManager.
+/// </summary>
+public enum Sound
+{
+    BidTick,
+    AuctionEnd,
+    Scan,
+    ScanEnd,
+    RepairEnd,
+    Wlaugh
+}

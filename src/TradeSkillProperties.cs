@@ -1,0 +1,7 @@
+/// <summary>
+/// Indices into GameData.tradeSkills.
+/// </summary>
+public enum TradeSkillProperties
+{
+    QuickBuy = 4
+}
