@@ -16,7 +16,12 @@ namespace Managers
 
         public Seller(bool randomizeValues = true)
         {
-
+            if (randomizeValues)
+            {
+                generosity = UnityEngine.Random.Range(0f, 100f);
+                maxPatiencePriceDown = UnityEngine.Random.Range(0f, 100f);
+                patience = UnityEngine.Random.Range(0f, 100f);
+            }
         }
     }
 }

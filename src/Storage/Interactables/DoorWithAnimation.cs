@@ -15,7 +15,7 @@ namespace Storage.Interactables
         private StorageController storageController;
         private Renderer renderer;
 
-        public override void Init(StorableObject storableObject)
+        public override void Init(StorableObject storableObject = null)
         {
             base.Init(storableObject);
             // Expects the visible mesh on the first child; SetActiveDoor toggles that renderer
