@@ -37,6 +37,7 @@ namespace Example
                 var go = new GameObject(name);
                 go.transform.SetParent(owner.transform, false);
                 if (type == typeof(GameObject)) return go;
+                if (typeof(UnityEngine.UI.Selectable).IsAssignableFrom(type)) go.AddComponent<UnityEngine.UI.Image>();
                 return typeof(Transform).IsAssignableFrom(type) ? go.AddComponent(type) ?? go.transform : go.AddComponent(type);
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateInstance(type);
