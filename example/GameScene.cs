@@ -8,6 +8,8 @@ namespace Example
     {
         static void BuildMainMenu()
         {
+            BuildMenu();
+            foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects()) Placeholders.Fill(root);
         }
 
         static void BuildGame()
@@ -35,5 +37,6 @@ namespace Example
         static partial void BuildDay();
         static partial void BuildVehicles();
         static partial void BuildTown();
+        static partial void BuildMenu();
     }
 }
