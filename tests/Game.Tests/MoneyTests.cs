@@ -1,0 +1,124 @@
+using Assets.SimpleLocalization.Scripts;
+using Managers;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Example.Scenes;
+
+namespace Game.Tests
+{
+    public class MoneyTests : SceneTest
+    {
+        static GameData Data => SaveManager.Instance.GetGameData();
+
+        static void TypeLoan(BankUiController bank, string amount) => Field<InputField>(bank, "inputText").text = amount;
+
+        [Fact]
+        public void BankLoanIsTakenPaidWeeklyAndPaidOff()
+        {
+            LoadGame();
+            EngineLoop.Run(1);
+            var bank = Find<BankUiController>();
+            bank.Refresh();
+            EngineLoop.RunSeconds(0.6f);
+            Assert.True(Field<GameObject>(bank, "bankPage").activeSelf);
+
+            TypeLoan(bank, "1000");
+            Assert.True(Field<Button>(bank, "getLoanButton").interactable);
+            Field<Button>(bank, "getLoanButton").onClick.Invoke();
+            EngineLoop.RunSeconds(0.6f);
+            Assert.Equal(1750f, Data.money);
+            Assert.True(Field<GameObject>(bank, "loanPage").activeSelf);
+            Assert.Equal("-$250", Field<Text>(bank, "payLoanBtnText").text);
+
+            Field<Button>(bank, "payButton").onClick.Invoke();
+            Assert.Equal(1500f, Data.money);
+            Assert.Equal(750f, Data.currentLoan);
+
+            BankManager.Instance.DayChanged();
+            Assert.Equal(1, Data.loanDay);
+
+            Field<Button>(bank, "payAllButton").onClick.Invoke();
+            Assert.Equal(750f, Data.money);
+            Assert.False(BankManager.Instance.IsLoanActive());
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Theory]
+        [InlineData("", false)]
+        [InlineData("499", false)]
+        [InlineData("500", true)]
+        [InlineData("5000", true)]
+        [InlineData("5001", false)]
+        public void LoanButtonOnlyBetweenTheLimits(string amount, bool enabled)
+        {
+            LoadGame();
+            EngineLoop.Run(1);
+            var bank = Find<BankUiController>();
+            bank.Refresh();
+            EngineLoop.RunSeconds(0.6f);
+            TypeLoan(bank, amount);
+            Assert.Equal(enabled, Field<Button>(bank, "getLoanButton").interactable);
+        }
+
+        [Fact]
+        public void PaymentsNeedTheMoney()
+        {
+            LoadGame();
+            EngineLoop.Run(1);
+            BankManager.Instance.SetLoan(4000);
+            Data.money = 1000f;
+            Assert.True(BankManager.Instance.CanPayWeeklyLoan());
+            Assert.False(BankManager.Instance.CanPayAllLoan());
+            Data.money = 999f;
+            Assert.False(BankManager.Instance.CanPayWeeklyLoan());
+        }
+
+        [Fact]
+        public void ToolUpgradeTakesTheMoneyUntilMaxLevel()
+        {
+            LoadGame();
+            EngineLoop.Run(1);
+            var tools = Find<ToolsUpgradePageController>();
+            tools.OnOpen();
+            Assert.Equal("$250", Field<TMPro.TextMeshProUGUI>(tools, "repairToolPriceText").text);
+
+            Data.money = 2600f;
+            for (int i = 0; i < 3; i++) Field<Button>(tools, "repairToolUpgradeButton").onClick.Invoke();
+            Assert.Equal(3, Data.repairToolLevel);
+            Assert.Equal(100f, Data.money);
+            Assert.Equal("Max", Field<TMPro.TextMeshProUGUI>(tools, "repairToolPriceText").text);
+            Assert.False(Field<Button>(tools, "repairToolUpgradeButton").interactable);
+            Assert.False(Field<Button>(tools, "scannerToolUpgradeButton").interactable);
+            Assert.Equal(0, Data.scannerToolLevel);
+        }
+
+        [Fact]
+        public void TheDaysMoneyShowsInTheReport()
+        {
+            LoadGame();
+            EngineLoop.Run(1);
+            MoneyManager.Instance.MoneyIncrease(300f);
+            MoneyManager.Instance.MoneyDiscount(120f);
+            var report = DailyReportManager.instance.GetDailyReport();
+            Assert.Equal(300f, report.earning);
+            Assert.Equal(120f, report.spending);
+            Assert.Equal(930f, MoneyManager.Instance.GetMoney());
+        }
+
+        [Fact]
+        public void NoticeShowsLocalizedTextAndTutorialAdvances()
+        {
+            LocalizationManager.Language = "English";
+            LoadGame();
+            EngineLoop.Run(1);
+            NotificationController.instance.SetNotification("NoMoney");
+            Assert.Equal("Not enough money.", Field<Text>(NotificationController.instance, "notificationText").text);
+            EngineLoop.RunSeconds(3.1f);
+            Assert.False(Field<GameObject>(NotificationController.instance, "panel").activeSelf);
+
+            TutorialManagerScript.Instance.ChangeCurrentTutorialProgress();
+            Assert.Equal(1, Data.tutorialIndex);
+        }
+    }
+}
