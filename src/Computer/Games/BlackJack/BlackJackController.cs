@@ -172,6 +172,7 @@ namespace Computer.Games.BlackJack
         {
             this._dealerHand = new Hand(dealerHandPosition,_dealerHandValueText);
             this._dealerHand.Init(null, PlayerType.Dealer,deck);
+            deck.Init();
 
             player.Init(PlayerType.Player, this);
 
@@ -237,9 +238,7 @@ namespace Computer.Games.BlackJack
                 this._currentHandIndex = 0;
             }                
             Debug.Log(this._hands[0].HandState);
-            // Hands still in CardCount2 are excluded too, so after the deal this count is zero
-            // unless a hand has entered another state.
-            var handCount = this._hands.Count(h => h.HandState != HandState.Stand && h.HandState != HandState.CardCount2 && h.HandState != HandState.Bust);
+            var handCount = this._hands.Count(h => h.HandState != HandState.Stand && h.HandState != HandState.Bust);
             if (handCount == 0) //no player left to ask, its dealer's turn
             {
                 StartCoroutine(DealerTurn());
@@ -307,7 +306,7 @@ namespace Computer.Games.BlackJack
         private void DealerBust()
         {
             // Each qualifying hand pays out separately.
-            foreach (var hand in this._hands.Where(h => h.HandState != HandState.CardCount2 && h.HandState != HandState.Bust))
+            foreach (var hand in this._hands.Where(h => h.HandState != HandState.Bust))
             {
                 hand.SetHandState(HandState.Win);
                 PlayerWon();

@@ -26,6 +26,8 @@ namespace Computer.Games.BlackJack
             FixMaterialQueue(standButton);
             FixMaterialQueue(doubleButton);
             FixMaterialQueue(splitButton);
+            // Shown only when the player is asked; they stay active until here for the label lookup.
+            HideButtons();
             
             this.playerChipController.Init(this);
         }
@@ -120,7 +122,7 @@ namespace Computer.Games.BlackJack
 
         public void ClearHand()
         {
-            
+            this.handValueText.text = "";
         }
 
         public void EnableChips() {
