@@ -336,6 +336,7 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     public void ResetCam()
     {
+        cameraVerticalAngle = 0f;
         cameraParent.localEulerAngles = Vector3.zero;
         cameraFov.transform.localEulerAngles = Vector3.zero;
         Vector3 rot = transform.localEulerAngles;

@@ -47,16 +47,15 @@ public class Tablet : MonoBehaviour
 
     public void Equip()
     {
-        EventManager.useComputer?.Invoke();
-        // Kills a running close tween so its OnComplete cannot hide the tablet after it reopens.
-        tab.DOKill();
-        pickupController.ToolUsing();
-        // While the map is open the tablet stays closed, but the event and ToolUsing have already
-        // run.
+        // While the map is open the tablet stays closed.
         if(player.mapIsActive)
         {
             return;
         }
+        EventManager.useComputer?.Invoke();
+        // Kills a running close tween so its OnComplete cannot hide the tablet after it reopens.
+        tab.DOKill();
+        pickupController.ToolUsing();
         isClosed = false;
         tab.gameObject.SetActive(true);
         MainCanvasManager.Instance.OpenTablet();
