@@ -142,8 +142,6 @@ public class CustomerController : MonoBehaviour
         messagePageController.SetCustomerOffer(0, LocalizationManager.Localize(customerData.dialogueData.startMessages[Random.Range(0, customerData.dialogueData.startMessages.Count)]));
 
         string messageString = tradeMessages[0].messages[Random.Range(0, tradeMessages[0].messages.Count)];
-        // Used messages are removed so a line does not repeat within this trade.
-        tradeMessages[0].messages.Remove(messageString);
 
         messagePageController.SetCustomerOffer(currentHaggleOffer, LocalizationManager.Localize(messageString) + " <b><i><color=#4FFF00>$" + currentHaggleOffer.ToString() + "</color></i></b>");
         ChangePatienceBarStatus();
@@ -169,7 +167,6 @@ public class CustomerController : MonoBehaviour
         }
 
         string messageString = tradeMessages[index].messages[Random.Range(0, tradeMessages[index].messages.Count)];
-        tradeMessages[index].messages.Remove(messageString);
         return LocalizationManager.Localize(messageString);
     }
 

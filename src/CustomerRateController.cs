@@ -52,7 +52,7 @@ public class CustomerRateController : MonoBehaviour
 		currentItem = 0;
 	}
 	/// <summary>
-	/// Waits 2 s, then schedules customers for every item already listed (InStorage).
+	/// Waits 2 s, then schedules customers for every item already listed (Stored).
 	/// </summary>
 	private IEnumerator Start()
 	{
@@ -64,7 +64,7 @@ public class CustomerRateController : MonoBehaviour
 		gameData = _gameData;
 		foreach (Item item in gameData.items)
 		{
-			if (item.state == ItemState.InStorage)
+			if (item.state == ItemState.Stored)
 			{
 				StartToSetCustomerByItem(item.id);
 			}

@@ -142,7 +142,7 @@ public class EditePageController : MonoBehaviour
 	}
 	public void Save(bool sale)
 	{
-		int num = 0;
+		int num = -1;
 		// Index of the stored item with this id; if several match, the last one wins.
 		foreach (Item item in gameData.items)
 		{
@@ -150,6 +150,12 @@ public class EditePageController : MonoBehaviour
 			{
 				num = gameData.items.IndexOf(item);
 			}
+		}
+		// The item is gone (sold meanwhile): nothing is edited.
+		if (num == -1)
+		{
+			webSiteController.ItemListPage();
+			return;
 		}
 		_ = gameData.items[num];
 		// The title is saved only when it differs from the localized name, so an untouched title
@@ -159,20 +165,20 @@ public class EditePageController : MonoBehaviour
 			gameData.items[num].title = titleText.text;
 		}
 		gameData.items[num].description = description.text;
-		// An item already FarFromGarrage keeps that state. Otherwise sale sets InStorage and !sale
-		// sets FarFromGarrage.
+		// An item already FarFromGarrage keeps that state. Otherwise sale sets Stored (on sale) and
+		// !sale sets InStorage.
 		if (gameData.items[num].state != ItemState.FarFromGarrage)
 		{
-			gameData.items[num].state = (sale ? ItemState.InStorage : ItemState.FarFromGarrage);
-			this.item.state = (sale ? ItemState.InStorage : ItemState.FarFromGarrage);
+			gameData.items[num].state = (sale ? ItemState.Stored : ItemState.InStorage);
+			this.item.state = (sale ? ItemState.Stored : ItemState.InStorage);
 			if (sale && !SaveManager.Instance.GetGameData().tutorialPlayed && SaveManager.Instance.GetGameData().tutorialIndex == 17)
 			{
 				TutorialManagerScript.Instance.ChangeCurrentTutorialProgress();
 			}
 		}
-		if (gameData.items[num].state == ItemState.InStorage)
+		if (gameData.items[num].state == ItemState.Stored)
 		{
-			// The price is stored only while the item is InStorage; empty text counts as 0.
+			// The price is stored only while the item is on sale; empty text counts as 0.
 			gameData.items[num].price = ((price.text == null || price.text == "") ? 0f : float.Parse(price.text));
 		}
 		// ChangeState reads the state written above, so it has to run after it.

@@ -85,15 +85,15 @@ public class ItemPageController : MonoBehaviour
             // Walks backwards because entries can be removed inside the loop.
             for (int u = settedCustomerList.Count - 1; u >= 0; u--)
             {
-                if (copy[i].id == settedCustomerList[u].id && copy[i].state == ItemState.InStorage)
+                if (copy[i].id == settedCustomerList[u].id && copy[i].state == ItemState.Stored)
                 {    
                     // Storing the returned id turns the placeholder 30 into a fixed random buyer
                     // on first build, so later rebuilds show the same one.
                     settedCustomerList[u].customerId = itemRow.GetComponent<ItemRowControlller>().SetCustomer(settedCustomerList[u].customerId);
                 }
-                else if(copy[i].id == settedCustomerList[u].id && copy[i].state != ItemState.InStorage)
+                else if(copy[i].id == settedCustomerList[u].id && copy[i].state != ItemState.Stored)
                 {
-                    // Once an item leaves storage its buyer entry is dropped for good.
+                    // Once an item is off sale its buyer entry is dropped for good.
                     settedCustomerList.Remove(settedCustomerList[u]);
                 }
             }

@@ -1,5 +1,6 @@
 /// <summary>
-/// Where an item is; EditePageController casts 0 to 2 to the first three values.
+/// Where an item is; EditePageController casts 0 to 2 to the first three values. InStorage is
+/// at home, Stored is at home and on sale on the website (locked in place).
 /// </summary>
 public enum ItemState
 {
