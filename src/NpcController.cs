@@ -86,6 +86,9 @@ public class NpcController : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
+         // A ragdolled NPC already waits for its one return to the pool.
+         if (isDied) return;
+
          if (other.CompareTag("WayPoint"))
          {
              // Waypoint triggers are ignored while a search is running, so only one CheckWays runs

@@ -1,11 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using YardSale;
 
 /// <summary>
 /// Keeps up to maxNpcCount pedestrians walking near the player: each is taken from the
 /// ObjectPooler at a walking point within npcDestroyDistance, and NpcDestroyer pools the ones that
-/// fall farther behind.
+/// fall farther behind. The yard sale's seller is one of the same townspeople.
 /// </summary>
 public class NpcManager : MonoBehaviour
 {
@@ -17,6 +18,7 @@ public class NpcManager : MonoBehaviour
     [SerializeField] private List<string> npcTags = new List<string>();
     [SerializeField] private int maxNpcCount = 20;
     [SerializeField] private float spawnInterval = 1f;
+    [SerializeField] private YardSaleController yardSaleController;
 
     private Transform playerTransform;
 
@@ -35,6 +37,7 @@ public class NpcManager : MonoBehaviour
     private void Start()
     {
         playerTransform = PlayerController.instance.transform;
+        yardSaleController.Init(npcTags[Random.Range(0, npcTags.Count)]);
         StartCoroutine(SpawnNpcs());
     }
 

@@ -21,11 +21,13 @@ public class SettingsController : MonoBehaviour
     
     private void OnEnable()
     {
+        // Read first: setting a slider runs OnValueChanged, which stores both sliders' values.
+        float carCamSensitivity = gameData.carCamSensitivity;
         sensitivitySlider.value = gameData.mouseSensitivity;
         float num = sensitivitySlider.value;
         sensitivityText.text = num.ToString("0.#");
 
-        carCamSensitivitySlider.value = gameData.carCamSensitivity;
+        carCamSensitivitySlider.value = carCamSensitivity;
         num = carCamSensitivitySlider.value;
         // num minus its absolute value is never positive, so this always turns num into
         // Mathf.Abs(num). A negative slider value shows without its sign.

@@ -30,7 +30,7 @@ public class StationManager : MonoBehaviour
         }
         else 
         {
-            Destroy(Instance);
+            Destroy(gameObject);
             return;
         }
     }

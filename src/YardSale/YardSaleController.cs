@@ -61,8 +61,6 @@ namespace YardSale
             initYardSaleData.dialogueData.hateTheOffer = _seller.dialogueData.hateTheOffer;
             initYardSaleData.dialogueData.startMessages = _seller.dialogueData.startMessages;
             initYardSaleData.dialogueData.acceptOffer = _seller.dialogueData.acceptOffer;
-            // Each copy is filled from the source messages, but the list receives the source
-            // entry, so both lists share the same TradeMessages objects.
             foreach (var tradeMessages in _seller.dialogueData.tradeMessages)
             {
                 var tradeMessagesCopy = new TradeMessages();
@@ -70,7 +68,7 @@ namespace YardSale
                 {
                     tradeMessagesCopy.messages.Add(message);
                 }
-                initYardSaleData.dialogueData.tradeMessages.Add(tradeMessages);
+                initYardSaleData.dialogueData.tradeMessages.Add(tradeMessagesCopy);
             }
             foreach (var yardSaleSlot in yardSaleSlots)
             {
@@ -145,8 +143,8 @@ namespace YardSale
 
                     var width = Vector3.Distance(storableObjectData.boundsData.FrontLeft,
                         storableObjectData.boundsData.FrontRight);
-                    var height = Vector3.Distance(storableObjectData.boundsData.BackRight,
-                        storableObjectData.boundsData.BackLeft);
+                    var height = Vector3.Distance(storableObjectData.boundsData.BackLeft,
+                        storableObjectData.boundsData.FrontLeft);
                     return width >= Mathf.Sqrt(minArea) && width <= Mathf.Sqrt(maxArea) &&
                            height >= Mathf.Sqrt(minArea) && height <= Mathf.Sqrt(maxArea);
 
