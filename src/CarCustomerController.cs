@@ -306,6 +306,7 @@ public class CarCustomerController : MonoBehaviour
 
                     if ((references / 10000000f) * 100 >= possibility)
                     {
+                        npcController.Accept();
                         messagePageController.BuyItem(offer, Assets.SimpleLocalization.Scripts.LocalizationManager.Localize(acceptOffer[Random.Range(0, acceptOffer.Count)]));
                         currentHaggleOffer = 0;
                     }

@@ -8,11 +8,11 @@ public class CarIdentifier : MonoBehaviour
     public Item itemData;
 
     /// <summary>
-    /// itemData is the same reference held by carData, so edits through either show in both.
+    /// A copy of carData's item, as StorableObject makes, so one car's listing stays its own.
     /// </summary>
     public void Init()
     {
-        this.itemData = carData.itemData;
+        this.itemData = carData.itemData.Clone();
     }
 
     public void ChangeDescAndPrice()

@@ -1,6 +1,7 @@
 using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class CarSaleAreaController : MonoBehaviour
@@ -33,7 +34,7 @@ public class CarSaleAreaController : MonoBehaviour
 
     public GameObject _car;
 
-    List<GameObject> spawnedNpcs = new List<GameObject>();
+    Dictionary<GameObject, Transform> spawnedNpcs = new Dictionary<GameObject, Transform>();
 
     public int Id { get { return id; } }
 
@@ -91,7 +92,7 @@ public class CarSaleAreaController : MonoBehaviour
     public void LoadSale(GameObject car)
     {
         ActiveSale(car);
-        sign.OnSale(true);
+        sign.Accept();
     }
 
     public void DeactiveSale()
@@ -127,6 +128,24 @@ public class CarSaleAreaController : MonoBehaviour
         {
             StopCoroutine(coroutine);
         }
+    }
+
+    private void OnTriggerEnter(Collider other)
+    {
+        if (isBusy || !other.TryGetComponent(out CarIdentifier _)) return;
+
+        ShowArea();
+        CheckArea(other.gameObject);
+        ActiveSale(other.gameObject);
+    }
+
+    private void OnTriggerExit(Collider other)
+    {
+        if (other.gameObject != _car) return;
+
+        StopCheck();
+        DeactiveSale();
+        CloseArea();
     }
 
     /// <summary>
@@ -189,8 +208,8 @@ public class CarSaleAreaController : MonoBehaviour
     }
 
     /// <summary>
-    /// At most three buyers per car, one per npcPoints slot; delays grow as 3, then 6 times the
-    /// base spawn time.
+    /// At most three buyers per car, each on a free npcPoints slot; delays grow as 3, then 6 times
+    /// the base spawn time.
     /// </summary>
     public void SpawnNpc()
     {
@@ -204,11 +223,13 @@ public class CarSaleAreaController : MonoBehaviour
 
         GameObject npc = Instantiate(carSaleManager.GetAnNpc(), npcSpawnArea, Quaternion.identity);
 
-        npc.GetComponent<CarSaleNpcController>().Init(this, npcPoints[npcCounter], sign.carData);
+        Transform npcPoint = npcPoints.First(x => !spawnedNpcs.ContainsValue(x));
+
+        npc.GetComponent<CarSaleNpcController>().Init(this, npcPoint, sign.carData);
 
         npcCounter++;
 
-        spawnedNpcs.Add(npc);       
+        spawnedNpcs.Add(npc, npcPoint);
 
         if(npcCounter != 3)
         Invoke("SpawnNpc", npcSpawnTime * 3 * npcCounter);
@@ -218,7 +239,7 @@ public class CarSaleAreaController : MonoBehaviour
     {
         npcCounter = 0;
 
-        foreach (var item in spawnedNpcs)
+        foreach (var item in spawnedNpcs.Keys)
         {
             Destroy(item);
         }
@@ -227,12 +248,11 @@ public class CarSaleAreaController : MonoBehaviour
     }
 
     /// <summary>
-    /// When one of three buyers leaves, the next spawn is scheduled; the counter also picks the
-    /// npcPoints slot the new buyer takes.
+    /// When one of three buyers leaves, the next spawn is scheduled; a buyer counts once.
     /// </summary>
     public void RemoveNpc(GameObject npc)
     {
-        spawnedNpcs.Remove(npc);
+        if (!spawnedNpcs.Remove(npc)) return;
 
         npcCounter--;
 

@@ -170,7 +170,8 @@ public class CarSaleSignController : MonoBehaviour
     }
 
     /// <summary>
-    /// Lists the car after the warning is shown, skipping the owned car check in OnSale.
+    /// Lists the car after the warning is shown, skipping the owned car check in OnSale; a car
+    /// saved on sale is listed again this way, from the sign's "$" price.
     /// </summary>
     public void Accept()
     {
@@ -181,7 +182,7 @@ public class CarSaleSignController : MonoBehaviour
         
         if (signText.text != string.Empty)
         {
-            value = float.Parse(signText.text);
+            value = float.Parse(signText.text.TrimStart('$'));
         }
         
         if (nameText.text != LocalizationManager.Localize(carData.name))

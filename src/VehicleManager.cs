@@ -63,6 +63,12 @@ public class VehicleManager : MonoBehaviour
         var car = Instantiate(prefab, item.pos, Quaternion.Euler(item.rot));
         car.GetComponent<CarIdentifier>().itemData = item;
         cars.Add(car);
+
+        // A car saved on sale comes back on sale in its area.
+        if (item.state == ItemState.FOR_SALE)
+        {
+            FindObjectsOfType<CarSaleAreaController>().First(x => x.Id == item.saleAreaId).LoadSale(car);
+        }
     }
 
     public void SaveCars()

@@ -173,7 +173,16 @@ namespace UnityEngine
             readonly IValueProvider _inner; readonly Type _type;
             public NullToDefaultProvider(IValueProvider inner, Type type) { _inner = inner; _type = type; }
             public void SetValue(object target, object value) => _inner.SetValue(target, value);
-            public object GetValue(object target) => _inner.GetValue(target) ?? (_type.IsValueType ? null : Create(_type));
+            // A null field gets its default object set, as Unity's serializer never leaves one null, so that reading
+            // JSON into it fills the field itself.
+            public object GetValue(object target)
+            {
+                var value = _inner.GetValue(target);
+                if (value != null || _type.IsValueType) return value;
+                value = Create(_type);
+                _inner.SetValue(target, value);
+                return value;
+            }
         }
     }
 }
