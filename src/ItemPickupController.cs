@@ -37,6 +37,7 @@ public class ItemPickupController : MonoBehaviour
     private void Start()
     {
         Managers.InputManager.Instance.AssignInputAction(KeyCode.E, CheckInteractable);
+        Managers.InputManager.Instance.AssignInputAction(KeyCode.Q, QuickSellObject);
     }
 
     private void Update()
@@ -222,7 +223,7 @@ public class ItemPickupController : MonoBehaviour
             
             Managers.MoneyManager.Instance.MoneyIncrease(price);
             objectGrabbable.HideInfo();
-            Destroy(objectGrabbable.gameObject);
+            objectGrabbable.StorableObject.DestroyObject();
             objectGrabbable = null;
         }
     }

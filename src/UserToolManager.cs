@@ -1,8 +1,9 @@
+using Managers;
 using UnityEngine;
 
 /// <summary>
 /// Puts the price scanner or the repair tool in the player's hand, or puts it away for the bare
-/// hand; the tool in hand is used while the left mouse button is held.
+/// hand (keys 1, 2 and 3); the tool in hand is used while the left mouse button is held.
 /// </summary>
 public class UserToolManager : MonoBehaviour
 {
@@ -30,6 +31,13 @@ public class UserToolManager : MonoBehaviour
         {
             Destroy(gameObject);
         }
+    }
+
+    private void Start()
+    {
+        InputManager.Instance.AssignInputAction(KeyCode.Alpha1, UseHand);
+        InputManager.Instance.AssignInputAction(KeyCode.Alpha2, UseScanner);
+        InputManager.Instance.AssignInputAction(KeyCode.Alpha3, UseRepairTool);
     }
 
     private void Update()
