@@ -67,7 +67,7 @@ public class StorageSnapShotManager : MonoBehaviour
 
         byte[] bytes = screenShot.EncodeToPNG();
 
-        // WriteAllBytes does not create the Snapshots folder, so it must already exist.
+        Directory.CreateDirectory(Path.GetDirectoryName(SnapshotName()));
         File.WriteAllBytes(SnapshotName(), bytes);
         snapshotCam.gameObject.SetActive(false);
 

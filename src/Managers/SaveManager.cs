@@ -26,23 +26,14 @@ namespace Managers
             else
                 Destroy(gameObject);
 
-            // If a Snapshots folder exists, both it and the save file are deleted, so the game
-            // starts from default data.
+            // The last session's snapshots are stale: the units are generated and shot again.
             string path = $"{Application.persistentDataPath}/{Path.DirectorySeparatorChar}/Snapshots";
             if (Directory.Exists(path))
             {
                 Directory.Delete(path, true);
-
-                if (File.Exists(Application.persistentDataPath + Path.DirectorySeparatorChar + "GameData.txt"))
-                {
-                    File.Delete(Application.persistentDataPath + Path.DirectorySeparatorChar + "GameData.txt");
-                }
             }
 
-            if (File.Exists(Application.persistentDataPath + Path.DirectorySeparatorChar + "GameData.txt"))
-            {
-                LoadData();
-            }
+            LoadData();
 
             // Language is chosen only when none was saved, mapped from the system language and
             // falling back to English for unlisted ones.

@@ -464,7 +464,7 @@ namespace Storage
                     returnValue += parent.position.z.ToString();
 
                     returnValue += SAVE_OBJECT_DATA_SEPARATOR;
-                    returnValue += parent.parentStorageIndex.ToString();
+                    returnValue += storableObjectSaveData.parentStorageIndex.ToString();
                 }
 
                 // IndexOf gives the first match, so the separator logic relies on each entry

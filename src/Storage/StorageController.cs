@@ -738,9 +738,9 @@ namespace Storage
 
         private void CheckAllRatios(List<StorageFillRatio> ratios)
         {
-            // Only ratios that still have unstored objects are retried; if all are stored nothing
-            // else happens.
-            var allRatios = ratios.Where(r => !r.AllObjectsStored()).ToList();
+            // Ratios left short by objects that could not be stored are retried; if all are full
+            // nothing else happens.
+            var allRatios = ratios.Where(r => r.GetStoredObjects().Count < r.RequiredAmount).ToList();
 
             if (!allRatios.Any()) return;
 
@@ -753,9 +753,12 @@ namespace Storage
             // error instead of hanging.
             while (stillContinue)
             {
-                // Calling the iterator without StartCoroutine creates it but runs none of its
-                // body.
-                FindObjectsToStore(allRatios, storageZone);
+                // Each short ratio picks its replacements to the end before they are stored below.
+                foreach (var ratio in allRatios)
+                {
+                    var picking = ratio.FindObjectsToStore(storableObjectHolder, storableObjectHolder.GetObjectsForZone(storageZone), new CoroutineFinishChecker(), storageZone);
+                    while (picking.MoveNext()) { }
+                }
 
                 StoreFirstPriorityObjects(allRatios);
                 StoreSecondPriorityObjects(allRatios);
