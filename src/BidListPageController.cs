@@ -100,7 +100,7 @@ public class BidListPageController : MonoBehaviour
 	{
 		StartCoroutine(LoadPage());
 		bidPage.SetActive(value: true);
-		bidController.SelectBid(index);
+		bidController.SelectBid(index, (StorageZone)currentArea);
 	}
 	public void CloseBidPage()
 	{

@@ -28,6 +28,7 @@ public class BidRowController : MonoBehaviour
 	public int index;
 	public void OpenBidPageButton()
 	{
+		GetComponentInParent<BidListPageController>().OpenBidPage(index, storageImage.sprite);
 	}
 	public void SetProperties(string _name, Rarity rarity, StorageZone zone, float startBid, int index, AuctionPlan plan, Vector3 position)
 	{

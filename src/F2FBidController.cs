@@ -407,6 +407,7 @@ public class F2FBidController : MonoBehaviour
                 if (_currentBidderData != null)
                 {
                     bidderMoneyText[i].text = $"+${_currentBidderData.BidAmount}";
+                    bidderMoneyText[i].gameObject.SetActive(true);
 
                     
                     if (_currentBidderData.npcController)
@@ -560,10 +561,13 @@ public class F2FBidController : MonoBehaviour
         Invoke(nameof(CloseThisPanel), 6);
     }
     /// <summary>
-    /// Settles the auction as a player win at QuickBuyValue, whatever the current bid is.
+    /// Settles the auction as a player win at QuickBuyValue, whatever the current bid is; the
+    /// rounds and the pending intro stop, so nothing runs on after it.
     /// </summary>
     void QuickBuy()
     {
+        StopAllCoroutines();
+        CancelInvoke();
         _bidData.BidDone(true);
         storageData.StorageController.StoragePurchased();
         MoneyManager.Instance.MoneyDiscount(_bidData.QuickBuyValue);
@@ -637,8 +641,9 @@ public class F2FBidController : MonoBehaviour
         startPanel.SetActive(false);
         CloseEndPanels();
 
-        // Keeps a pending intro from starting a round after the page has closed.
+        // Keeps a pending intro from starting a round or the auction sound after the page has closed.
         CancelInvoke(nameof(RefreshBid));
+        CancelInvoke(nameof(PlaySound));
         CancelInvoke(nameof(CloseCam));
         
         CloseThisPanel();

@@ -80,10 +80,10 @@ namespace Computer.WebSite
         }
 
         /// <summary>
-        /// index counts only storages whose bidding is not yet done, so it must match the filtered
-        /// list shown on the bid list page.
+        /// index counts only the zone's storages whose bidding is not yet done, as the rows of the
+        /// bid list page do.
         /// </summary>
-        public void SelectBid(int index)
+        public void SelectBid(int index, StorageZone zone)
         {
             warningWindow.SetActive(false);
             timerParent.SetActive(false);
@@ -97,7 +97,7 @@ namespace Computer.WebSite
             bidStart = false;
             var storageDatas = Storage.StorageManager.Instance.GetStorageDatas();
             
-            storageDatas = storageDatas.Where(s => s.BidDone == false).ToList();
+            storageDatas = storageDatas.Where(s => s.BidDone == false && s.StorageZone == zone).ToList();
             
             // Fixed argument 40 goes to BidData together with the increment holder.
             _bidData = new Storage.BidData(storageDatas[index], bidIncreaseAmountHolder,40);
@@ -171,6 +171,7 @@ namespace Computer.WebSite
                 quickBuyText.text = LocalizationManager.Localize("Quick Buy") + " : ???";
             }
             
+            quickBuyButton.interactable = _bidData.QuickBuyValue <= MoneyManager.Instance.GetMoney();
             quickBuyButton.onClick.RemoveAllListeners();
             quickBuyButton.onClick.AddListener(QuickBuy);
         }
@@ -387,6 +388,7 @@ namespace Computer.WebSite
             bidButton1x.interactable = false;
             bidButton2x.interactable = false;
             startBidButton.interactable = false;
+            quickBuyButton.interactable = false;
             
             _bidData.BidDone(_currentBidderData == _playerBidderData);
 
@@ -431,7 +433,9 @@ namespace Computer.WebSite
         private void QuickBuy()
         {
             // Marks the storage won and charges the quick-buy price with no win panel or
-            // experience.
+            // experience; the rounds stop, so the timer cannot settle it again.
+            StopAllCoroutines();
+            CancelInvoke("RefreshBid");
             _bidData.BidDone(true);
             MoneyManager.Instance.MoneyDiscount(_bidData.QuickBuyValue);
             
@@ -463,6 +467,7 @@ namespace Computer.WebSite
         {
             startPanel.SetActive(false);
             CancelInvoke("RefreshBid");
+            StopAllCoroutines();
             
             if (_bidData == null)
             {
