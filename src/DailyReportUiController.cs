@@ -289,11 +289,19 @@ public class DailyReportUiController : MonoBehaviour
         gameData.quickSellCount = SkillManager.Instance.GetQuickSellCount();
 
         gameData.day += 1;
+        demoDone = DemoManager.Instance.ChangeCountOfDay();
 
         DailyReportManager.instance.ClearData();
         BankManager.Instance.DayChanged();
 
         SaveManager.Instance.SavePosAndRotOfItems(true);
+
+        // The demo's last day ends on its end screen instead of the next day's scene.
+        if (demoDone)
+        {
+            DemoManager.Instance.DemoDone();
+            yield break;
+        }
 
         loadingPanel.SetActive(true);
 
