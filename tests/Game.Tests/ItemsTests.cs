@@ -255,7 +255,7 @@ namespace Game.Tests
             Assert.Equal(scanned, item.ItemData.isScanned);
             if (!scanned)
             {
-                Assert.Equal("Your scanner needs an upgrade for this item.", Notice);
+                Assert.Equal("Your tool needs an upgrade for this item.", Notice);
                 Assert.Equal("$???", ScannerText);
             }
         }
@@ -297,7 +297,7 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(3, SituationType.Bad, SituationType.Perfect, null)]
-        [InlineData(1, SituationType.Normal, SituationType.Normal, "Your scanner needs an upgrade for this item.")]
+        [InlineData(1, SituationType.Normal, SituationType.Normal, "Your tool needs an upgrade for this item.")]
         [InlineData(3, SituationType.Perfect, SituationType.Perfect, "This item is already in perfect condition.")]
         public void TheRepairToolMendsOnlyConditionsUpToItsLevelAndNotAPerfectItem(int level, SituationType from, SituationType to, string notice)
         {
