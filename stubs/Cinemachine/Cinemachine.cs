@@ -46,9 +46,6 @@ namespace Cinemachine
 
         public override Transform Follow { get => m_Follow; set => m_Follow = value; }
         public override Transform LookAt { get => m_LookAt; set => m_LookAt = value; }
-
-        /// <summary>The pipeline component of type T (noise, aim, body): here looked up on this object and its children.</summary>
-        public T GetCinemachineComponent<T>() where T : CinemachineComponentBase => GetComponentInChildren<T>(true);
     }
 
     public abstract class CinemachineComponentBase : MonoBehaviour { }

@@ -172,9 +172,6 @@ namespace DG.Tweening
             Tweens.RemoveAll(t => !t.active);
         }
 
-        /// <summary>Number of tweens still running.</summary>
-        public static int TotalActiveTweens() => Tweens.FindAll(t => t.active).Count;
-
         public static TweenerCore<float> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
             => Add(new TweenerCore<float>(getter, setter, endValue, duration, (a, b, t) => a + (b - a) * t, (a, b) => Math.Abs(b - a)));
 
@@ -272,7 +269,6 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { if (t != null) t.ease = ease; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { if (t != null && !t.started) t.delay = delay; return t; }
-        public static T SetLoops<T>(this T t, int loops) where T : Tween { if (t != null && !t.started) t.loops = loops == 0 ? 1 : loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
             if (t != null && !t.started) { t.loops = loops == 0 ? 1 : loops; t.loopType = loopType; }
@@ -293,15 +289,5 @@ namespace DG.Tweening
             if (t == null || !t.active) return;
             t.DoComplete();
         }
-
-        /// <summary>Stops the tween where it is and fires nothing (unless complete is true: then it completes first).</summary>
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            if (t == null || !t.active) return;
-            if (complete) t.DoComplete();
-            t.active = false;
-        }
-
-        public static bool IsActive(this Tween t) => t != null && t.active;
     }
 }

@@ -15,9 +15,6 @@ namespace TMPro
         [SerializeField] bool m_isRichText = true;
 
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
-        public float fontSize { get => m_fontSize; set => m_fontSize = value; }
-        public bool richText { get => m_isRichText; set => m_isRichText = value; }
-        public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
@@ -56,14 +53,7 @@ namespace TMPro
                 m_OnValueChanged.Invoke(m_Text);
             }
         }
-        public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = Math.Max(0, value); }
-        public bool readOnly { get => m_ReadOnly; set => m_ReadOnly = value; }
-        public TMP_InputValidator inputValidator { get => m_InputValidator; set => m_InputValidator = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-        public SubmitEvent onSubmit { get => m_OnSubmit; set => m_OnSubmit = value; }
-
-        public void ActivateInputField() { }
     }
 
     public class TMP_Dropdown : Selectable
@@ -74,11 +64,7 @@ namespace TMPro
             [SerializeField] string m_Text;
             [SerializeField] Sprite m_Image;
             public OptionData() { }
-            public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
             public string text { get => m_Text; set => m_Text = value; }
-            public Sprite image { get => m_Image; set => m_Image = value; }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
@@ -89,7 +75,6 @@ namespace TMPro
         public List<OptionData> options { get => m_Options; set => m_Options = value ?? new List<OptionData>(); }
         /// <summary>As in TextMesh Pro: ignored while there are no options, else clamped to them; onValueChanged is raised when it changes.</summary>
         public int value { get => m_Value; set => Set(value, true); }
-        public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         void Set(int input, bool sendCallback)
         {
@@ -97,10 +82,5 @@ namespace TMPro
             m_Value = Mathf.Clamp(input, 0, m_Options.Count - 1);
             if (sendCallback) m_OnValueChanged.Invoke(m_Value);
         }
-
-        public void AddOptions(List<OptionData> options) => m_Options.AddRange(options);
-        public void AddOptions(List<string> options) => m_Options.AddRange(options.Select(o => new OptionData(o)));
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; }
-        public void RefreshShownValue() { }
     }
 }

@@ -37,13 +37,6 @@ namespace UnityEngine.AI
             get => _isStopped;
             set { _isStopped = value; if (value) _velocity = Vector3.zero; }
         }
-        public bool hasPath => _hasPath;
-        public bool pathPending => false;
-        public Vector3 velocity => _velocity;
-        /// <summary>The horizontal distance left to the destination; 0 without a path.</summary>
-        public float remainingDistance => _hasPath ? Flat(_destination - transform.position).magnitude : 0f;
-        public void ResetPath() { _hasPath = false; _velocity = Vector3.zero; }
-        public bool Warp(Vector3 newPosition) { transform.position = newPosition; ResetPath(); return true; }
 
         static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0f, v.z);
 

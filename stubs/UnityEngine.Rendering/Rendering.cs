@@ -36,7 +36,6 @@ namespace UnityEngine.Rendering
         [SerializeField] protected T m_Value;
         public VolumeParameter() { }
         protected VolumeParameter(T value, bool overrideState) { m_Value = value; this.overrideState = overrideState; }
-        public virtual T value { get => m_Value; set => m_Value = value; }
         /// <summary>Takes the other parameter's value (not its override state), as Unity does.</summary>
         public override void SetValue(VolumeParameter parameter) => m_Value = ((VolumeParameter<T>)parameter).m_Value;
     }
@@ -66,12 +65,6 @@ namespace UnityEngine.Rendering
             components.Add(component);
             return component;
         }
-    }
-
-    public class Volume : MonoBehaviour
-    {
-        public VolumeProfile sharedProfile;
-        public VolumeProfile profile { get => sharedProfile; set => sharedProfile = value; }
     }
 }
 

@@ -29,7 +29,6 @@ namespace UnityEngine.UI
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual Material material { get => m_Material != null ? m_Material : defaultGraphicMaterial; set => m_Material = value; }
-        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         /// <summary>The object's RectTransform; a plain Transform is swapped for one, as a UI object always has it.</summary>
         public RectTransform rectTransform => transform as RectTransform ?? gameObject.AddComponent<RectTransform>();
         /// <summary>The RectTransform's rect (no canvas pixel snapping here).</summary>
@@ -47,7 +46,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_FillAmount = 1f;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Type type { get => m_Type; set => m_Type = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
     }
 
@@ -57,7 +55,6 @@ namespace UnityEngine.UI
         [SerializeField] int m_FontSize = 14;
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
     }
 
     // ---------------------------------------------------------------- controls
@@ -100,7 +97,6 @@ namespace UnityEngine.UI
 
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
         /// <summary>Clamped to minValue..maxValue (rounded with wholeNumbers); onValueChanged is raised when it changes.</summary>
         public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value, true); }
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
@@ -118,10 +114,9 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class EndEditEvent : UnityEvent<string> { }
 
         [SerializeField] string m_Text = "";
         [SerializeField] int m_CharacterLimit;
@@ -157,11 +152,9 @@ namespace UnityEngine.UI
                 m_OnValueChanged.Invoke(m_Text);
             }
         }
-        public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = Math.Max(0, value); }
         public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
         public bool readOnly { get => m_ReadOnly; set => m_ReadOnly = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
 
         /// <summary>Focuses the field for typing: nothing to do here (the host types by setting text and invoking onEndEdit).</summary>
         public void ActivateInputField() { }
@@ -201,10 +194,6 @@ namespace UnityEngine.UI
             [SerializeField] Sprite m_Image;
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
-            public string text { get => m_Text; set => m_Text = value; }
-            public Sprite image { get => m_Image; set => m_Image = value; }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
@@ -212,10 +201,8 @@ namespace UnityEngine.UI
         [SerializeField] int m_Value;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public List<OptionData> options { get => m_Options; set { m_Options = value ?? new List<OptionData>(); } }
         /// <summary>As in Unity: ignored while there are no options, else clamped to them; onValueChanged is raised when it changes.</summary>
         public int value { get => m_Value; set => Set(value, true); }
-        public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         void Set(int input, bool sendCallback)
         {
@@ -224,10 +211,7 @@ namespace UnityEngine.UI
             if (sendCallback) m_OnValueChanged.Invoke(m_Value);
         }
 
-        public void AddOptions(List<OptionData> options) => m_Options.AddRange(options);
         public void AddOptions(List<string> options) => m_Options.AddRange(options.Select(o => new OptionData(o)));
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; }
-        public void RefreshShownValue() { }
     }
 
     // ---------------------------------------------------------------- layout and scrolling

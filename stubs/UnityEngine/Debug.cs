@@ -17,15 +17,8 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(LogType.Log, Text(message));
-        public static void Log(object message, Object context) => Write(LogType.Log, Text(message));
         public static void LogWarning(object message) => Write(LogType.Warning, Text(message));
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, Text(message));
         public static void LogError(object message) => Write(LogType.Error, Text(message));
-        public static void LogError(object message, Object context) => Write(LogType.Error, Text(message));
         public static void LogException(Exception exception) => Write(LogType.Exception, Text(exception));
-        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, Text(exception));
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
     }
 }

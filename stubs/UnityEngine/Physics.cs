@@ -6,8 +6,8 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
-    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum QueryTriggerInteraction { UseGlobal = 0, Collide = 2 }
+    [Flags] public enum CollisionFlags { None = 0, Below = 4 }
 
     /// <summary>A layer mask: bit n stands for layer n.</summary>
     [Serializable]
@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         [SerializeField] int m_Mask;
 
-        public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
@@ -29,33 +28,12 @@ namespace UnityEngine
             "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
         };
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? Names[layer] : "";
-        public static int NameToLayer(string layerName)
-        {
-            if (string.IsNullOrEmpty(layerName)) return -1;
-            return Array.IndexOf(Names, layerName);
-        }
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            if (layerNames == null) return 0;
-            foreach (var n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0) mask |= 1 << layer;
-            }
-            return mask;
-        }
         public override string ToString() => m_Mask.ToString();
     }
 
     public struct Ray
     {
         Vector3 m_Origin, m_Direction;
-        public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
-        public Vector3 origin { get => m_Origin; set => m_Origin = value; }
-        public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
         public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
     }
 
@@ -65,11 +43,6 @@ namespace UnityEngine
         internal Vector3 m_Point, m_Normal;
         internal float m_Distance;
 
-        public Vector3 point { get => m_Point; set => m_Point = value; }
-        public Vector3 normal { get => m_Normal; set => m_Normal = value; }
-        public float distance { get => m_Distance; set => m_Distance = value; }
-        public Collider collider => m_Collider;
-        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
         /// <summary>As in Unity: the rigidbody's transform when the collider has one, else the collider's.</summary>
         public Transform transform
         {
@@ -96,7 +69,6 @@ namespace UnityEngine
             set { if (_enabled == value) return; _enabled = value; OnEnabledChanged(value); }
         }
         public bool isTrigger { get => _isTrigger; set => _isTrigger = value; }
-        public float contactOffset { get; set; } = 0.01f;
 
         /// <summary>The rigidbody on this object or the nearest parent, as in Unity.</summary>
         public Rigidbody attachedRigidbody
@@ -115,16 +87,6 @@ namespace UnityEngine
 
         /// <summary>World axis-aligned box; an empty box while disabled or inactive, as in Unity.</summary>
         public Bounds bounds => IsLive ? WorldBounds() : new Bounds(Vector3.zero, Vector3.zero);
-
-        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
-
-        /// <summary>Casts a ray against this collider alone (no layer mask), as in Unity.</summary>
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default;
-            if (!IsLive) return false;
-            return PhysicsWorld.RayBox(ray.origin, ray.direction, maxDistance, WorldBounds(), this, out hitInfo);
-        }
 
         internal virtual void OnEnabledChanged(bool value) { }
 
@@ -177,17 +139,7 @@ namespace UnityEngine
         [NonSerialized] Vector3 _velocity;
         [NonSerialized] CollisionFlags _flags;
 
-        public float height { get => _height; set => _height = value; }
-        public float radius { get => _radius; set => _radius = value; }
-        public Vector3 center { get => _center; set => _center = value; }
-        public float slopeLimit { get; set; } = 45f;
-        public float stepOffset { get; set; } = 0.3f;
-        public float skinWidth { get; set; } = 0.08f;
-        public float minMoveDistance { get; set; } = 0.001f;
-        public bool detectCollisions { get; set; } = true;
         public bool isGrounded => _grounded;
-        public Vector3 velocity => _velocity;
-        public CollisionFlags collisionFlags => _flags;
 
         internal override Bounds LocalBox
         {
@@ -221,13 +173,6 @@ namespace UnityEngine
             _flags = _grounded ? CollisionFlags.Below : CollisionFlags.None;
             return _flags;
         }
-
-        /// <summary>Moves by speed (units per second) on the ground plane; y is ignored. Returns isGrounded.</summary>
-        public bool SimpleMove(Vector3 speed)
-        {
-            Move(new Vector3(speed.x, 0f, speed.z) * Time.deltaTime);
-            return _grounded;
-        }
     }
 
     /// <summary>A rigidbody: a non-kinematic one moves its transform by its velocity each frame. No gravity, no collisions.</summary>
@@ -244,8 +189,6 @@ namespace UnityEngine
         public Rigidbody() { PhysicsWorld.Add(this); }
 
         public Vector3 velocity { get => _velocity; set => _velocity = value; }
-        /// <summary>Kept; rotation is not integrated.</summary>
-        public Vector3 angularVelocity { get => _angularVelocity; set => _angularVelocity = value; }
         /// <summary>Making a body kinematic clears its velocities (PhysX does the same).</summary>
         public bool isKinematic
         {
@@ -254,20 +197,13 @@ namespace UnityEngine
         }
         /// <summary>Kept only: there is no gravity solver.</summary>
         public bool useGravity { get => _useGravity; set => _useGravity = value; }
-        public float mass { get => _mass; set => _mass = value > 0f ? value : 1e-7f; }
         /// <summary>Linear drag: each frame velocity *= 1 - drag * deltaTime (clamped at zero).</summary>
         public float drag { get => _drag; set => _drag = value; }
-        public float angularDrag { get => _angularDrag; set => _angularDrag = value; }
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
         public void MovePosition(Vector3 position) => transform.position = position;
-        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
 
         /// <summary>Force and Acceleration change the velocity at once by one frame's worth (Force divided by mass); Impulse (divided by mass) and VelocityChange at once. No effect on a kinematic body.</summary>
         public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
-        public void AddForce(float x, float y, float z) => AddForce(new Vector3(x, y, z), ForceMode.Force);
-        public void AddForce(float x, float y, float z, ForceMode mode) => AddForce(new Vector3(x, y, z), mode);
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (_isKinematic) return;
@@ -296,25 +232,12 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
         /// <summary>What QueryTriggerInteraction.UseGlobal means; Unity's default is true (triggers are hit).</summary>
         public static bool queriesHitTriggers { get; set; } = true;
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => PhysicsWorld.Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, out _);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => PhysicsWorld.Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => PhysicsWorld.Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction, out _);
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => PhysicsWorld.Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
 
         /// <summary>Test/host hook: forgets every collider, body and overlap (EngineLoop.Reset may call it).</summary>
         public static void ResetState() => PhysicsWorld.Reset();
