@@ -10,15 +10,12 @@ namespace UnityEngine.SceneManagement
         internal int handle;
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded => handle != 0 && SceneManager.GetActiveScene().handle == handle;
         public GameObject[] GetRootGameObjects()
         {
             int h = handle;
-            return GameObject.All.Where(g => !g.destroyed && g.transform.parent == null && !g.dontDestroy && g.sceneHandle == h).ToArray();
+            return GameObject.All.Where(g => !g.destroyed && g.transform.parent == null && g.sceneHandle == h).ToArray();
         }
     }
-
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {
@@ -29,8 +26,6 @@ namespace UnityEngine.SceneManagement
 
         internal static bool Building { get; private set; }
         internal static int CurrentHandle => _active.handle;
-        public static int sceneCountInBuildSettings => Builders.Count;
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         /// <summary>Host: registers the builder of the scene at this build index.</summary>
         public static void Register(int buildIndex, string name, Action build)
@@ -40,7 +35,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static Scene GetActiveScene() => _active;
-        internal static Scene SceneByHandle(int handle) => handle == _active.handle ? _active : new Scene { handle = handle, name = handle < 0 ? "DontDestroyOnLoad" : "", buildIndex = -1 };
 
         public static void LoadScene(string sceneName) => LoadScene(IndexOf(sceneName));
         public static void LoadScene(int sceneBuildIndex)
@@ -79,14 +73,13 @@ namespace UnityEngine.SceneManagement
             if (index < 0 || index >= Builders.Count || Builders[index].build == null)
                 throw new ArgumentException("Scene with build index " + index + " couldn't be loaded");
             foreach (var go in GameObject.All.ToList())
-                if (!go.dontDestroy && go.transform.parent == null) Object.DestroyNow(go);
+                if (go.transform.parent == null) Object.DestroyNow(go);
             _active = new Scene { handle = ++_nextHandle, name = Builders[index].name, buildIndex = index };
             Time.levelLoadTime = Time.time;
             Building = true;
             try { Builders[index].build(); }
             finally { Building = false; }
             foreach (var go in _active.GetRootGameObjects()) if (go.activeSelf) go.ActivateTree();
-            sceneLoaded?.Invoke(_active, LoadSceneMode.Single);
         }
 
         internal static void Reset()
@@ -102,7 +95,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0.9f;
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void Finish() { isDone = true; completed?.Invoke(this); }

@@ -15,10 +15,8 @@ namespace UnityEngine
         public GameObject gameObject { get => _gameObject; internal set => _gameObject = value; }
         public Transform transform => _gameObject?.transform;
         public override string name { get => _gameObject?.name; set { if (_gameObject != null) _gameObject.name = value; } }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
@@ -27,11 +25,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
-        public void SendMessage(string methodName) => SendMessage(methodName, null);
-        public void SendMessage(string methodName, object value)
-        {
-            foreach (var c in gameObject.components.ToList()) Messages.Call(c, methodName, value);
-        }
 
         // Called when the component becomes active in the hierarchy: Awake once, then OnEnable if enabled.
         internal virtual void Activate()
@@ -96,8 +89,6 @@ namespace UnityEngine
         internal bool started;
         [NonSerialized] internal readonly List<Coroutine> coroutines = new();
 
-        public bool useGUILayout { get; set; }
-        public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -112,19 +103,7 @@ namespace UnityEngine
             co.Step(null);
             return co;
         }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine((IEnumerator)Messages.Call(this, methodName));
-        }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in coroutines.ToList()) if (co.Root == routine) co.Stop();
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (var co in coroutines.ToList()) if (co.MethodName == methodName) co.Stop();
-        }
         public void StopAllCoroutines()
         {
             foreach (var co in coroutines.ToList()) co.Stop();
@@ -134,7 +113,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineLoop.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => EngineLoop.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => EngineLoop.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => EngineLoop.IsInvoking(this, methodName);
 
         internal override void OnBecameInactive()
         {
@@ -162,8 +140,6 @@ namespace UnityEngine
                     .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
             return Cache[(type, name)] = m;
         }
-
-        public static bool Has(object target, string name) => Find(target.GetType(), name) != null;
 
         public static object Call(object target, string name, object arg = null)
         {

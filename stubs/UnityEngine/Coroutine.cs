@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's coroutines: yield null, WaitForSeconds, WaitUntil, WaitWhile, WaitForEndOfFrame, nested routines.
+// Stand-in for the Unity engine's coroutines: yield null, WaitForSeconds, WaitUntil, WaitForEndOfFrame, nested routines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,13 +11,7 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
-    }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -31,19 +25,11 @@ namespace UnityEngine
         public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
         public override bool keepWaiting => !_predicate();
     }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting => _predicate();
-    }
 
     public sealed class Coroutine : YieldInstruction
     {
         readonly MonoBehaviour _owner;
         readonly Stack<IEnumerator> _stack = new();
-        internal IEnumerator Root { get; }
-        internal string MethodName { get; }
         internal bool Done { get; private set; }
         object _wait;
         float _until;
@@ -52,8 +38,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             _owner = owner;
-            Root = routine;
-            MethodName = routine.GetType().Name.Split('>')[0].TrimStart('<');
             _stack.Push(routine);
         }
 
@@ -77,7 +61,6 @@ namespace UnityEngine
             {
                 case null: return true;
                 case WaitForSeconds _: return Time.time >= _until;
-                case WaitForSecondsRealtime _: return Time.realtimeSinceStartup >= _until;
                 case Coroutine c: return c.Done;
                 case AsyncOperation a: return a.isDone;
                 default: return true;
@@ -105,7 +88,6 @@ namespace UnityEngine
                 switch (y)
                 {
                     case WaitForSeconds w: _until = Time.time + w.seconds; break;
-                    case WaitForSecondsRealtime w: _until = Time.realtimeSinceStartup + w.seconds; break;
                     case IEnumerator nested: _stack.Push(nested); _wait = null; continue;
                 }
                 return;

@@ -39,8 +39,6 @@ namespace UnityEngine
             => Invokes.Add(new InvokeEntry { target = target, method = method, time = Time.time + delay, repeat = repeat });
         internal static void CancelInvoke(MonoBehaviour target, string method)
             => Invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-            => Invokes.Any(i => i.target == (object)target && i.method == method);
 
         /// <summary>Runs the given number of frames.</summary>
         public static void Run(int frames)
@@ -131,9 +129,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => time;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         internal static float levelLoadTime;
@@ -159,9 +154,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> Held = new(), Down = new(), Up = new(), PendingDown = new(), PendingUp = new();
         static readonly Dictionary<string, float> Axes = new();
 
-        public static Vector3 mousePosition { get; set; }
-        public static bool anyKey => Held.Count > 0;
-        public static bool anyKeyDown => Down.Count > 0;
 
         /// <summary>Host: presses a key (or KeyCode.Mouse0..) from the next frame on.</summary>
         public static void Press(KeyCode key) { PendingDown.Add(key); PendingUp.Remove(key); }

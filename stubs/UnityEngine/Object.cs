@@ -15,7 +15,6 @@ namespace UnityEngine
         string _name;
 
         public virtual string name { get => _name; set => _name = value; }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => _id;
         public override string ToString() => name + " (" + GetType().Name + ")";
 
@@ -37,7 +36,6 @@ namespace UnityEngine
             if (t > 0f) EngineLoop.Schedule(Time.time + t, () => Destroy(obj));
             else EngineLoop.QueueDestroy(obj);
         }
-        public static void DestroyImmediate(Object obj) => DestroyNow(obj);
         internal static void DestroyNow(Object obj)
         {
             if (!Alive(obj)) return;
@@ -48,12 +46,6 @@ namespace UnityEngine
                 case Component c: c.gameObject.RemoveComponent(c); break;
                 default: obj.destroyed = true; break;
             }
-        }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
-            var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.dontDestroy = true;
         }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
@@ -78,8 +70,6 @@ namespace UnityEngine
             => (T)CloneObject(original, parent, null, null, instantiateInWorldSpace);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => (T)CloneObject(original, null, position, rotation, true);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)CloneObject(original, parent, position, rotation, true);
 
         static Object CloneObject(Object original, Transform parent, Vector3? pos, Quaternion? rot, bool worldStays)
         {
@@ -160,6 +150,4 @@ namespace UnityEngine
             return v;
         }
     }
-
-    [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 }
