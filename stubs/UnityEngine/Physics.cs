@@ -18,23 +18,7 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
-        // The fixed layer table of this stand-in. 0-5 are Unity's built-in layers. The scripts name no
-        // layer (no NameToLayer/GetMask in src); they use layer 6 for the storable items (thrown,
-        // picked up, destroyed when fallen) and layer 8 for the bed while it can be used. The names
-        // of 6 and 8 are this stand-in's choice.
-        static readonly string[] Names =
-        {
-            "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "Item", "", "Interactable", "",
-            "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
-        };
-
         public override string ToString() => m_Mask.ToString();
-    }
-
-    public struct Ray
-    {
-        Vector3 m_Origin, m_Direction;
-        public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
     }
 
     public struct RaycastHit
