@@ -127,16 +127,9 @@ namespace Example
         /// <summary>A cupboard whose two doors swing open together (TwinDoor) over its one storage.</summary>
         static GameObject MakeCupboard(Transform prefabs, StorableObjectData data, Vector3 size)
         {
-            const int ItemLayer = 6, InteractableLayer = 8;
-            var go = Make(data.itemData.name, prefabs, typeof(Rigidbody), typeof(BoxCollider));
-            go.layer = ItemLayer;
-            go.GetComponent<Rigidbody>().drag = 5f;
+            const int InteractableLayer = 8;
+            var go = MakeItemBody(data.itemData.name, prefabs, size, out var bounds);
             var collider = go.GetComponent<BoxCollider>();
-            collider.size = size;
-            collider.center = new Vector3(0f, size.y / 2f, 0f);
-            var bounds = Make("Bounds", go.transform, typeof(MeshRenderer));
-            bounds.transform.localPosition = collider.center;
-            bounds.transform.localScale = size;
 
             var inner = size * 0.9f;
             var container = Make("Container", go.transform, typeof(GridController), typeof(DynamicContainer));
@@ -166,7 +159,7 @@ namespace Example
                 .Set("door1", Leaf("LeftDoor", -size.x / 2f)).Set("door1OpenedRotation", new Vector3(0f, -100f, 0f))
                 .Set("door2", Leaf("RightDoor", size.x / 2f)).Set("door2OpenedRotation", new Vector3(0f, 100f, 0f));
 
-            go.AddComponent<StorableObject>().Set("storableObjectData", data).Set("boundsMeshRenderer", bounds.GetComponent<MeshRenderer>())
+            go.AddComponent<StorableObject>().Set("storableObjectData", data).Set("boundsMeshRenderer", bounds)
                 .Set("dynamicContainers", new List<DynamicContainer> { container.GetComponent<DynamicContainer>() })
                 .Set("basicStorages", new List<BasicStorage> { storage.AddComponent<BasicStorage>() })
                 .Set("interactables", new List<InteractableBase> { twinDoor });

@@ -57,6 +57,21 @@ namespace Example
             public StorableObjectEntry carJunk;
         }
 
+        /// <summary>An item's body on the item layer: a rigidbody, a box collider of the given size standing on its origin, and its bounds renderer.</summary>
+        static GameObject MakeItemBody(string name, Transform parent, Vector3 size, out MeshRenderer bounds)
+        {
+            var go = Make(name, parent, typeof(Rigidbody), typeof(BoxCollider));
+            go.layer = 6;
+            go.GetComponent<Rigidbody>().drag = 5f;
+            var collider = go.GetComponent<BoxCollider>();
+            collider.size = size;
+            collider.center = new Vector3(0f, size.y / 2f, 0f);
+            bounds = Make("Bounds", go.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+            bounds.transform.localPosition = collider.center;
+            bounds.transform.localScale = size;
+            return go;
+        }
+
         static partial void BuildStorage()
         {
             const int ItemLayer = 6, InteractableLayer = 8;
@@ -78,15 +93,7 @@ namespace Example
             // is generated, and the storage that holds it afterwards) for each storage, behind a drawer each or one door.
             GameObject MakeItem(string name, StorableObjectData data, Vector3 size, int storages = 0, string opener = null)
             {
-                var go = Make(name, prefabs.transform, typeof(Rigidbody), typeof(BoxCollider));
-                go.layer = ItemLayer;
-                go.GetComponent<Rigidbody>().drag = 5f;
-                var collider = go.GetComponent<BoxCollider>();
-                collider.size = size;
-                collider.center = new Vector3(0f, size.y / 2f, 0f);
-                var bounds = Make("Bounds", go.transform, typeof(MeshRenderer));
-                bounds.transform.localPosition = collider.center;
-                bounds.transform.localScale = size;
+                var go = MakeItemBody(name, prefabs.transform, size, out var bounds);
 
                 var dynamicContainers = new List<DynamicContainer>();
                 var basicStorages = new List<BasicStorage>();
@@ -129,7 +136,7 @@ namespace Example
                     interactables.Add(door.AddComponent<Door>().Set("openedRotation", new Vector3(0f, -100f, 0f)));
                 }
 
-                go.AddComponent<StorableObject>().Set("storableObjectData", data).Set("boundsMeshRenderer", bounds.GetComponent<MeshRenderer>())
+                go.AddComponent<StorableObject>().Set("storableObjectData", data).Set("boundsMeshRenderer", bounds)
                     .Set("dynamicContainers", dynamicContainers).Set("basicStorages", basicStorages).Set("interactables", interactables);
                 return go;
             }
