@@ -17,6 +17,16 @@ namespace Game.Tests
             return PlayerController.instance;
         }
 
+        /// <summary>Holding W for half a second leaves the player where it is.</summary>
+        static void AssertWDoesNotMove(Component player)
+        {
+            var before = player.transform.position;
+            Input.Press(KeyCode.W);
+            EngineLoop.RunSeconds(0.5f);
+            Input.Release(KeyCode.W);
+            AssertNear(before, player.transform.position);
+        }
+
         static void Tap(KeyCode key)
         {
             Input.Press(key);
@@ -138,10 +148,7 @@ namespace Game.Tests
                 Assert.Equal(1, SaveManager.Instance.GetGameData().tutorialIndex);
 
                 var atDesk = player.transform.position;
-                Input.Press(KeyCode.W);
-                EngineLoop.RunSeconds(0.5f);
-                Input.Release(KeyCode.W);
-                AssertNear(atDesk, player.transform.position);
+                AssertWDoesNotMove(player);
 
                 Tap(KeyCode.Escape);
                 Assert.False(Scenes.ComputerCanvas.activeSelf);
@@ -207,10 +214,7 @@ namespace Game.Tests
             Assert.False(Hud.activeSelf);
             Assert.True(player.mapIsActive);
             var held = player.transform.position;
-            Input.Press(KeyCode.W);
-            EngineLoop.RunSeconds(0.5f);
-            Input.Release(KeyCode.W);
-            AssertNear(held, player.transform.position);
+            AssertWDoesNotMove(player);
 
             Tap(KeyCode.Escape);
             Assert.True(tab.gameObject.activeSelf);
