@@ -17,7 +17,7 @@ namespace Managers
 
         /// <summary>
         /// Order matters: stale snapshot data is cleared first, then the save is loaded, and only
-        /// then is the language filled in when none was saved.
+        /// then is the saved language applied, or filled in when none was saved.
         /// </summary>
         private void Awake()
         {
@@ -75,6 +75,10 @@ namespace Managers
                 }
 
                 gameData.language = LocalizationManager.Language;
+            }
+            else
+            {
+                LocalizationManager.Language = gameData.language;
             }
         }
 

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Assets.SimpleLocalization.Scripts;
 using Managers;
 using UnityEngine;
 using Xunit;
@@ -32,6 +33,29 @@ namespace Game.Tests
             Assert.NotSame(gameData, SaveManager.Instance.GetGameData());
             Assert.Equal(1234f, SaveManager.Instance.GetGameData().money);
             Assert.Equal(3, SaveManager.Instance.GetGameData().day);
+        }
+
+        [Fact]
+        public void TheSavedLanguageIsAppliedAfterARestart()
+        {
+            LoadGame();
+            EngineLoop.Run(2);
+            SaveManager.Instance.GetGameData().language = "Turkish";
+            SaveManager.Instance.SaveData();
+            LocalizationManager.Language = "English";
+            Example.DataAssets.Clear();
+
+            try
+            {
+                LoadGame();
+                EngineLoop.Run(2);
+                Assert.Equal("Turkish", LocalizationManager.Language);
+                Assert.Equal("İngilizce", "English".Localize());
+            }
+            finally
+            {
+                LocalizationManager.Language = "English";
+            }
         }
 
         [Fact]
