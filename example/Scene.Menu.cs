@@ -18,6 +18,7 @@ namespace Example
             var canvas = Make("MainMenuCanvas");
             var continueButton = Make("ContinueButton", canvas.transform, typeof(Image), typeof(Button));
             var menu = canvas.AddComponent<MainMenu>().Set("continueButton", continueButton);
+            continueButton.GetComponent<Button>().onClick.AddPersistentListener(menu, "Continue");
             BuildSettings("Settings", canvas.transform, gameData, menu, 0);
         }
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The main menu; its continue button hides while the settings panel is open.
@@ -15,5 +16,14 @@ public class MainMenu : MonoBehaviour
     public void OpenContinueButton()
     {
         continueButton.SetActive(true);
+    }
+
+    /// <summary>
+    /// The settings changed in the menu are saved first, as the game scene reads the save file.
+    /// </summary>
+    public void Continue()
+    {
+        Managers.SaveManager.Instance.SaveSettings();
+        SceneManager.LoadScene(1);
     }
 }

@@ -95,8 +95,12 @@ namespace Managers
 
         void Start()
         {
-            // Autosaves every 300 seconds, with the first save after 300 seconds.
-            InvokeRepeating("SavePosAndRotOfItems", 300f, 300f);
+            // Autosaves every 300 seconds, with the first save after 300 seconds, only outside
+            // scene 0 (the main menu holds no items, cars or storages to save).
+            if (SceneManager.GetActiveScene().buildIndex != 0)
+            {
+                InvokeRepeating("SavePosAndRotOfItems", 300f, 300f);
+            }
         }
 
         public void SaveObject(Item item)
@@ -290,6 +294,18 @@ namespace Managers
             File.WriteAllText(Application.persistentDataPath +
                                       Path.DirectorySeparatorChar + "GameData.txt", data);
         } 
+
+        /// <summary>
+        /// The main menu's save: gameData as it was loaded, with the settings changed in the menu,
+        /// which the game scene would otherwise read the file over. The menu holds no items or
+        /// storages, so none are gathered.
+        /// </summary>
+        public void SaveSettings()
+        {
+            string data = EncryptDecrypt(JsonUtility.ToJson(gameData));
+            File.WriteAllText(Application.persistentDataPath +
+                                      Path.DirectorySeparatorChar + "GameData.txt", data);
+        }
         
         /// <summary>
         /// XORs each character with the key, repeating the key by position, e.g. index 9 with a

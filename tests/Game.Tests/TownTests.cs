@@ -577,6 +577,39 @@ namespace Game.Tests
             }
 
             [Fact]
+            public void ContinueInTheMenuLoadsTheGameWithTheMenusSettings()
+            {
+                SceneManager.LoadScene(Example.Scenes.MainMenu);
+                EngineLoop.Run(1);
+                Time.timeScale = 100f;
+                EngineLoop.RunSeconds(3.1f); // past the 300 s autosave
+                Time.timeScale = 1f;
+                var settings = Find<SettingsManager>();
+                Click(settings, "SettingsButton");
+                Field<Slider>(Find<SettingsController>(), "sensitivitySlider").value = 1.5f;
+                Click(settings, "SettingsPanel/AudioTab");
+                Field<TMP_Dropdown>(settings, "languageDropdown").value = (int)Languages.Turkish;
+                Click(settings, "SettingsPanel/AudioSettings/SaveButton");
+                Click(settings, "SettingsPanel/BackButton");
+
+                try
+                {
+                    Find<global::MainMenu>().transform.Find("ContinueButton").GetComponent<Button>().onClick.Invoke();
+                    EngineLoop.Run(2);
+
+                    Assert.Equal(Example.Scenes.Game, SceneManager.GetActiveScene().name);
+                    Assert.Equal(1.5f, Data.mouseSensitivity);
+                    Assert.Equal("Turkish", Data.language);
+                    Assert.Equal("Turkish", LocalizationManager.Language);
+                    Assert.Empty(EngineLoop.Exceptions);
+                }
+                finally
+                {
+                    LocalizationManager.Language = "English";
+                }
+            }
+
+            [Fact]
             public void ExitWarnsInTheGameAndQuitsAtOnceInTheMenu()
             {
                 LoadGame();
