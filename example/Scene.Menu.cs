@@ -19,14 +19,15 @@ namespace Example
             var continueButton = Make("ContinueButton", canvas.transform, typeof(Image), typeof(Button));
             var menu = canvas.AddComponent<MainMenu>().Set("continueButton", continueButton);
             continueButton.GetComponent<Button>().onClick.AddPersistentListener(menu, "Continue");
-            BuildSettings("Settings", canvas.transform, gameData, menu, 0);
+            BuildSettings("Settings", canvas.transform, gameData, menu);
         }
 
         /// <summary>
-        /// The settings: the resume buttons (the menu's, or the pause menu's with save, load and main menu), the graphics
-        /// tab (SettingsController), the audio tab, the warnings, and one car button a car.
+        /// The settings: the resume buttons (the menu's, or the pause menu's with resume, save, load and main menu, under
+        /// the main canvas, which opens and closes it), the graphics tab (SettingsController), the audio tab and the
+        /// warnings. The car buttons the resume panel can show have no handler in the scripts: none are built.
         /// </summary>
-        static SettingsManager BuildSettings(string name, Transform parent, GameData gameData, MainMenu menu, int carCount)
+        static SettingsManager BuildSettings(string name, Transform parent, GameData gameData, MainMenu menu)
         {
             var root = Make(name, parent);
             var settings = root.AddComponent<SettingsManager>();
@@ -42,7 +43,7 @@ namespace Example
             if (menu == null)
             {
                 var resume = Make("ResumeButton", root.transform, typeof(Image), typeof(Button));
-                resume.GetComponent<Button>().onClick.AddPersistentListener(root, "SetActive", false);
+                resume.GetComponent<Button>().onClick.AddPersistentListener(parent.GetComponent<MainCanvasManager>(), "ClosePauseMenu");
                 settings.Set("continueButton", resume);
                 buttons.Add(resume);
                 buttons.Add(MakeButton("SaveButton", root.transform, settings, "SaveGame"));
@@ -51,9 +52,6 @@ namespace Example
             buttons.Add(MakeButton("SettingsButton", root.transform, settings, "OpenSettingsPanel"));
             if (menu == null) buttons.Add(MakeButton("MainMenuButton", root.transform, settings, "MainMenu"));
             buttons.Add(MakeButton("ExitButton", root.transform, settings, "ExitButton"));
-
-            var carButtons = new List<GameObject>();
-            for (int i = 0; i < carCount; i++) carButtons.Add(Make("CarButton" + i, root.transform, typeof(Image), typeof(Button)));
 
             var panel = Make("SettingsPanel", root.transform);
             MakeButton("GraphicsTab", panel.transform, settings, "OpenGraphicSettings");
@@ -93,7 +91,7 @@ namespace Example
             settings.Set("menu", menu).Set("settingsPangel", panel).Set("graphicSettingsPanel", graphics.gameObject)
                 .Set("audioSettingsPanel", audio).Set("loadLastSaveWarning", Warning("LoadLastSaveWarning", "LoadSave"))
                 .Set("exitMainMenuWarning", Warning("MainMenuWarning", "GoToMenu")).Set("exitWarning", Warning("ExitWarning", "ExitApplication"))
-                .Set("buttons", buttons).Set("carButtons", carButtons).Set("audioSlider", volume).Set("languageDropdown", language)
+                .Set("buttons", buttons).Set("carButtons", new List<GameObject>()).Set("audioSlider", volume).Set("languageDropdown", language)
                 .Set("graphicSign", Make("GraphicSign", panel.transform)).Set("audioSign", Make("AudioSign", panel.transform));
             panel.SetActive(false);
             return settings;

@@ -73,8 +73,10 @@ namespace Example
             BuildYardSale(npcManager);
             BuildStations(prefabs.transform, canvas);
 
-            // The pause menu, one car button a car: nothing in the scripts opens it (its opener is not in src/), so it starts closed.
-            BuildSettings("PauseMenu", canvas, GameData, null, GameData.cars.Count).gameObject.SetActive(false);
+            // The pause menu: Escape over the HUD opens it (MainCanvasManager), so it starts closed.
+            var pauseMenu = BuildSettings("PauseMenu", canvas, GameData, null).gameObject;
+            pauseMenu.SetActive(false);
+            canvas.GetComponent<MainCanvasManager>().Set("pauseMenu", pauseMenu);
         }
 
         /// <summary>The one SoundManager: its sound list by Sound and the laugh lists from data/SoundManager.json, with blank clips.</summary>

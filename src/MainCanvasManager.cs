@@ -1,12 +1,13 @@
 using Assets.SimpleLocalization.Scripts;
 using DG.Tweening;
+using Managers;
 using Storage;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// The main canvas: the HUD with its key prompts, hold fill, car card and notices, and the
-/// computer, tablet and live auction screens that replace it.
+/// computer, tablet, live auction and pause screens that replace it.
 /// </summary>
 public class MainCanvasManager : MonoBehaviour
 {
@@ -41,6 +42,7 @@ public class MainCanvasManager : MonoBehaviour
     [SerializeField] private GameObject computerCanvas;
     [SerializeField] private GameObject bidCanvas;
     [SerializeField] private F2FBidController f2FBidController;
+    [SerializeField] private GameObject pauseMenu;
 
     private void Awake()
     {
@@ -62,6 +64,44 @@ public class MainCanvasManager : MonoBehaviour
         bidCanvas.SetActive(false);
         fillImage.fillAmount = 0;
         fillImage.gameObject.SetActive(false);
+    }
+
+    private void Start()
+    {
+        InputManager.Instance.AssignInputAction(KeyCode.Escape, PauseMenu);
+    }
+
+    /// <summary>
+    /// Escape pauses only over the HUD (no computer, tablet, sign or auction screen open), and
+    /// resumes while the pause menu shows.
+    /// </summary>
+    private void PauseMenu()
+    {
+        if (pauseMenu.activeSelf)
+        {
+            ClosePauseMenu();
+        }
+        else if (hudPanel.activeSelf)
+        {
+            HideKeyInfo();
+            hudPanel.SetActive(false);
+            pauseMenu.SetActive(true);
+            Time.timeScale = 0;
+            UnlockCursor();
+        }
+    }
+
+    public void ClosePauseMenu()
+    {
+        pauseMenu.SetActive(false);
+        hudPanel.SetActive(true);
+        Time.timeScale = 1;
+        LockCursor();
+    }
+
+    public bool HudIsActive()
+    {
+        return hudPanel.activeSelf;
     }
 
     public void ShowSaveAnim()
@@ -125,15 +165,20 @@ public class MainCanvasManager : MonoBehaviour
         LockCursor();
     }
 
+    /// <summary>
+    /// The tablet shows the computer's pages.
+    /// </summary>
     public void OpenTablet()
     {
         HideKeyInfo();
         hudPanel.SetActive(false);
+        computerCanvas.SetActive(true);
         UnlockCursor();
     }
 
     public void CloseTablet()
     {
+        computerCanvas.SetActive(false);
         hudPanel.SetActive(true);
         LockCursor();
     }

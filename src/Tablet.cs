@@ -31,6 +31,11 @@ public class Tablet : MonoBehaviour
         tab.gameObject.SetActive(false);    
     }
 
+    private void Start()
+    {
+        Managers.InputManager.Instance.AssignInputAction(KeyCode.Tab, Equip);
+    }
+
     private void Update()
     {
         // Escape closes the tablet only while it is open.
@@ -47,8 +52,8 @@ public class Tablet : MonoBehaviour
 
     public void Equip()
     {
-        // While the map is open the tablet stays closed.
-        if(player.mapIsActive)
+        // While the map, or any screen that replaces the HUD, is open the tablet stays closed.
+        if(player.mapIsActive || !MainCanvasManager.Instance.HudIsActive())
         {
             return;
         }

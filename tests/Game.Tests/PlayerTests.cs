@@ -207,11 +207,12 @@ namespace Game.Tests
             var tab = Scenes.Field<Transform>(tablet, "tab");
             Assert.False(tab.gameObject.activeSelf);
 
-            tablet.Equip();
+            Tap(KeyCode.Tab);
             EngineLoop.RunSeconds(1f);
             Assert.True(tab.GetComponentInChildren<Canvas>().isActiveAndEnabled);
             AssertNear(new Vector3(0f, -0.012f, 0.2575f), tab.localPosition);
             Assert.False(Hud.activeSelf);
+            Assert.True(Scenes.ComputerCanvas.activeSelf);
             Assert.True(player.mapIsActive);
             var held = player.transform.position;
             AssertWDoesNotMove(player);
@@ -221,6 +222,7 @@ namespace Game.Tests
             EngineLoop.RunSeconds(1f);
             Assert.False(tab.gameObject.activeSelf);
             Assert.True(Hud.activeSelf);
+            Assert.False(Scenes.ComputerCanvas.activeSelf);
             Assert.False(player.mapIsActive);
             Input.Press(KeyCode.W);
             EngineLoop.RunSeconds(0.5f);
@@ -229,13 +231,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheOpenTabletKeepsTheComputerShut()
+        public void TheTabletAndTheComputerKeepEachOtherShut()
         {
             var player = Spawn();
             AtDesk(player);
-            player.GetComponent<Tablet>().Equip();
             Tap(KeyCode.F);
-            Assert.False(Scenes.ComputerCanvas.activeSelf);
+            Tap(KeyCode.Tab);
+            Assert.False(player.mapIsActive);
+            Tap(KeyCode.Escape);
+            Assert.True(Hud.activeSelf);
+
+            Tap(KeyCode.Tab);
+            Tap(KeyCode.F);
+            Assert.True(player.transform.GetChild(0).gameObject.activeSelf);
             Tap(KeyCode.Escape);
             Assert.False(player.mapIsActive);
             Assert.False(Scenes.ComputerCanvas.activeSelf);
@@ -267,14 +275,17 @@ namespace Game.Tests
             var player = Spawn();
             AtDesk(player);
             var at = player.transform.position;
-            Time.timeScale = 0f;
+            Tap(KeyCode.Escape);
+            Assert.Equal(0f, Time.timeScale);
             Input.Press(KeyCode.W);
             Input.SetAxis("Mouse X", 30f);
             Tap(KeyCode.F);
+            Tap(KeyCode.Tab);
             EngineLoop.Run(30);
             AssertNear(at, player.transform.position);
             Assert.Equal(0f, player.transform.eulerAngles.y, 2);
             Assert.False(Scenes.ComputerCanvas.activeSelf);
+            Assert.False(player.mapIsActive);
         }
 
         [Fact]

@@ -424,12 +424,70 @@ namespace Game.Tests
             static string SavePath => Path.Combine(Application.persistentDataPath, "GameData.txt");
             static GameData Data => SaveManager.Instance.GetGameData();
 
+            static GameObject Hud => Field<GameObject>(MainCanvasManager.Instance, "hudPanel");
+
+            static void Tap(KeyCode key)
+            {
+                Input.Press(key);
+                EngineLoop.Run(1);
+                Input.Release(key);
+                EngineLoop.Run(1);
+            }
+
             static SettingsManager OpenPauseMenu()
             {
+                Tap(KeyCode.Escape);
+                return Find<SettingsManager>();
+            }
+
+            static void AssertRunning(SettingsManager pause)
+            {
+                Assert.False(pause.gameObject.activeSelf);
+                Assert.True(Hud.activeSelf);
+                Assert.Equal(1f, Time.timeScale);
+                Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+            }
+
+            [Fact]
+            public void EscapeOverTheHudPausesAndEscapeOrResumeGoesOn()
+            {
+                LoadGame();
+                EngineLoop.Run(2);
+                var pause = OpenPauseMenu();
+                Assert.True(pause.gameObject.activeSelf);
+                Assert.False(Hud.activeSelf);
+                Assert.Equal(0f, Time.timeScale);
+                Assert.Equal(CursorLockMode.None, Cursor.lockState);
+
+                Tap(KeyCode.Escape);
+                AssertRunning(pause);
+                OpenPauseMenu();
+                Click(pause, "ResumeButton");
+                AssertRunning(pause);
+                Assert.Empty(EngineLoop.Exceptions);
+            }
+
+            [Fact]
+            public void EscapeOverTheTabletOrTheComputerOnlyClosesIt()
+            {
+                LoadGame();
+                EngineLoop.Run(2);
+                var player = PlayerController.instance;
                 var pause = Find<SettingsManager>();
-                pause.gameObject.SetActive(true);
+
+                Tap(KeyCode.Tab);
+                Assert.True(player.mapIsActive);
+                Tap(KeyCode.Escape);
+                Assert.False(player.mapIsActive);
+                AssertRunning(pause);
+
+                player.SetPosition(Find<ComputerController>().transform.position);
                 EngineLoop.Run(1);
-                return pause;
+                Tap(KeyCode.F);
+                Assert.True(ComputerCanvas.activeSelf);
+                Tap(KeyCode.Escape);
+                Assert.False(ComputerCanvas.activeSelf);
+                AssertRunning(pause);
             }
 
             static void Click(SettingsManager pause, string path) => pause.transform.Find(path).GetComponent<Button>().onClick.Invoke();
@@ -456,6 +514,7 @@ namespace Game.Tests
                 Assert.Equal(new Vector3(12f, 0f, -7f), car.itemData.pos);
                 Assert.Equal(new Vector3(1f, 0.5f, 2f), item.ItemData.pos);
                 Assert.True(File.Exists(SavePath));
+                Click(pause, "ResumeButton");
                 EngineLoop.RunSeconds(2.1f);
                 Assert.False(saveIcon.activeSelf);
                 Assert.Empty(EngineLoop.Exceptions);
@@ -473,7 +532,6 @@ namespace Game.Tests
 
                 Click(pause, "LoadLastSaveButton");
                 Assert.True(Field<GameObject>(pause, "loadLastSaveWarning").activeSelf);
-                Time.timeScale = 0f;
                 Click(pause, "LoadLastSaveWarning/YesButton");
                 EngineLoop.Run(2);
 
