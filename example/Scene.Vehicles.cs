@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using Cinemachine;
 using ScriptableObjects;
+using TMPro;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
@@ -126,7 +127,9 @@ namespace Example
             AddButton("OfferButton", haggleButtons.transform, chat, "SendOffer");
             AddButton("AcceptButton", haggleButtons.transform, chat, "Accept");
             AddButton("CloseButton", chat.transform, tradeManager, "FinishHaggle");
-            chat.Set("dialogueController", dialogue).Set("carCustomerController", carCustomer).Set("haggleButtons", haggleButtons);
+            var offer = Make("OfferInput", chat.transform, typeof(Image)).AddComponent<TMP_InputField>();
+            offer.contentType = TMP_InputField.ContentType.DecimalNumber;
+            chat.Set("dialogueController", dialogue).Set("carCustomerController", carCustomer).Set("haggleButtons", haggleButtons).Set("offerInput", offer);
             tradeManager.Set("messagePageController", chat);
 
             // The sale areas: a car parked in the trigger drops the sign; the buyers stand on the three points beside it.

@@ -28,11 +28,13 @@ namespace TMPro
 
     public class TMP_InputField : Selectable
     {
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
 
         [SerializeField] protected string m_Text = "";
         [SerializeField] int m_CharacterLimit;
+        [SerializeField] ContentType m_ContentType;
         [SerializeField] bool m_ReadOnly;
         [SerializeField] TMP_InputValidator m_InputValidator;
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
@@ -53,7 +55,25 @@ namespace TMPro
                 m_OnValueChanged.Invoke(m_Text);
             }
         }
+        public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+
+        /// <summary>Host (the player's keys; not TextMesh Pro's API): types the characters at the end of the text, one key at a time;
+        /// as TextMesh Pro does, a character the number content types do not allow is refused.</summary>
+        public void Type(string typed)
+        {
+            foreach (char ch in typed)
+                if (Allows(m_Text, ch)) text = m_Text + ch;
+        }
+
+        // TextMesh Pro's filter for the number content types: digits, a leading minus, and for DecimalNumber one decimal point.
+        bool Allows(string current, char ch)
+        {
+            if (m_ContentType != ContentType.IntegerNumber && m_ContentType != ContentType.DecimalNumber) return true;
+            if (ch >= '0' && ch <= '9') return true;
+            if (ch == '-') return current.Length == 0;
+            return m_ContentType == ContentType.DecimalNumber && (ch == '.' || ch == ',') && current.IndexOfAny(new[] { '.', ',' }) < 0;
+        }
     }
 
     public class TMP_Dropdown : Selectable
