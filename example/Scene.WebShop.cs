@@ -62,7 +62,9 @@ namespace Example
             Placeholders.Fill(editPage.gameObject);
             Click(editPage, "saleButton", "Save", true);
             Click(editPage, "inStorageButton", "Save", false);
-            Field<TMP_InputField>(editPage, "price").onValueChanged.AddPersistentListener(editPage, "OnPriceChange");
+            var price = Field<TMP_InputField>(editPage, "price");
+            price.contentType = TMP_InputField.ContentType.DecimalNumber;
+            price.onValueChanged.AddPersistentListener(editPage, "OnPriceChange");
             Make("CloseButton", editPage.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(editPage, "ClosePanel");
             editPage.gameObject.SetActive(false);
 
@@ -75,11 +77,14 @@ namespace Example
             var haggleButtons = Make("HaggleButtons", messagePage.transform);
             Make("OfferButton", haggleButtons.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(messagePage, "SendOffer");
             Make("AcceptButton", haggleButtons.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(messagePage, "Accept");
-            messagePage.Set("dialogueController", dialogue).Set("customerController", customerController).Set("haggleButtons", haggleButtons);
+            var offer = Make("OfferInput", messagePage.transform, typeof(Image)).AddComponent<TMP_InputField>();
+            offer.contentType = TMP_InputField.ContentType.DecimalNumber;
+            messagePage.Set("dialogueController", dialogue).Set("customerController", customerController).Set("haggleButtons", haggleButtons).Set("offerInput", offer);
             Make("BackButton", messagePage.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(site, "ItemListPage");
             messagePage.gameObject.SetActive(false);
 
             site.Set("itemPageController", itemPage).Set("editePageController", editPage).Set("messagePageController", messagePage);
+            Make("ItemsButton", site.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(site, "ItemListPage");
         }
     }
 }
