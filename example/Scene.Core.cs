@@ -29,7 +29,10 @@ namespace Example
             AddManager<NotificationController>();
             var tutorialItems = new List<TutorialItem>();
             for (int i = 0; i <= 22; i++) tutorialItems.Add(new TutorialItem { tutorialObject = Make("TutorialStep" + i) });
-            AddManager<TutorialManagerScript>().Set("gameData", GameData).Set("tutorialItems", tutorialItems);
+            var tutorial = AddManager<TutorialManagerScript>().Set("gameData", GameData).Set("tutorialItems", tutorialItems);
+            // The steps the player reads and passes with a button: no script advances them.
+            foreach (int step in new[] { 1, 2, 8, 10, 12, 15, 19, 21 })
+                Make("NextButton", tutorialItems[step].tutorialObject.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(tutorial, "ChangeCurrentTutorialProgress");
             var skills = AddManager<SkillManager>().Set("gameData", GameData);
             skills.characterUpgradesData = DataAssets.Load<CharacterUpgradesData>("CharacterUpgradesData");
             skills.tradeUpgradesData = DataAssets.Load<TradeUpgradesData>("TradeUpgradesData");
@@ -42,16 +45,30 @@ namespace Example
             canvas.AddComponent<MainCanvasManager>().Set("computerCanvas", ComputerCanvas);
 
             var bank = Make("BankPage", ComputerCanvas.transform).AddComponent<BankUiController>();
+            // The loan form lives on the page that Refresh hides while a loan is active.
+            var form = Make("BankForm", bank.transform);
+            var amount = Make("InputText", form.transform, typeof(Image)).AddComponent<InputField>();
+            amount.contentType = InputField.ContentType.DecimalNumber;
+            bank.Set("bankPage", form).Set("inputText", amount).Set("getLoanButton", Make("GetLoanButton", form.transform, typeof(Image)).AddComponent<Button>())
+                .Set("backGround", Make("BackGround", bank.transform));
             Placeholders.Fill(bank.gameObject);
             Click(bank, "getLoanButton", "GetLoan");
             Click(bank, "payButton", "PayWeeklyLoan");
             Click(bank, "payAllButton", "PayAllLoan");
-            Field<InputField>(bank, "inputText").onValueChanged.AddPersistentListener(bank, "BankInputChanges");
+            amount.onValueChanged.AddPersistentListener(bank, "BankInputChanges");
+            Make("MinButton", form.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(bank, "GetMinLoan");
+            Make("MaxButton", form.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(bank, "GetMaxLoan");
+            Make("CloseButton", Field<GameObject>(bank, "backGround").transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(bank, "Close");
+            // The bank starts closed; the computer's bank button opens it with its limits.
+            foreach (var page in new[] { "backGround", "loadingPage", "bankPage", "loanPage" }) Field<GameObject>(bank, page).SetActive(false);
+            Make("BankButton", ComputerCanvas.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(bank, "Refresh");
             AddManager<BankManager>().Set("gameData", GameData).Set("bankUiController", bank);
 
             var tools = Make("ToolsPage", ComputerCanvas.transform).AddComponent<ToolsUpgradePageController>()
                 .Set("toolsData", DataAssets.Load<ToolsData>("ToolsData")).Set("gameData", GameData);
             Placeholders.Fill(tools.gameObject);
+            Make("CloseButton", tools.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(tools, "ClosePage");
+            Make("ToolsButton", ComputerCanvas.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(tools.gameObject, "SetActive", true);
             Click(tools, "repairToolUpgradeButton", "UpgradeRepair");
             Click(tools, "scannerToolUpgradeButton", "UpgradeScanner");
         }

@@ -26,6 +26,7 @@ namespace Example
             GameButton("BlackJackButton", games.transform).onClick.AddPersistentListener(games, "OpenBlackJack");
             GameButton("CandyGameButton", games.transform).onClick.AddPersistentListener(games, "OpenCandyGame");
             GameButton("CloseButton", games.transform).onClick.AddPersistentListener(games, "CloseGamesPanel");
+            GameButton("GamesButton", ComputerCanvas.transform).onClick.AddPersistentListener(games.gameObject, "SetActive", true);
             GameButton("BackButton", blackJack.transform).onClick.AddPersistentListener(games, "BackBlackJackButton");
             GameButton("BackButton", candy.transform).onClick.AddPersistentListener(games, "BackCandyButton");
         }
