@@ -37,6 +37,20 @@ namespace Game.Tests
             Assert.False(game.activeSelf);
             Assert.Empty(EngineLoop.Exceptions);
         }
+
+        [Fact]
+        public void TheComputersGamesButtonOpensThePanelAgainAfterItsCloseButton()
+        {
+            LoadGame();
+            EngineLoop.Run(2);
+            MainCanvasManager.Instance.OpemComputer();
+            var games = Find<GamesPanelController>();
+            games.transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
+            Assert.False(games.gameObject.activeSelf);
+
+            Scenes.ComputerCanvas.transform.Find("GamesButton").GetComponent<Button>().onClick.Invoke();
+            Assert.True(games.gameObject.activeSelf);
+        }
     }
 
     public class BlackJackTests : SceneTest

@@ -13,13 +13,17 @@ namespace Game.Tests
 
         static void TypeLoan(BankUiController bank, string amount) => Field<InputField>(bank, "inputText").text = amount;
 
+        static Button ComputerButton(string path) => ComputerCanvas.transform.Find(path).GetComponent<Button>();
+
         [Fact]
         public void BankLoanIsTakenPaidWeeklyAndPaidOff()
         {
             LoadGame();
             EngineLoop.Run(1);
+            MainCanvasManager.Instance.OpemComputer();
             var bank = Find<BankUiController>();
-            bank.Refresh();
+            Assert.False(Field<GameObject>(bank, "bankPage").activeSelf);
+            ComputerButton("BankButton").onClick.Invoke();
             EngineLoop.RunSeconds(0.6f);
             Assert.True(Field<GameObject>(bank, "bankPage").activeSelf);
 
@@ -29,6 +33,9 @@ namespace Game.Tests
             EngineLoop.RunSeconds(0.6f);
             Assert.Equal(1750f, Data.money);
             Assert.True(Field<GameObject>(bank, "loanPage").activeSelf);
+            // No second loan while one is active: the amount and its button are hidden with the form.
+            Assert.False(Field<InputField>(bank, "inputText").gameObject.activeInHierarchy);
+            Assert.False(Field<Button>(bank, "getLoanButton").gameObject.activeInHierarchy);
             Assert.Equal("-$250", Field<Text>(bank, "payLoanBtnText").text);
 
             Field<Button>(bank, "payButton").onClick.Invoke();
@@ -50,6 +57,7 @@ namespace Game.Tests
         [InlineData("500", true)]
         [InlineData("5000", true)]
         [InlineData("5001", false)]
+        [InlineData("1000x", true)]
         public void LoanButtonOnlyBetweenTheLimits(string amount, bool enabled)
         {
             LoadGame();
@@ -59,6 +67,26 @@ namespace Game.Tests
             EngineLoop.RunSeconds(0.6f);
             TypeLoan(bank, amount);
             Assert.Equal(enabled, Field<Button>(bank, "getLoanButton").interactable);
+        }
+
+        [Fact]
+        public void TheBanksButtonsFillTheLimitsAndCloseIt()
+        {
+            LoadGame();
+            EngineLoop.Run(1);
+            MainCanvasManager.Instance.OpemComputer();
+            var bank = Find<BankUiController>();
+            ComputerButton("BankButton").onClick.Invoke();
+            EngineLoop.RunSeconds(0.6f);
+            ComputerButton("BankPage/BankForm/MinButton").onClick.Invoke();
+            Assert.Equal("500", Field<InputField>(bank, "inputText").text);
+            Assert.True(Field<Button>(bank, "getLoanButton").interactable);
+            ComputerButton("BankPage/BankForm/MaxButton").onClick.Invoke();
+            Assert.Equal("5000", Field<InputField>(bank, "inputText").text);
+
+            ComputerButton("BankPage/BackGround/CloseButton").onClick.Invoke();
+            Assert.False(Field<GameObject>(bank, "bankPage").activeSelf);
+            Assert.False(Field<GameObject>(bank, "backGround").activeSelf);
         }
 
         [Fact]
@@ -94,6 +122,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheToolsPageClosesAndTheComputersToolsButtonOpensItAgain()
+        {
+            LoadGame();
+            EngineLoop.Run(1);
+            MainCanvasManager.Instance.OpemComputer();
+            var tools = Find<ToolsUpgradePageController>();
+            ComputerButton("ToolsPage/CloseButton").onClick.Invoke();
+            Assert.False(tools.gameObject.activeSelf);
+
+            Data.money = 100f;
+            ComputerButton("ToolsButton").onClick.Invoke();
+            Assert.True(tools.gameObject.activeSelf);
+            Assert.False(Field<Button>(tools, "repairToolUpgradeButton").interactable);
+        }
+
+        [Fact]
         public void TheDaysMoneyShowsInTheReport()
         {
             LoadGame();
@@ -119,6 +163,24 @@ namespace Game.Tests
 
             TutorialManagerScript.Instance.ChangeCurrentTutorialProgress();
             Assert.Equal(1, Data.tutorialIndex);
+        }
+
+        [Fact]
+        public void TheStepsThePlayerReadsPassWithTheirButton()
+        {
+            LoadGame();
+            EngineLoop.Run(1);
+            var steps = Field<System.Collections.Generic.List<TutorialItem>>(TutorialManagerScript.Instance, "tutorialItems");
+            foreach (int step in new[] { 1, 2, 8, 10, 12, 15, 19, 21 })
+            {
+                Data.tutorialIndex = step - 1;
+                TutorialManagerScript.Instance.ChangeCurrentTutorialProgress();
+                var shown = steps[step].tutorialObject;
+                Assert.True(shown.activeSelf);
+                shown.transform.Find("NextButton").GetComponent<Button>().onClick.Invoke();
+                Assert.Equal(step + 1, Data.tutorialIndex);
+                Assert.False(shown.activeSelf);
+            }
         }
     }
 }

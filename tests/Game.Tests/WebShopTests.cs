@@ -44,7 +44,7 @@ namespace Game.Tests
         {
             MainCanvasManager.Instance.OpemComputer();
             var site = Find<WebSiteController>();
-            site.ItemListPage();
+            site.transform.Find("ItemsButton").GetComponent<Button>().onClick.Invoke();
             EngineLoop.Run(1);
             return site;
         }
@@ -146,6 +146,30 @@ namespace Game.Tests
             Assert.True(world.Grab(false));
             EngineLoop.RunSeconds(21f);
             Assert.NotEqual("A customer is interested in your item!", Notice);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void LettersTypedInThePriceAndTheCounterOfferAreRefused()
+        {
+            LoadGame();
+            EngineLoop.RunSeconds(2.1f);
+            Data.tradeSkills[7] = true;
+            var item = AddItem(1, 1000f, SituationType.Good, ItemState.Stored, 1500f);
+            OpenWebSite();
+            Rows()[0].Edit();
+            var edit = Find<EditePageController>();
+            var price = Field<TMP_InputField>(edit, "price");
+            price.text = "";
+            price.Type("12x");
+            Field<Button>(edit, "saleButton").onClick.Invoke();
+            Assert.Equal(12f, item.price);
+
+            Assert.True(EngineLoop.RunUntil(() => Field<GameObject>(Rows()[0], "customerButton").activeSelf, 30f));
+            Field<GameObject>(Rows()[0], "customerButton").GetComponent<Button>().onClick.Invoke();
+            Field<TMP_InputField>(Chat, "offerInput").Type("abc");
+            ChatButton("OfferButton").onClick.Invoke();
+            Assert.Equal("", Field<TMP_InputField>(Chat, "offerInput").text);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
