@@ -1,4 +1,4 @@
-// The game scene's managers, the main canvas and the computer's bank and tools pages.
+// The game scene's managers, the main canvas and the computer's bank, tools and skills pages.
 using System.Collections.Generic;
 using Managers;
 using Storage;
@@ -10,7 +10,7 @@ namespace Example
     public static partial class Scenes
     {
         public static GameData GameData { get; private set; }
-        /// <summary>The computer's canvas: the games, website, bank and tools pages live under it.</summary>
+        /// <summary>The computer's canvas: the games, website, bank, tools and skills pages live under it.</summary>
         public static GameObject ComputerCanvas { get; private set; }
         /// <summary>The object that holds the game's managers.</summary>
         public static Transform Managers { get; private set; }
@@ -54,6 +54,15 @@ namespace Example
             Placeholders.Fill(tools.gameObject);
             Click(tools, "repairToolUpgradeButton", "UpgradeRepair");
             Click(tools, "scannerToolUpgradeButton", "UpgradeScanner");
+
+            // The skills page: a button a skill, in the order of gameData's skill flags.
+            var skillData = DataAssets.Load<SkillData>("SkillData");
+            skills.Set("skillData", skillData);
+            var skillsPage = Make("SkillsPage", ComputerCanvas.transform);
+            for (int i = 0; i < skillData.characterSkills.Count; i++)
+                Make(skillData.characterSkills[i].skillName, skillsPage.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(skills, "BuyCharacterSkill", i);
+            for (int i = 0; i < skillData.tradeSkills.Count; i++)
+                Make(skillData.tradeSkills[i].skillName, skillsPage.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(skills, "BuyTradeSkill", i);
         }
 
         /// <summary>The value of a serialized field.</summary>

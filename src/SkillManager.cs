@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Holds the skill upgrade values; which skills are unlocked is read from gameData.
+/// Holds the skill upgrade values; which skills are unlocked is read from gameData, and the skill
+/// page's buttons buy them with skill points.
 /// </summary>
 public class SkillManager : MonoBehaviour
 {
@@ -11,6 +13,7 @@ public class SkillManager : MonoBehaviour
     public TradeUpgradesData tradeUpgradesData;
 
     [SerializeField] private GameData gameData;
+    [SerializeField] private SkillData skillData;
 
     private void Awake()
     {
@@ -38,5 +41,34 @@ public class SkillManager : MonoBehaviour
             return characterUpgradesData.firstQuickSellCount;
 
         return 0;
+    }
+
+    /// <summary>
+    /// A skill button's OnClick: buys character skill index for its skillCost points.
+    /// </summary>
+    public void BuyCharacterSkill(int index)
+    {
+        BuySkill(gameData.charackterSkills, index, skillData.characterSkills[index].skillCost);
+    }
+
+    public void BuyTradeSkill(int index)
+    {
+        BuySkill(gameData.tradeSkills, index, skillData.tradeSkills[index].skillCost);
+    }
+
+    // A skill already active is not bought again; too few points are refused with a notice.
+    private void BuySkill(List<bool> skills, int index, int cost)
+    {
+        if (skills[index])
+            return;
+
+        if (gameData.skillPoints < cost)
+        {
+            NotificationController.instance.SetNotification("NoSkillPoint");
+            return;
+        }
+
+        gameData.skillPoints -= cost;
+        skills[index] = true;
     }
 }

@@ -93,6 +93,47 @@ namespace Game.Tests
             Assert.Equal(0, Data.scannerToolLevel);
         }
 
+        static void ClickSkill(string name) => ComputerCanvas.transform.Find("SkillsPage/" + name).GetComponent<Button>().onClick.Invoke();
+
+        [Fact]
+        public void ALevelUpsSkillPointBuysQuickSellOnTheComputer()
+        {
+            LoadGame();
+            EngineLoop.Run(1);
+            Data.currentExp = 90f; // of 100
+            LevelManager.instance.ExpEarned("JunkSold", 20f);
+            EngineLoop.Run(2);
+            Assert.Equal(1f, Data.skillPoints);
+            Assert.Equal(0, SkillManager.Instance.GetQuickSellCount());
+
+            ClickSkill("Quick Sell I");
+            Assert.True(Data.charackterSkills[4]);
+            Assert.Equal(0f, Data.skillPoints);
+            Assert.Equal(5, SkillManager.Instance.GetQuickSellCount());
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ASkillTakesItsCostIsRefusedWithTooFewPointsAndIsNotBoughtTwice()
+        {
+            LoadGame();
+            EngineLoop.Run(1);
+            Data.skillPoints = 1.5f;
+
+            ClickSkill("Quick Buy");
+            Assert.True(Data.tradeSkills[(int)TradeSkillProperties.QuickBuy]);
+            Assert.Equal(0.5f, Data.skillPoints);
+
+            ClickSkill("Auto Sell");
+            Assert.False(Data.tradeSkills[8]);
+            Assert.Equal(0.5f, Data.skillPoints);
+            Assert.Equal("Not enough skill points.", Field<Text>(NotificationController.instance, "notificationText").text);
+
+            Data.skillPoints = 1f;
+            ClickSkill("Quick Buy");
+            Assert.Equal(1f, Data.skillPoints);
+        }
+
         [Fact]
         public void TheDaysMoneyShowsInTheReport()
         {
