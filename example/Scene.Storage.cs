@@ -155,12 +155,14 @@ namespace Example
                 return go;
             }
 
-            // A covered car: the body rests frozen without its collider until the cover is clicked away (CarMystBlankedController).
+            // A covered car: the body rests frozen without its collider until the cover, a body of its own, is clicked away
+            // (CarMystBlankedController).
             void Cover(GameObject car, VehicleUseController vehicleUseController, Collider junkCollider)
             {
                 var size = car.GetComponent<BoxCollider>().size;
-                var cover = Make("Cover", car.transform, typeof(BoxCollider));
+                var cover = Make("Cover", car.transform, typeof(BoxCollider), typeof(Rigidbody));
                 cover.layer = ItemLayer;
+                cover.GetComponent<Rigidbody>().isKinematic = true;
                 cover.transform.localPosition = car.GetComponent<BoxCollider>().center;
                 cover.GetComponent<BoxCollider>().size = size + Vector3.one * 0.1f;
                 cover.AddComponent<CarMystBlankedController>().Set("vehicleUseController", vehicleUseController).Set("junkCollider", junkCollider);
@@ -230,6 +232,7 @@ namespace Example
                 // The roll-up door: its mesh is child 0; E on it opens a won unit.
                 var door = Make("Door", go.transform, typeof(BoxCollider), typeof(Animator), typeof(Outline), typeof(InteractInfo));
                 door.layer = InteractableLayer;
+                door.GetComponent<InteractInfo>().Set("key", KeyCode.E);
                 door.transform.localPosition = new Vector3(0f, StorageAreaSize.y / 2f, StorageAreaSize.z / 2f);
                 door.GetComponent<BoxCollider>().size = new Vector3(StorageAreaSize.x, StorageAreaSize.y, 0.1f);
                 Make("DoorMesh", door.transform, typeof(MeshRenderer)).transform.localScale = new Vector3(StorageAreaSize.x, StorageAreaSize.y, 0.05f);
@@ -242,11 +245,14 @@ namespace Example
 
                 var sign = Make("AuctionSign", go.transform).AddComponent<AuctionSignController>();
                 sign.transform.localPosition = new Vector3(StorageAreaSize.x / 2f + 0.5f, 2f, StorageAreaSize.z / 2f + 0.5f);
+                var activeObject = Make("Active", sign.transform);
+                sign.Set("activeObject", activeObject);
 
-                // The bid starter in front of the door, shown once the unit's snapshot is taken.
-                var bidStarterObject = Make("BidStarter", go.transform, typeof(BoxCollider));
+                // The bid starter in front of the door, shown once the unit's snapshot is taken, under the sign's active
+                // object: it is reached only in the auction's hours and in an open zone.
+                var bidStarterObject = Make("BidStarter", activeObject.transform, typeof(BoxCollider));
                 bidStarterObject.layer = InteractableLayer;
-                bidStarterObject.transform.localPosition = new Vector3(0f, 1f, StorageAreaSize.z / 2f + 1.5f);
+                bidStarterObject.transform.position = go.transform.position + new Vector3(0f, 1f, StorageAreaSize.z / 2f + 1.5f);
                 var bidStarter = bidStarterObject.AddComponent<BidStarter>().Set("amountHolder", bidIncreaseAmountHolder).Set("parent", bidStarterObject);
                 bidStarterObject.SetActive(false);
 
@@ -291,12 +297,16 @@ namespace Example
             var canvas = UnityEngine.Object.FindObjectOfType<MainCanvasManager>(true).transform;
             Make("Minimap", canvas).AddComponent<Minimap>().Set("destinationIcon", Make("DestinationIcon", canvas).transform);
             var pointer = Make("MapPointer", canvas).AddComponent<MapPointerManager>().Set("gameData", GameData);
-            pointer.Set("dotImg", Make("Dot", pointer.transform, typeof(Image)).GetComponent<Image>());
+            var dot = Make("Dot", pointer.transform, typeof(Image));
+            dot.SetActive(false);
+            pointer.Set("dotImg", dot.GetComponent<Image>());
 
             // The website's auction list: a row a unit, whose route button points the map at the unit.
             var row = Make("StorageRow", prefabs.transform).AddComponent<BidRowController>();
             Make("RouteButton", row.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(row, "SetDestination");
-            Make("OpenButton", row.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(row, "OpenBidPageButton");
+            var available = Make("Available", row.transform);
+            row.Set("availableObject", available);
+            Make("OpenButton", available.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(row, "OpenBidPageButton");
             var list = Make("AuctionListPage", ComputerCanvas.transform).AddComponent<BidListPageController>()
                 .Set("storageRowPrefab", row.gameObject).Set("bidIncreaseAmountHolder", bidIncreaseAmountHolder);
             list.Set("storageRowParent", Make("Rows", list.transform).transform);

@@ -47,6 +47,8 @@ public class BidStarter : MonoBehaviour
 
     public void StartTheBid()
     {
+        // A unit whose bidding is done offers no auction.
+        if (storageData.BidDone) return;
         gameData = Managers.SaveManager.Instance.GetGameData();
         // Two progress steps are taken together during the early tutorial.
         if (!gameData.tutorialPlayed && gameData.tutorialIndex <= 5)

@@ -98,6 +98,9 @@ public class F2FBidController : MonoBehaviour
         timerParent.SetActive(false);
         bidButton1x.gameObject.SetActive(false);
         bidButton2x.gameObject.SetActive(false);
+        // The last auction hid the start button, the bidder cards and the timer.
+        startBidButton.gameObject.SetActive(true);
+        biddersUisParent.SetActive(true);
         CloseEndPanels();
 
         // The camera sits one unit opposite the storage's forward direction and is then aimed at

@@ -97,10 +97,7 @@ public class GameData : ScriptableObject
         }
     }
 
-    /// <summary>
-    /// Not marked serialized, so these saves live only in memory.
-    /// </summary>
-    private List<string> _storageSaves = new List<string>();
+    [SerializeField] private List<string> _storageSaves = new List<string>();
 
     public void ClearStorageSaves()
     {

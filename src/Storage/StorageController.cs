@@ -173,6 +173,7 @@ namespace Storage
         /// </summary>
         public void SnapshotDone()
         {
+            doorWithAnimation.SetActiveDoor(true);
             bidStarterObject.SetActive(true);
             bidStarter.SetProperties(id);
         }

@@ -35,6 +35,16 @@ namespace Game.Tests
             EngineLoop.Exceptions.Clear();
         }
 
+        /// <summary>Runs the day clock, a game minute a frame, into the unit's auction hours.</summary>
+        protected static void RunClockToItsHours(int id)
+        {
+            var plan = StorageAuctionPlanner.Instance.GetPlans().First(p => p._storageId == id)._time;
+            Time.timeScale = 60f;
+            Assert.True(EngineLoop.RunUntil(() => Clock.time >= plan.x + 0.05f, 20f));
+            Time.timeScale = 1f;
+            Assert.True(Clock.time < plan.y);
+        }
+
         /// <summary>Clicks the player's bid button whenever it is the player's turn, until the auction is settled.</summary>
         protected static void BidUntilSettled(object auction, bool bid = true)
         {
@@ -52,13 +62,35 @@ namespace Game.Tests
         Transform Rows => Object.FindObjectOfType<BidListPageController>(true).transform.Find("Rows");
         string Title => Scenes.Field<TextMeshProUGUI>(_page, "title").text;
 
-        /// <summary>Opens the computer, the zone's auction list, then the page of the given row.</summary>
+        static void Tap(KeyCode key)
+        {
+            Input.Press(key);
+            EngineLoop.Run(1);
+            Input.Release(key);
+            EngineLoop.Run(1);
+        }
+
+        /// <summary>Opens the computer with F at the desk.</summary>
+        static void OpenComputer()
+        {
+            PlayerController.instance.SetPosition(Object.FindObjectOfType<ComputerController>().transform.position);
+            EngineLoop.Run(1);
+            Tap(KeyCode.F);
+            Assert.True(Scenes.ComputerCanvas.activeSelf);
+        }
+
+        /// <summary>A row's open button, which shows in the unit's auction hours.</summary>
+        Button OpenButton(int row) => Rows.GetChild(row).Find("Available/OpenButton").GetComponent<Button>();
+
+        /// <summary>Runs the clock into the unit's hours, opens the computer, the zone's auction list, then the page of the given row.</summary>
         void OpenRow(int zone, int row)
         {
-            MainCanvasManager.Instance.OpemComputer();
+            RunClockToItsHours(StorageManager.Instance.GetStorageDatas().Where(d => !d.BidDone && d.StorageZone == (StorageZone)zone).ElementAt(row).Id);
+            OpenComputer();
             Scenes.ComputerCanvas.transform.Find("AuctionZones/Zone" + zone + "Button").GetComponent<Button>().onClick.Invoke();
             Assert.True(EngineLoop.RunUntil(() => Rows.childCount > row, 5f));
-            Rows.GetChild(row).Find("OpenButton").GetComponent<Button>().onClick.Invoke();
+            Assert.True(OpenButton(row).gameObject.activeInHierarchy);
+            OpenButton(row).onClick.Invoke();
             _page = Object.FindObjectOfType<BidController>(true);
             Assert.True(_page.gameObject.activeInHierarchy);
         }
@@ -154,7 +186,8 @@ namespace Game.Tests
             Assert.False(_page.gameObject.activeSelf);
 
             Data.money = 5000f;
-            Rows.GetChild(0).Find("OpenButton").GetComponent<Button>().onClick.Invoke();
+            Assert.True(OpenButton(0).gameObject.activeInHierarchy);
+            OpenButton(0).onClick.Invoke();
             Assert.Equal("Storage1".Localize() + " : 2", Title);
             Assert.True(ButtonOf(_page, "quickBuyButton").interactable);
             Assert.Empty(EngineLoop.Exceptions);
@@ -174,6 +207,34 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
+        [Fact]
+        public void AtSixInTheMorningNoRowOpensAnAuction()
+        {
+            LoadGameAndGenerate();
+            OpenComputer();
+            Scenes.ComputerCanvas.transform.Find("AuctionZones/Zone1Button").GetComponent<Button>().onClick.Invoke();
+            Assert.True(EngineLoop.RunUntil(() => Rows.childCount == 2, 5f));
+            Assert.False(OpenButton(0).gameObject.activeInHierarchy || OpenButton(1).gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void AnAuctionLeftByClosingTheComputerGoesOnWhenItIsOpenedAgain()
+        {
+            LoadGameAndGenerate();
+            OpenRow(1, 0);
+            Start();
+            Assert.True(EngineLoop.RunUntil(() => ButtonOf(_page, "bidButton1x").interactable, 5f));
+            ButtonOf(_page, "bidButton1x").onClick.Invoke();
+            Tap(KeyCode.Escape);
+            Assert.False(Scenes.ComputerCanvas.activeSelf);
+            EngineLoop.RunSeconds(10f);
+
+            OpenComputer();
+            BidUntilSettled(_page);
+            Assert.True(Storage(1).BidDone);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
         [Theory]
         [InlineData(false, false, 750f, "$200", "???", true)]
         [InlineData(true, false, 750f, "$200", "$500", true)]
@@ -188,7 +249,7 @@ namespace Game.Tests
             OpenRow(1, 0);
 
             Assert.Equal(start, Scenes.Field<TextMeshProUGUI>(_page, "startBidText").text);
-            Assert.StartsWith("Quick Buy".Localize() + " : " + quickBuy, Scenes.Field<Text>(_page, "quickBuyText").text);
+            Assert.Equal("Quick Buy".Localize() + " : " + quickBuy, Scenes.Field<Text>(_page, "quickBuyText").text);
             Assert.Equal(quickBuySkill, ButtonOf(_page, "quickBuyButton").gameObject.activeSelf);
             Assert.Equal(canStart, ButtonOf(_page, "startBidButton").interactable);
             Assert.Equal(canStart, ButtonOf(_page, "quickBuyButton").interactable);
@@ -220,8 +281,15 @@ namespace Game.Tests
             Input.Release(KeyCode.E);
         }
 
-        /// <summary>Opens the unit's live auction the way E does.</summary>
-        static void OpenAuction(int id) => Scenes.Field<BidStarter>(Unit(id), "bidStarter").StartTheBid();
+        static GameObject BidStarterObject(int id) => Scenes.Field<GameObject>(Unit(id), "bidStarterObject");
+
+        /// <summary>Runs the clock into the unit's hours and opens its live auction the way E does.</summary>
+        static void OpenAuction(int id)
+        {
+            RunClockToItsHours(id);
+            Assert.True(BidStarterObject(id).activeInHierarchy);
+            Scenes.Field<BidStarter>(Unit(id), "bidStarter").StartTheBid();
+        }
 
         [Fact]
         public void PressingEAtABidStarterRunsTheLiveAuctionAndAWinPaysOpensTheDoorAndGivesXp()
@@ -230,11 +298,12 @@ namespace Game.Tests
             var car = Scenes.Field<List<GameObject>>(VehicleManager.Instance, "cars")[0];
             var parked = Unit(1).transform.position + new Vector3(8f, 0f, 8f);
             car.transform.position = parked;
+            RunClockToItsHours(1);
             FaceTheBidStarter(1);
 
             PressE();
             Assert.True(BidCanvas.activeSelf);
-            Assert.False(Scenes.Field<GameObject>(Unit(1), "bidStarterObject").activeSelf);
+            Assert.False(BidStarterObject(1).activeSelf);
             Assert.Equal("Storage1".Localize() + " : 1", Scenes.Field<TextMeshProUGUI>(Auction, "title").text);
             Assert.NotEqual(parked, car.transform.position);
 
@@ -303,6 +372,7 @@ namespace Game.Tests
         public void QuickBuyWinsTheUnitAtItsValueAndTheZoneGivesItsXp(int id, string text, float exp)
         {
             LoadGameAndGenerate();
+            Data.playerLevel = 14;
             Data.tradeSkills[(int)TradeSkillProperties.QuickBuy] = true;
             Data.money = 10000f;
             OpenAuction(id);
@@ -358,6 +428,62 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EOpensALiveAuctionOnlyInTheUnitsHoursAndAnOpenZone()
+        {
+            LoadGameAndGenerate();
+            FaceTheBidStarter(1);
+            PressE();
+            Assert.False(BidCanvas.activeSelf);
+
+            RunClockToItsHours(3);
+            Assert.False(BidStarterObject(3).activeInHierarchy);
+            Assert.True(BidStarterObject(1).activeInHierarchy);
+            PressE();
+            Assert.True(BidCanvas.activeSelf);
+        }
+
+        [Fact]
+        public void AUnitWonOnTheWebsiteOffersNoLiveAuctionAndItsDoorOpensWithE()
+        {
+            LoadGameAndGenerate();
+            RunClockToItsHours(1);
+            new BidData(Storage(1), DataAssets.Load<BidIncreaseAmountHolder>("BidIncreaseAmountHolder")).BidDone(true);
+            Data.money = 500f;
+
+            FaceTheBidStarter(1);
+            PressE();
+            EngineLoop.RunSeconds(10f);
+            Assert.False(BidCanvas.activeSelf);
+            Assert.True(Storage(1).Purchased);
+            Assert.Equal(500f, Money);
+
+            PlayerController.instance.SetPosition(Door(1).transform.position + new Vector3(2f, -1.5f, 2f));
+            EngineLoop.Run(2);
+            Assert.Equal("E", Scenes.Field<Text>(MainCanvasManager.Instance, "keyText").text);
+        }
+
+        [Fact]
+        public void TheDaysSecondLiveAuctionCanBeStarted()
+        {
+            LoadGameAndGenerate();
+            Data.tradeSkills[(int)TradeSkillProperties.QuickBuy] = true;
+            Data.money = 10000f;
+            OpenAuction(1);
+            ButtonOf(Auction, "startBidButton").onClick.Invoke();
+            EngineLoop.RunSeconds(4f);
+            ButtonOf(Auction, "quickBuyButton").onClick.Invoke();
+            EngineLoop.RunSeconds(2f);
+
+            OpenAuction(2);
+            Assert.True(ButtonOf(Auction, "startBidButton").gameObject.activeInHierarchy);
+            ButtonOf(Auction, "startBidButton").onClick.Invoke();
+            Assert.True(Shown(Auction, "timerParent") && Shown(Auction, "biddersUisParent"));
+            BidUntilSettled(Auction);
+            Assert.True(Storage(2).BidDone);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
         public void TheCarInAWonUnitJoinsTheOwnedVehicles()
         {
             StorageController unit = null;
@@ -369,6 +495,7 @@ namespace Game.Tests
             Assert.NotNull(unit);
             var car = Scenes.Field<GameObject>(unit, "_car");
             int cars = VehicleManager.Instance.GetCarCount();
+            Data.playerLevel = 14;
             Data.tradeSkills[(int)TradeSkillProperties.QuickBuy] = true;
             Data.money = 10000f;
 

@@ -50,6 +50,7 @@ namespace Game.Tests
                 Assert.All(contents, l => Assert.Contains(l.prefabName, zoneNames));
                 Assert.True(data.StorageItemValue > 0f);
                 Assert.True(File.Exists(SnapshotPath(id)));
+                Assert.True(Scenes.Field<Storage.Interactables.DoorWithAnimation>(Unit(id), "doorWithAnimation").GetComponentInChildren<MeshRenderer>().enabled);
                 Assert.Equal(zone != StorageZone.First, Active(Sign(id), "levelLockPanel"));
                 var bidStarter = Scenes.Field<BidStarter>(Unit(id), "bidStarter");
                 Assert.Equal("$" + (data.StorageValue() * 0.4f).ToString("F0"), Scenes.Field<Text>(bidStarter, "priceText").text);
@@ -90,6 +91,7 @@ namespace Game.Tests
         public void TheWebsiteListsAZonesOpenUnitsAndARowsRouteIsClearedOnArrival()
         {
             LoadGameAndGenerate();
+            Assert.False(Scenes.Field<Image>(MapPointerManager.Instance, "dotImg").gameObject.activeSelf);
             MainCanvasManager.Instance.OpemComputer();
             Object.FindObjectsOfType<Button>().First(b => b.name == "Zone1Button").onClick.Invoke();
             EngineLoop.RunSeconds(1f);
@@ -137,7 +139,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AWonUnitIsRebuiltFromItsSaveTextInTheNextScene()
+        public void AWonUnitIsRebuiltFromItsSaveTextAfterARestart()
         {
             LoadGameAndGenerate();
             var before = Contents(Unit(1).GetSaveText());
@@ -145,6 +147,7 @@ namespace Game.Tests
 
             new BidData(Data(1), DataAssets.Load<BidIncreaseAmountHolder>("BidIncreaseAmountHolder")).BidDone(true);
             SaveManager.Instance.SaveData();
+            DataAssets.Clear();
             LoadGameAndGenerate();
 
             Assert.True(Data(1).Purchased);
@@ -165,6 +168,29 @@ namespace Game.Tests
 
             Assert.Equal(4321f, SaveManager.Instance.GetGameData().money);
             Assert.All(Scenes.StorageUnits, u => Assert.True(File.Exists(SnapshotPath(u.id))));
+        }
+
+        [Fact]
+        public void AClickOnACoveredCarFoundInAUnitUncoversIt()
+        {
+            LoadGame();
+            EngineLoop.Run(2);
+            var car = Object.Instantiate(DataAssets.Load<StorableObjectHolder>("StorableObjectHolder").GetCars()[0]);
+            car.transform.position = Unit(1).transform.position;
+            EngineLoop.RunSeconds(1.2f);
+            var cover = car.GetComponentInChildren<CarMystBlankedController>();
+            PlayerController.instance.SetPosition(car.transform.position + new Vector3(0f, 0f, -car.GetComponent<BoxCollider>().size.z / 2f - 1.5f));
+            Input.SetAxis("Mouse Y", -10f);
+            EngineLoop.Run(1);
+            Input.SetAxis("Mouse Y", 0f);
+
+            Input.Press(KeyCode.Mouse0);
+            EngineLoop.Run(1);
+            Input.Release(KeyCode.Mouse0);
+            EngineLoop.Run(1);
+
+            Assert.False(cover.gameObject.activeSelf);
+            Assert.True(car.GetComponent<BoxCollider>().enabled);
         }
 
         [Fact]

@@ -80,6 +80,16 @@ namespace Computer.WebSite
         }
 
         /// <summary>
+        /// Closing the computer hides the page, which stops its rounds: a running auction goes on
+        /// when the page shows again.
+        /// </summary>
+        private void OnEnable()
+        {
+            if (_bidData != null && timerParent.activeSelf && !_bidData.IsBidDone)
+                RefreshBid();
+        }
+
+        /// <summary>
         /// index counts only the zone's storages whose bidding is not yet done, as the rows of the
         /// bid list page do.
         /// </summary>
@@ -164,7 +174,7 @@ namespace Computer.WebSite
 
             if (data.tradeSkills[4])
             {
-                quickBuyText.text = LocalizationManager.Localize("Quick Buy") + " : $" + _bidData.QuickBuyValue;
+                quickBuyText.text = LocalizationManager.Localize("Quick Buy") + " : $" + _bidData.QuickBuyValue.ToString("F0");
             }
             else
             {
