@@ -80,13 +80,18 @@ namespace Computer.WebSite
         }
 
         /// <summary>
-        /// Closing the computer hides the page, which stops its rounds: a running auction goes on
-        /// when the page shows again.
+        /// Closing the computer hides the page, which stops its rounds (and a round still to start
+        /// could not run): a running auction goes on when the page shows again.
         /// </summary>
         private void OnEnable()
         {
             if (_bidData != null && timerParent.activeSelf && !_bidData.IsBidDone)
                 RefreshBid();
+        }
+
+        private void OnDisable()
+        {
+            CancelInvoke("RefreshBid");
         }
 
         /// <summary>
