@@ -98,7 +98,7 @@ public class F2FBidController : MonoBehaviour
         timerParent.SetActive(false);
         bidButton1x.gameObject.SetActive(false);
         bidButton2x.gameObject.SetActive(false);
-        // The last auction hid the start button, the bidder cards and the timer.
+        // The last auction hid the start button and the bidder cards; StartBid shows the timer.
         startBidButton.gameObject.SetActive(true);
         biddersUisParent.SetActive(true);
         CloseEndPanels();

@@ -25,7 +25,7 @@ namespace Game.Tests
         protected static bool Shown(object target, string field) => Scenes.Field<GameObject>(target, field).activeSelf;
         protected static float CurrentValue(object auction) => float.Parse(Scenes.Field<TextMeshProUGUI>(auction, "currentValueText").text.TrimStart('$'));
 
-        /// <summary>Loads the game scene and runs it until every unit is generated, shot and shows its bid starter.</summary>
+        /// <summary>Loads the game scene and runs it until every unit is generated, shot and has its bid starter set up.</summary>
         protected static void LoadGameAndGenerate(int seed = 1)
         {
             Random.InitState(seed);
