@@ -246,6 +246,7 @@ namespace Example
                 var sign = Make("AuctionSign", go.transform).AddComponent<AuctionSignController>();
                 sign.transform.localPosition = new Vector3(StorageAreaSize.x / 2f + 0.5f, 2f, StorageAreaSize.z / 2f + 0.5f);
                 var activeObject = Make("Active", sign.transform);
+                activeObject.transform.position = go.transform.position; // the live auction is staged from the bid starter's parent
                 sign.Set("activeObject", activeObject);
 
                 // The bid starter in front of the door, shown once the unit's snapshot is taken, under the sign's active
