@@ -52,10 +52,12 @@ public class CustomerRateController : MonoBehaviour
 		currentItem = 0;
 	}
 	/// <summary>
-	/// Waits 2 s, then schedules customers for every item already listed (Stored).
+	/// Waits 2 s, then schedules customers for every item already listed (Stored); a listing
+	/// saved before then is scheduled at once.
 	/// </summary>
 	private IEnumerator Start()
 	{
+		gameData = SaveManager.Instance.GetGameData();
 		yield return new WaitForSeconds(2f);
 		StartToSetCustomer(SaveManager.Instance.GetGameData());
 	}
