@@ -24,7 +24,7 @@ public class CarCustomerController : MonoBehaviour
     List<float> prices = new List<float>();
 
     /// <summary>
-    /// One chance in percent per entry of prices, matched by index; GetOffer uses the first tier
+    /// One chance in percent per entry of prices, matched by index; GetOffer uses the highest tier
     /// the offer is at or above, so it needs at least as many entries as prices (three after
     /// PriceCounter).
     /// </summary>
@@ -278,33 +278,18 @@ public class CarCustomerController : MonoBehaviour
                     if (prices[i] <= offer)
                     {
                         index = i;
-                        break;
                     }
                 }
 
                 if(index < 10)
                 {
-                    var rastgele = new System.Random();
-
-                    int references = 0;
-
                     float bonusSaleChance = Managers.SaveManager.Instance.GetGameData().charackterSkills[1] ? SkillManager.Instance.characterUpgradesData.alphaSeller : 0;
 
                     bonusSaleChance += Managers.SaveManager.Instance.GetGameData().charackterSkills[2] ? SkillManager.Instance.characterUpgradesData.bigTraderEnergy : 0;
 
                     float possibility = possibilities[index] + bonusSaleChance;
 
-                    // Ten million draws of 1..100 per offer, compared against the chance itself;
-                    // this runs on the main thread each counteroffer.
-                    for (int i = 0; i < 10000000; i++)
-                    {
-                        if (rastgele.Next(1, 101) <= possibility)
-                        {
-                            references++;
-                        }
-                    }
-
-                    if ((references / 10000000f) * 100 >= possibility)
+                    if (Random.Range(0f, 100f) < possibility)
                     {
                         npcController.Accept();
                         messagePageController.BuyItem(offer, Assets.SimpleLocalization.Scripts.LocalizationManager.Localize(acceptOffer[Random.Range(0, acceptOffer.Count)]));

@@ -187,7 +187,7 @@ public class CustomerController : MonoBehaviour
             return; 
         }
 
-        haggleCount--;
+        if (haggleCount > 0) haggleCount--;
 
         if (maxPriceForItem >= offer && haggleCount == 0)
 	    {
@@ -211,7 +211,7 @@ public class CustomerController : MonoBehaviour
         else
         {
             Debug.Log("Düşünüp alma ihtimali");
-            // 10 marks "below every threshold"; thresholds ascend, so the lowest one met picks the
+            // 10 marks "below every threshold"; thresholds ascend, so the highest one met picks the
             // chance.
             int possibilityIndex = 10;
             for (int i = 0; i < prices.Count; i++)
@@ -219,32 +219,17 @@ public class CustomerController : MonoBehaviour
                 if (prices[i] <= offer)
                 {
                     possibilityIndex = i;
-                    break;
                 }
             }
 
             if (possibilityIndex < 10)
             {
-                System.Random random = new System.Random();
-                int decidedNumber = 0;
-
                 float additionBuyPossibility = Managers.SaveManager.Instance.GetGameData().charackterSkills[1] ?  SkillManager.Instance.characterUpgradesData.alphaSeller : 0f;
                 additionBuyPossibility += Managers.SaveManager.Instance.GetGameData().charackterSkills[2] ? SkillManager.Instance.characterUpgradesData.bigTraderEnergy : 0f;
                 var buyPossibility = possibilities[possibilityIndex] + additionBuyPossibility;
 
-                // Repeats ten million draws from 1 to 100 each call, a heavy cost on the main
-                // thread.
-                for (int i = 0; i < 10000000; i++)
-                {
-                    if (random.Next(1, 101) <= buyPossibility)
-                    {
-                        decidedNumber++;
-                    }
-                }
-                
-                // Compares the sampled rate with buyPossibility itself, so the outcome hinges on
-                // sampling noise.
-                if((decidedNumber / 10000000f) * 100f >= buyPossibility)
+                // One draw against the chance in percent.
+                if (Random.Range(0f, 100f) < buyPossibility)
                 {
                     messagePageController.BuyItem(offer, LocalizationManager.Localize(acceptOffer[Random.Range(0, acceptOffer.Count)]));
                     currentHaggleOffer = 0;

@@ -117,7 +117,7 @@ namespace Game.Tests
         public void EditingAListingPutsItOnSaleAndTakesItOff()
         {
             LoadGame();
-            EngineLoop.RunSeconds(2.1f);
+            EngineLoop.Run(1); // within the first 2 s, before the listed items are scheduled
             Data.tradeSkills[7] = true;
             var item = AddItem(1, 1000f, SituationType.Good, ItemState.InStorage);
             var world = AddWorldObject(item);
@@ -283,6 +283,7 @@ namespace Game.Tests
         [InlineData(2, 100f, new[] { 1400f }, "sold 1400")]
         [InlineData(2, 50f, new[] { 1450f, 1400f }, "walked away")]
         [InlineData(4, 0.5f, new[] { 1360f, 1359f }, "walked away")]
+        [InlineData(2, 100f, new[] { 5000f, 5000f, 5000f }, "walked away")]
         public void HaggleAcceptsRaisesOrWalksAway(int rounds, float buyChance, float[] counters, string outcome)
         {
             LoadGame();
@@ -309,6 +310,26 @@ namespace Game.Tests
             if (outcome == "walked away") Assert.Contains(LastCustomerLine(), RefuseLines);
             if (outcome.StartsWith("offer")) Assert.Equal(float.Parse(outcome.Substring(6)), LastOffer());
             Assert.Equal(outcome != "walked away", Field<GameObject>(Chat, "haggleButtons").activeSelf);
+        }
+
+        /// <summary>Thresholds 1341.6, 1381.2 and 1420.8: a counter of 1400 is weighed with the second tier's chance.</summary>
+        [Theory]
+        [InlineData(100f, 0f, "offer 1368")]
+        [InlineData(0f, 100f, "sold")]
+        public void BuyersChanceIsThatOfTheTierTheCounterReaches(float firstChance, float secondChance, string outcome)
+        {
+            LoadGame();
+            EngineLoop.RunSeconds(2.1f);
+            var item = AddItem(1, 1000f, SituationType.Perfect, ItemState.Stored, 1500f);
+            var site = OpenWebSite();
+            Field<CustomerController>(Chat, "customerController").Set("possibilities", new List<float> { firstChance, secondChance, 0f });
+
+            Random.InitState(SeedForRounds(2));
+            site.StartHaggle("Lamp", 1500f, 1000f, item, DataAssets.Load<CustomerData>("CustomerData1"));
+            Counter(1400f);
+
+            Assert.Equal(outcome == "sold", !Data.items.Contains(item));
+            if (outcome != "sold") Assert.Equal(1368f, LastOffer());
         }
 
         [Fact]
