@@ -245,6 +245,7 @@ public class DailyReportUiController : MonoBehaviour
 
         //ADD DAILY RANDOM
         ShowText(dailyRandom, dailyRandomPos, dailyRandomText, dailyData.dailyRandom.value, LocalizationManager.Localize(dailyData.dailyRandom.description));
+        MoneyManager.Instance.MoneyIncrease(dailyData.dailyRandom.value);
 
         yield return new WaitUntil(() => !animating);
         //ADD DAILY RANDOM END

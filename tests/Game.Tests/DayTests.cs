@@ -96,6 +96,7 @@ namespace Game.Tests
             Data.charackterSkills[4] = true;
             BankManager.Instance.SetLoan(1000f);
             MoneyManager.Instance.MoneyDiscount(250f);
+            float money = Data.money;
             var report = Report;
             var player = PlayerController.instance;
 
@@ -126,6 +127,7 @@ namespace Game.Tests
             Assert.NotNull(PlayerController.instance);
             AssertNear(BedNamed("Bed0").PlayerSpawnPoint.position, PlayerController.instance.transform.position);
             Assert.Equal(1, Data.day);
+            Assert.Equal(money + daily.dailyRandom.value, Data.money);
             Assert.Equal(0f, Data.spendings + Data.eanings);
             Assert.Equal(5, Data.quickSellCount);
             Assert.Equal(1, Data.loanDay);
