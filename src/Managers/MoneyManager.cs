@@ -4,7 +4,8 @@ using UnityEngine.UI;
 namespace Managers
 {
     /// <summary>
-    /// Keeps the player's money in gameData; every change is added to the day's report.
+    /// Keeps the player's money in gameData and its text; an increase is added to the day's
+    /// earnings and a discount to its spendings, except the tool upgrades and the travel fee.
     /// </summary>
     public class MoneyManager : MonoBehaviour
     {
