@@ -82,7 +82,10 @@ namespace Example
                 var sale = Make("ForSale", house.transform, typeof(BoxCollider));
                 sale.layer = InteractableLayer;
                 sale.transform.localPosition = new Vector3(0f, 1f, 5f);
-                var lockedDoor = Make("LockedDoor", house.transform);
+                // The locked door is solid, between the sign and the bed, and keeps the player out until the house is bought.
+                var lockedDoor = Make("LockedDoor", house.transform, typeof(BoxCollider));
+                lockedDoor.transform.localPosition = new Vector3(0f, 1.1f, 1.5f);
+                lockedDoor.GetComponent<BoxCollider>().size = new Vector3(1.2f, 2.2f, 0.1f);
                 var unlockedDoor = Make("UnlockedDoor", house.transform);
                 sales.Add(sale.AddComponent<HousePurchasingController>().Set("manager", manager).Set("gameData", GameData)
                     .Set("price", prices[i]).Set("houseIndex", i + 1).Set("collider", sale.GetComponent<BoxCollider>())

@@ -151,6 +151,8 @@ namespace Game.Tests
             Input.SetAxis("Mouse Y", 0f);
             var notice = Field<Text>(NotificationController.instance, "notificationText");
             var junks = Field<List<StorableObject>>(sale, "houseJunks");
+            var lockedDoor = Field<List<GameObject>>(sale, "lockedDoors")[0];
+            Assert.True(lockedDoor.activeInHierarchy && lockedDoor.GetComponent<BoxCollider>().enabled && !lockedDoor.GetComponent<BoxCollider>().isTrigger);
             Assert.NotEmpty(junks);
             Assert.All(junks, j => Assert.False(j.gameObject.activeSelf));
 
@@ -165,7 +167,7 @@ namespace Game.Tests
             Assert.Equal(new[] { true, false }, Data.purchasedHouses);
             Assert.Equal(1, Data.currentBedId);
             Assert.False(Field<GameObject>(sale, "sign").activeSelf);
-            Assert.False(Field<List<GameObject>>(sale, "lockedDoors")[0].activeSelf);
+            Assert.False(lockedDoor.activeSelf);
             Assert.True(Field<List<GameObject>>(sale, "unlockedDoors")[0].activeSelf);
             Assert.All(junks, j => Assert.True(j.gameObject.activeInHierarchy));
 
