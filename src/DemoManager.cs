@@ -55,9 +55,13 @@ public class DemoManager : MonoBehaviour
         return false;
     }
 
+    /// <summary>
+    /// Holds the player behind the end screen, after the last sleep and on a load at the limit.
+    /// </summary>
     public void DemoDone()
     {
         canvas.SetActive(true);
+        PlayerController.instance.Sleep();
         // Frees the cursor so the end-screen buttons can be clicked.
         Cursor.lockState = CursorLockMode.Confined;
         Cursor.visible = true;

@@ -220,6 +220,13 @@ namespace Game.Tests
             DataAssets.Clear();
             StartGame();
             Assert.Equal(ended, EndScreen.activeSelf);
+
+            var player = PlayerController.instance.transform;
+            var before = player.position;
+            Input.Press(KeyCode.W);
+            EngineLoop.RunSeconds(0.5f);
+            Input.Release(KeyCode.W);
+            Assert.Equal(!ended, Vector3.Distance(before, player.position) > 0.1f);
         }
 
         [Theory]
