@@ -365,15 +365,15 @@ namespace Managers
         #endregion
 
         /// <summary>
-        /// A car in the cars list is marked unpurchased and the call returns true; a match in
-        /// ownedVehicles is removed and the call returns false. Returning right after Remove keeps
+        /// Matches the car's own record: one in the cars list is marked unpurchased and the call
+        /// returns true; one in ownedVehicles is removed and the call returns false. Returning right after Remove keeps
         /// the loop from going on over a changed list.
         /// </summary>
         public bool RemoveCar(Item itemData)
         {
             foreach (var item in gameData.cars)
             {
-                if (item.name == itemData.name)
+                if (item == itemData)
                 {
                     item.isPurchased = false;
                     itemData.state = ItemState.FarFromGarrage;
@@ -383,7 +383,7 @@ namespace Managers
             
             foreach (var item in gameData.ownedVehicles)
             {
-                if (item.name == itemData.name)
+                if (item == itemData)
                 {
                     gameData.ownedVehicles.Remove(item);
                     return false;
