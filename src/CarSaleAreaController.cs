@@ -283,5 +283,6 @@ public class CarSaleAreaController : MonoBehaviour
         ClearNpcs();
 
         DeactiveSale();
+        CloseArea();
     }
 }

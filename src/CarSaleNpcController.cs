@@ -169,8 +169,10 @@ public class CarSaleNpcController : MonoBehaviour
     public void Abandon()
     {
         interactInfo.enabled = false;
-        // Marks the haggle as finished so the next arrival removes the buyer.
+        // Marks the haggle as finished so the next arrival removes the buyer, and he can't be
+        // clicked again.
         haggleDone = true;
+        canHaggle = false;
         Refuse();
         // The one second delay gives the refuse animation time before walking starts.
         Invoke(nameof(WalkToGo),1f);

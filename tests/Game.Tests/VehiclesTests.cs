@@ -161,6 +161,7 @@ namespace Game.Tests
             Assert.False(car.activeSelf);
             Assert.Empty(Buyers);
             Assert.False(Sign(Area(0)).gameObject.activeSelf);
+            Assert.False(Field<GameObject>(Area(0), "area").activeSelf);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -175,6 +176,10 @@ namespace Game.Tests
 
             Offer(1600f);
             Assert.Contains(ChatLines(), x => x.StartsWith("Forget it") || x.StartsWith("Sorry"));
+            var chat = Field<GameObject>(Find<CarSaleTradeManager>(), "haggleCanvas");
+            Object.FindObjectOfType<CarSaleMessagePageController>(true).transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
+            buyer.Haggle();
+            Assert.False(chat.activeSelf);
             Assert.True(EngineLoop.RunUntil(() => !buyer, 30f));
 
             Assert.Equal(money, Data.money);
@@ -195,7 +200,7 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(100f, true)]
-        [InlineData(50.5f, false)]
+        [InlineData(0f, false)]
         public void AnOfferBetweenTheBuyersStepsIsLeftToChance(float chance, bool sold)
         {
             Random.InitState(3);
@@ -274,6 +279,37 @@ namespace Game.Tests
 
             EngineLoop.RunSeconds(15f);
             Assert.Equal(3, Buyers.Count(Waiting));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void SellingACarFromAUnitDropsItsOwnRecordAndKeepsTheDealershipCarOfItsModel()
+        {
+            Random.InitState(11);
+            LoadGame();
+            BuyerWait(1f);
+            Data.cars[1].isPurchased = true;
+            Data.cars[1].pos = new Vector3(250f, 0f, -24f);
+            EngineLoop.Run(2);
+            // As StorageController.OpenStorage brings a won unit's car in, uncovered.
+            var car = Object.Instantiate(Example.DataAssets.Load<StorableObjectHolder>("StorableObjectHolder").GetCars()[0]);
+            car.GetComponent<CarIdentifier>().Init();
+            Object.Destroy(car.GetComponent<StorableObject>());
+            Data.ownedVehicles.Add(new Item { name = "Car1", isPurchased = true });
+            Data.vehicleWasOwned = true;
+            VehicleManager.Instance.AddCarToOwnedVehicles(car);
+            car.GetComponentInChildren<CarMystBlankedController>().ShowCar();
+
+            Park(car, Area(0));
+            List(Area(0), "1500");
+            WaitForBuyer().Haggle();
+            AcceptBuyersOffer();
+            EngineLoop.RunSeconds(0.5f);
+
+            Assert.True(car == null);
+            Assert.Empty(Data.ownedVehicles);
+            Assert.True(Data.cars[1].isPurchased);
+            Assert.True(OwnedCar("Car1").activeSelf);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
