@@ -10,6 +10,7 @@ public class FPSController : MonoBehaviour {
     
     // Start is called before the first frame update
     void Start() {
+        characterController = GetComponent<CharacterController>();
         currentState = new IdleState();
         currentState.Enter();
     }
@@ -17,7 +18,9 @@ public class FPSController : MonoBehaviour {
     // Update is called once per frame
     void Update() {
         // Process returns either the same instance or a new state object. Enter is called only
-        // once here, in Start, and Exit is never called on a transition.
+        // once here, in Start, and Exit is never called on a transition. The state reads the
+        // character controller of this frame.
+        currentState.characterController = characterController;
         currentState = currentState.Process();
     }
     
@@ -31,6 +34,7 @@ public class FPSController : MonoBehaviour {
         }
 
         protected STATE name;
+        public CharacterController characterController;
 
         public virtual void Enter() {
             
@@ -121,7 +125,7 @@ public class FPSController : MonoBehaviour {
         }
 
         private bool IsGrounded() {
-            return false;
+            return characterController.isGrounded;
         }
     }
 }

@@ -619,9 +619,10 @@ namespace Game.Tests
             }
 
             [Fact]
-            public void FPSControllerWalksRunsIdlesAndStaysInTheAirAfterAJump()
+            public void FPSControllerWalksRunsIdlesAndLandsAfterAJump()
             {
-                var fps = new GameObject("Fps").AddComponent<FPSController>();
+                var fps = new GameObject("Fps", typeof(CharacterController)).AddComponent<FPSController>();
+                var body = fps.GetComponent<CharacterController>();
                 EngineLoop.Run(1);
                 Assert.Equal("IdleState", StateOf(fps));
 
@@ -635,8 +636,12 @@ namespace Game.Tests
                 EngineLoop.Run(1);
                 Assert.Equal("IdleState", StateOf(fps));
                 Input.Press(KeyCode.Space);
+                body.Move(Vector3.up);
                 EngineLoop.Run(3);
                 Assert.Equal("JumpingState", StateOf(fps));
+                body.Move(Vector3.down);
+                EngineLoop.Run(1);
+                Assert.Equal("IdleState", StateOf(fps));
             }
 
             [Fact]
