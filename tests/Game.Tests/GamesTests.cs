@@ -296,6 +296,37 @@ namespace Game.Tests
             Assert.True(GameButton("spinButton").interactable);
         }
 
+        /// <summary>Back while the old grid is cleared (the first 2 s) gives the bet back, back after the deal pays what the
+        /// round has won so far; either way the slot spins again when reopened.</summary>
+        [Theory]
+        [InlineData(0.5f, 750f)]
+        [InlineData(4.7f, 741f)]
+        public void ASpinLeftMidwayIsCalledOffAndTheSlotPlaysOn(float leftAfter, float money)
+        {
+            OpenCandyGame(10);
+            // 12 purples win 1 when they pop, 4.5 s into the spin.
+            NextDraws(Candies(30, Many(Purple, 12)));
+            GameButton("spinButton").onClick.Invoke();
+            EngineLoop.RunSeconds(leftAfter);
+            var games = Find<GamesPanelController>();
+            var errors = new List<string>();
+            Application.LogCallback onError = (text, _, type) => { if (type == LogType.Error) errors.Add(text); };
+            Application.logMessageReceived += onError;
+            _game.transform.Find("BackButton").GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunSeconds(10f);
+            Application.logMessageReceived -= onError;
+            Assert.Equal(money, Money);
+            Assert.Empty(errors);
+
+            games.OpenCandyGame();
+            EngineLoop.RunSeconds(1f);
+            NextDraws(Candies(30, Many(Purple, 7)));
+            GameButton("spinButton").onClick.Invoke();
+            Assert.True(RoundOver());
+            Assert.Equal(money - 10f, Money);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
         [Fact]
         public void AutoSpinRepeatsRoundsUntilItIsSwitchedOff()
         {

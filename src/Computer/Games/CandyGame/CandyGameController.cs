@@ -57,6 +57,7 @@ namespace Computer.Games.CandyGame
         bool _isAutoSpinning;
         [SerializeField] Button autoSpinButton;
         bool _isPlaying;
+        bool _isDealt;
 
         WaitForSeconds _waitTime;
 
@@ -83,6 +84,14 @@ namespace Computer.Games.CandyGame
         public override void CloseGame()
         {
             _isAutoSpinning = false;
+            // A round left mid-spin is called off, since a hidden panel runs no coroutine to deal
+            // its candies: before the deal the bet comes back, after it what it has won so far is
+            // paid. Its animations still running lead to no new deal and no payout.
+            if (_isPlaying)
+            {
+                _isPlaying = false;
+                TotalCredit += _isDealt ? _winningAmount : _betAmount;
+            }
             base.CloseGame();
         }
 
@@ -140,6 +149,7 @@ namespace Computer.Games.CandyGame
         {
             base.StartGame();
             _isPlaying = true;
+            _isDealt = false;
             _currentWinningAmount = 0;
             _winningAmount = 0;
 
@@ -149,6 +159,8 @@ namespace Computer.Games.CandyGame
             // A round starts by clearing the old grid; CandiesCleared then refills it once every
             // row is done.
             ClearCandies();
+            // A grid left empty by a called-off round has nothing to clear.
+            CandiesCleared();
 
             autoSpinButton.image.color = Color.black;
         }
@@ -321,6 +333,10 @@ namespace Computer.Games.CandyGame
         /// </summary>
         void BringNewCandies()
         {
+            if (!_isPlaying)
+                return;
+
+            _isDealt = true;
             StartCoroutine(BringNewCandiesRoutine());
         }
 
@@ -413,6 +429,9 @@ namespace Computer.Games.CandyGame
         /// </summary>
         void RoundEnded()
         {
+            if (!_isPlaying)
+                return;
+
             _isPlaying = false;
             // Pays out the displayed amount, which the tweens have already moved up to
             // _winningAmount.
@@ -461,6 +480,9 @@ namespace Computer.Games.CandyGame
         /// </summary>
         public void CandiesPositioned()
         {
+            if (!_isPlaying)
+                return;
+
             // Each row calls this when it finishes, so only the last row to finish moves the round
             // on.
             if (_candyRows.TrueForAll(x => x.AllCandiesPositioned()))
