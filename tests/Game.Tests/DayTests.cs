@@ -96,6 +96,7 @@ namespace Game.Tests
             Data.charackterSkills[4] = true;
             BankManager.Instance.SetLoan(1000f);
             MoneyManager.Instance.MoneyDiscount(250f);
+            float money = Data.money;
             var report = Report;
             var player = PlayerController.instance;
 
@@ -126,6 +127,7 @@ namespace Game.Tests
             Assert.NotNull(PlayerController.instance);
             AssertNear(BedNamed("Bed0").PlayerSpawnPoint.position, PlayerController.instance.transform.position);
             Assert.Equal(1, Data.day);
+            Assert.Equal(money + daily.dailyRandom.value, Data.money);
             Assert.Equal(0f, Data.spendings + Data.eanings);
             Assert.Equal(5, Data.quickSellCount);
             Assert.Equal(1, Data.loanDay);
@@ -149,6 +151,8 @@ namespace Game.Tests
             Input.SetAxis("Mouse Y", 0f);
             var notice = Field<Text>(NotificationController.instance, "notificationText");
             var junks = Field<List<StorableObject>>(sale, "houseJunks");
+            var lockedDoor = Field<List<GameObject>>(sale, "lockedDoors")[0];
+            Assert.True(lockedDoor.activeInHierarchy && lockedDoor.GetComponent<BoxCollider>().enabled && !lockedDoor.GetComponent<BoxCollider>().isTrigger);
             Assert.NotEmpty(junks);
             Assert.All(junks, j => Assert.False(j.gameObject.activeSelf));
 
@@ -163,7 +167,7 @@ namespace Game.Tests
             Assert.Equal(new[] { true, false }, Data.purchasedHouses);
             Assert.Equal(1, Data.currentBedId);
             Assert.False(Field<GameObject>(sale, "sign").activeSelf);
-            Assert.False(Field<List<GameObject>>(sale, "lockedDoors")[0].activeSelf);
+            Assert.False(lockedDoor.activeSelf);
             Assert.True(Field<List<GameObject>>(sale, "unlockedDoors")[0].activeSelf);
             Assert.All(junks, j => Assert.True(j.gameObject.activeInHierarchy));
 
@@ -216,6 +220,13 @@ namespace Game.Tests
             DataAssets.Clear();
             StartGame();
             Assert.Equal(ended, EndScreen.activeSelf);
+
+            var player = PlayerController.instance.transform;
+            var before = player.position;
+            Input.Press(KeyCode.W);
+            EngineLoop.RunSeconds(0.5f);
+            Input.Release(KeyCode.W);
+            Assert.Equal(!ended, Vector3.Distance(before, player.position) > 0.1f);
         }
 
         [Theory]
