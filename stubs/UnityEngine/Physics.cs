@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
     public enum QueryTriggerInteraction { UseGlobal = 0, Collide = 2 }
-    [Flags] public enum CollisionFlags { None = 0, Below = 4 }
+    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Below = 4 }
 
     /// <summary>A layer mask: bit n stands for layer n.</summary>
     [Serializable]
@@ -105,7 +105,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A character controller: Move moves its transform, with no collision against other colliders.
+    /// A character controller: Move moves its transform; like Unity's, it does not walk into a solid
+    /// collider (not a trigger, not a rigidbody's, not its own hierarchy's) that it was not already in.
     /// There is no gravity solver and no ground probe, so the ground is where the controller last
     /// stood: while grounded, each Move takes the current height as the floor; an upward move
     /// leaves the floor (isGrounded false); a downward move never takes it below the floor, and
@@ -151,10 +152,12 @@ namespace UnityEngine
             var target = pos + motion;
             if (motion.y < 0f && target.y < _floorY) target.y = Math.Max(target.y, Math.Min(_floorY, pos.y));
             _grounded = target.y <= _floorY + 1e-5f;
+            bool blocked = PhysicsWorld.Blocks(this, pos, target);
+            if (blocked) { target.x = pos.x; target.z = pos.z; }
             transform.position = target;
             float dt = Time.deltaTime;
             _velocity = dt > 0f ? (target - pos) / dt : Vector3.zero;
-            _flags = _grounded ? CollisionFlags.Below : CollisionFlags.None;
+            _flags = (_grounded ? CollisionFlags.Below : CollisionFlags.None) | (blocked ? CollisionFlags.Sides : CollisionFlags.None);
             return _flags;
         }
     }
@@ -245,6 +248,27 @@ namespace UnityEngine
             Colliders.Clear();
             Bodies.Clear();
             Overlaps.Clear();
+        }
+
+        /// <summary>Whether moving the controller from one position to another enters a solid collider it was not in.</summary>
+        internal static bool Blocks(CharacterController cc, Vector3 from, Vector3 to)
+        {
+            var box = cc.WorldBounds();
+            var start = new Bounds(box.center - cc.transform.position + from, box.size);
+            var end = new Bounds(box.center - cc.transform.position + to, box.size);
+            foreach (var c in Colliders)
+            {
+                if (!c.IsLive || c.isTrigger || c.attachedRigidbody != null || Under(c.transform, cc.transform)) continue;
+                var b = c.WorldBounds();
+                if (b.Intersects(end) && !b.Intersects(start)) return true;
+            }
+            return false;
+        }
+
+        static bool Under(Transform t, Transform parent)
+        {
+            for (; t != null; t = t.parent) if (t == parent) return true;
+            return false;
         }
 
         // ---- Boxes and rays

@@ -152,13 +152,14 @@ namespace Game.Tests
             var notice = Field<Text>(NotificationController.instance, "notificationText");
             var junks = Field<List<StorableObject>>(sale, "houseJunks");
             var lockedDoor = Field<List<GameObject>>(sale, "lockedDoors")[0];
-            Assert.True(lockedDoor.activeInHierarchy && lockedDoor.GetComponent<BoxCollider>().enabled && !lockedDoor.GetComponent<BoxCollider>().isTrigger);
             Assert.NotEmpty(junks);
             Assert.All(junks, j => Assert.False(j.gameObject.activeSelf));
 
             Tap(KeyCode.E);
             Assert.Equal("Not enough money.", notice.text);
             Assert.Equal(750f, Data.money);
+            Walk(KeyCode.S, 2f);
+            Assert.True(player.transform.position.z > lockedDoor.transform.position.z, "the locked door keeps the player out");
 
             Data.money = 20000f;
             Tap(KeyCode.E);
@@ -173,7 +174,16 @@ namespace Game.Tests
 
             Tap(KeyCode.E);
             Assert.Equal(5000f, Data.money);
+            Walk(KeyCode.S, 2f);
+            Assert.True(player.transform.position.z < lockedDoor.transform.position.z, "a bought house lets the player in");
             Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        static void Walk(KeyCode key, float seconds)
+        {
+            Input.Press(key);
+            EngineLoop.RunSeconds(seconds);
+            Input.Release(key);
         }
 
         [Fact]
