@@ -578,8 +578,9 @@ public class StorableObject : MonoBehaviour
         if (other.CompareTag("Storage")) {
             if (!isHide()) {
                 // A hidden object is inside another container. It is saved and registered on every
-                // entry.
-                _itemData.state = ItemState.InStorage;
+                // entry. An item on sale stays on sale.
+                if (_itemData.state != ItemState.Stored)
+                    _itemData.state = ItemState.InStorage;
             }
             else {
                 _itemData.state = ItemState.InContainer;
