@@ -90,7 +90,8 @@ namespace Example
             }
 
             // An item: body and collider, its bounds renderer, and a compartment (a container that fills it while the unit
-            // is generated, and the storage that holds it afterwards) for each storage, behind a drawer each or one door.
+            // is generated, and the storage that holds it afterwards) for each storage, behind a drawer each or one door; a box's
+            // compartment has no door and no storage, and its container takes what is dropped in with E.
             GameObject MakeItem(string name, StorableObjectData data, Vector3 size, int storages = 0, string opener = null)
             {
                 var go = MakeItemBody(name, prefabs.transform, size, out var bounds);
@@ -108,6 +109,13 @@ namespace Example
                     var volume = Make("Volume", container.transform, typeof(MeshRenderer));
                     volume.transform.localScale = inner;
                     dynamicContainers.Add(container.GetComponent<DynamicContainer>().Set("rend", volume.GetComponent<MeshRenderer>()));
+                    if (string.IsNullOrEmpty(opener))
+                    {
+                        var trigger = container.AddComponent<BoxCollider>();
+                        trigger.size = inner;
+                        trigger.isTrigger = true;
+                        continue;
+                    }
 
                     var holder = go.transform;
                     if (opener == "Drawer")

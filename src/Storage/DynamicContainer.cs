@@ -93,6 +93,8 @@ namespace Storage
 
         private void OnTriggerEnter(Collider other)
         {
+            if (other.TryGetComponent(out StorableObject storableObject))
+                _triggeredObject = storableObject;
         }
 
         private void OnTriggerExit(Collider other)
