@@ -1,6 +1,7 @@
 // Items in the world: the tools in the player's hand and their manager, the hover card, the key prompts on the items, the
 // twin-door cupboard, the home's personal storage area and the catcher of items that fall out of the world.
 using System.Collections.Generic;
+using System.Linq;
 using Cinemachine;
 using ScriptableObjects;
 using Storage;
@@ -76,12 +77,15 @@ namespace Example
             foreach (var field in new[] { "nameText", "rarityText", "descriptionText", "typeText", "conditionText", "basePriceText" })
                 hover.Set(field, Make(field, panel.transform, typeof(Text)).GetComponent<Text>());
 
-            // The catalogue's general list holds the cupboard with twin doors, so the personal storage can spawn it back.
+            // The catalogue's general list holds the cupboard with twin doors, so the personal storage can spawn it back; the
+            // second zone's list holds it too, so the units hold it.
             var holder = Field<StorableObjectHolder>(Object.FindObjectOfType<PersonalStorage>(true), "storableObjectHolder");
             var cupboardData = DataAssets.Load<StorableObjectData>("Cupboard");
             var cupboard = MakeCupboard(prefabs.transform, cupboardData, new Vector3(1f, 1.6f, 0.5f));
             Field<List<GameObject>>(holder, "storableObjects").Add(cupboard);
             Field<List<StorableObjectData>>(holder, "storableObjectDataContainer").Add(cupboardData);
+            Field<List<GameObject>>(holder, "zone2Objects").Add(cupboard);
+            Field<List<StorableObjectData>>(holder, "zone2ObjectDataContainer").Add(cupboardData);
 
             // The key prompts: the mouse picks an item up, E opens a drawer or door, sells junk and uses a box.
             var items = new List<GameObject>(holder.GetAllStorableObjects());
@@ -89,7 +93,7 @@ namespace Example
                 items.AddRange(holder.GetObjectsForZone(zone));
             items.AddRange(holder.GetAllBoxes());
             items.AddRange(holder.GetJunkObjects());
-            foreach (var item in items)
+            foreach (var item in items.Distinct())
             {
                 var info = item.AddComponent<InteractInfo>();
                 if (item.GetComponent<Junk>()) info.Set("key", KeyCode.E).Set("info", "to sell");
