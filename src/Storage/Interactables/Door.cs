@@ -58,6 +58,7 @@ namespace Storage.Interactables
             transform.DOKill();
             transform.localEulerAngles = _defaultRotation;
             _isInteractable = true;
+            _isOpen = false;
             _storableObject.DoorClosed();
         }
     }

@@ -60,6 +60,7 @@ namespace Storage.Interactables
             transform.DOKill();
             transform.localPosition = _defaultPosition;
             _isInteractable = true;
+            _isOpen = false;
             DoorClosed();
         }
 
