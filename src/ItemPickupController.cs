@@ -149,12 +149,13 @@ public class ItemPickupController : MonoBehaviour
                 if (raycastHit.transform.TryGetComponent(out objectGrabbable))
                 {
                     playerController.objectGrab = objectGrabbable.Grab(objectGrabPointTransform, this);
-                    // A failed grab on a stored item clears the reference so the next click does
-                    // not count as a drop.
-                    if (!playerController.objectGrab && objectGrabbable.StorableObject.ItemData.state == ItemState.Stored)
+                    // A failed grab clears the reference so the next click does not count as a
+                    // drop; an item on sale says so.
+                    if (!playerController.objectGrab)
                     {
+                        if (objectGrabbable.StorableObject.ItemData.state == ItemState.Stored)
+                            NotificationController.instance.SetNotification("OnSaleWarning");
                         objectGrabbable = null;
-                        NotificationController.instance.SetNotification("OnSaleWarning");
                     }
                 }
                 else 
@@ -209,22 +210,23 @@ public class ItemPickupController : MonoBehaviour
         float pickUpRange = 3.5f;
         if (Physics.Raycast(playerCameraTransform.position, playerCameraTransform.forward, out RaycastHit raycastHit, 
                 pickUpRange,
-                pickUpLayerMask) && raycastHit.transform.TryGetComponent(out objectGrabbable))
+                pickUpLayerMask) && raycastHit.transform.TryGetComponent(out ObjectGrabbable quickSold))
         {
             Managers.SaveManager.Instance.GetGameData().quickSellCount--;
             // With skill slot 9 the price gains a percentage: base 200 at 15 becomes 200 + 2 × 15
             // = 230.
-            float price = objectGrabbable.GetBaseValue();
+            float price = quickSold.GetBaseValue();
             
             if (Managers.SaveManager.Instance.GetGameData().charackterSkills[9])
             {
-                price = objectGrabbable.GetBaseValue() + (price/100f)*SkillManager.Instance.characterUpgradesData.valueablePersonProfit;
+                price = quickSold.GetBaseValue() + (price/100f)*SkillManager.Instance.characterUpgradesData.valueablePersonProfit;
             }
             
             Managers.MoneyManager.Instance.MoneyIncrease(price);
-            objectGrabbable.HideInfo();
-            objectGrabbable.StorableObject.DestroyObject();
-            objectGrabbable = null;
+            quickSold.HideInfo();
+            quickSold.StorableObject.DestroyObject();
+            if (quickSold == objectGrabbable)
+                objectGrabbable = null;
         }
     }
 
