@@ -44,8 +44,8 @@ public class BasicStorage : MonoBehaviour
 
     public bool AddObject(StorableObject storableObject)
     {
-        // A container never holds the object that carries it.
-        if (storableObject == _parentStorableObject)
+        // A container never holds the object that carries it, nor the one that holds its carrier.
+        if (storableObject == _parentStorableObject || storableObject.DoesContainObject(_parentStorableObject))
         {
             return false;
         }
