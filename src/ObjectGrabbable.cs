@@ -80,12 +80,16 @@ public class ObjectGrabbable : MonoBehaviour
     }
 
     /// <summary>
-    /// The price shows only once the item is scanned.
+    /// The price shows only once the item is scanned; an item on a yard sale slot, not yet bought,
+    /// shows the slot's asking price.
     /// </summary>
     public void ShowInfo()
     {
         var item = _storableObject.ItemData;
-        var price = item.isScanned
+        var slot = GetComponentInParent<YardSale.YardSaleSlot>();
+        var price = slot && _storableObject.IsLocked()
+            ? slot.Price.ToString("F0")
+            : item.isScanned
             ? CustomerRateController.Instance.GetPrice(item.basePrice, item.situationType).ToString()
             : "???";
 

@@ -193,6 +193,8 @@ namespace YardSale
             // Spawned one unit above the spawn point.
             _npc = ObjectPooler.instance.SpawnFromPool(npcTag, npcSpawnPoint.position + Vector3.up);
             _npc.transform.rotation = npcSpawnPoint.rotation;
+            // A seller hit like any pedestrian goes back to its own pool.
+            _npc.GetComponent<NpcController>()._tag = npcTag;
         }
     }
 }

@@ -18,6 +18,8 @@ namespace YardSale
 
         public StoringPriority StoringPriority => storingPriority;
 
+        public float Price => _price;
+
         public void Init(SellerData sellerData)
         {
             _sellerData = sellerData;
@@ -46,6 +48,16 @@ namespace YardSale
 
             MoneyManager.Instance.MoneyDiscount(_price);
             storableObject.ObjectPurchased();
+
+            var expData = LevelManager.instance.expData;
+            float exp = storableObject.ItemData.rarity switch
+            {
+                Rarity.Rare => expData.yardSaleRareExp,
+                Rarity.Epic => expData.yardSaleEpicExp,
+                Rarity.Legendary => expData.yardSaleLegandaryExp,
+                _ => expData.yardSaleCommonExp
+            };
+            LevelManager.instance.ExpEarned("Bought" + storableObject.ItemData.rarity + "Item", exp);
 
             return true;
         }
