@@ -35,14 +35,14 @@ namespace Game.Tests
         }
 
         /// <summary>Turns the object's front (+z) to the view and moves it so that the view's ray meets the collider's centre (the object's own by default).</summary>
-        static void InView(Component target, Collider aimAt = null, float distance = 1.5f)
+        internal static void InView(Component target, Collider aimAt = null, float distance = 1.5f)
         {
             var eye = Camera.main.transform;
             target.transform.rotation = Quaternion.LookRotation(-eye.forward);
             target.transform.position += eye.position + eye.forward * distance - (aimAt ?? target.GetComponent<Collider>()).bounds.center;
         }
 
-        static void Tap(KeyCode key, float hold = 0f)
+        internal static void Tap(KeyCode key, float hold = 0f)
         {
             Input.Press(key);
             EngineLoop.Run(1);
@@ -51,9 +51,9 @@ namespace Game.Tests
             EngineLoop.Run(1);
         }
 
-        static ObjectGrabbable Held => Scenes.Field<ObjectGrabbable>(Find<ItemPickupController>(), "objectGrabbable");
+        internal static ObjectGrabbable Held => Scenes.Field<ObjectGrabbable>(Find<ItemPickupController>(), "objectGrabbable");
         static string Notice => Scenes.Field<Text>(NotificationController.instance, "notificationText").text;
-        static Text Card(string field) => Scenes.Field<Text>(HoverInfoController.instance, field);
+        internal static Text Card(string field) => Scenes.Field<Text>(HoverInfoController.instance, field);
         static GameObject CardPanel => Scenes.Field<GameObject>(HoverInfoController.instance, "panel");
         static string ScannerText => Scenes.Field<TextMeshProUGUI>(Find<PriceScannerController>(), "scannerText").text;
         static string Price(StorableObject item) => CustomerRateController.Instance.GetPrice(item.ItemData.basePrice, item.ItemData.situationType).ToString();
@@ -140,6 +140,74 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFurnitureShutInAWardrobeHasItsDrawerShutWithItAndTheWardrobeOpensAndShutsAgain()
+        {
+            Spawn();
+            var dresser = NewItem("Dresser");
+            InView(dresser, Opener(dresser).GetComponent<Collider>());
+            Tap(KeyCode.E);
+            EngineLoop.RunSeconds(0.6f);
+            Assert.True(Opener(dresser).IsOpen);
+            dresser.transform.position += Vector3.right * 10f;
+
+            var wardrobe = NewItem("Wardrobe");
+            InView(wardrobe, Opener(wardrobe).GetComponent<Collider>(), 2.5f);
+            Tap(KeyCode.E);
+            EngineLoop.RunSeconds(0.6f);
+            dresser.transform.rotation = wardrobe.transform.rotation;
+            dresser.transform.position = wardrobe.transform.position + Vector3.up * 0.1f;
+            EngineLoop.Run(2);
+            Assert.True(wardrobe.DoesContainObject(dresser));
+
+            Tap(KeyCode.E);
+            EngineLoop.RunSeconds(0.6f);
+            Assert.True(dresser.isHide());
+            Assert.False(Opener(dresser).IsOpen);
+            for (int i = 0; i < 2; i++)
+            {
+                Tap(KeyCode.E);
+                EngineLoop.RunSeconds(0.6f);
+            }
+            Assert.True(dresser.isHide());
+            Assert.False(dresser.DoesContainObject(wardrobe));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ABoxsItemsLieFreeInItAndEStoresAnItemDroppedIntoIt()
+        {
+            Random.InitState(4);
+            LoadGame();
+            Assert.True(EngineLoop.RunUntil(() => StorageManager.Instance.GetStorageDatas().Count == Scenes.StorageUnits.Length, 30f));
+            var packed = Object.FindObjectsOfType<DynamicContainer>()
+                .Where(c => c.GetComponentInParent<StorableObject>().ItemData.itemType == ItemType.Box)
+                .SelectMany(c => Scenes.Field<List<StorableObject>>(c, "_storedObjects")).ToList();
+            Assert.NotEmpty(packed);
+            Assert.All(packed, item => Assert.False(item.isHide() || item.IsLocked()));
+            InView(packed[0]);
+            Tap(KeyCode.Mouse0);
+            Assert.Same(packed[0].GetComponent<ObjectGrabbable>(), Held);
+
+            var box = NewItem("CardboardBox");
+            var radio = NewItem("Radio");
+            radio.transform.position = box.transform.position + Vector3.up * 0.1f;
+            EngineLoop.Run(2);
+            Tap(KeyCode.E);
+            Assert.True(radio.isHide());
+            Assert.False(box.IsEmpty());
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void AUnitCanHoldTheCupboard()
+        {
+            Random.InitState(4);
+            LoadGame();
+            Assert.True(EngineLoop.RunUntil(() => StorageManager.Instance.GetStorageDatas().Count == Scenes.StorageUnits.Length, 30f));
+            Assert.Contains(Object.FindObjectsOfType<StorageController>(), unit => Helpers.GetLoadDatas(unit.GetSaveText()).Any(l => l.prefabName == "Cupboard"));
+        }
+
+        [Fact]
         public void EOnJunkSellsItForItsValueAndExperience()
         {
             Spawn();
@@ -212,6 +280,23 @@ namespace Game.Tests
             Tap(KeyCode.E);
             Assert.False(inside.isHide());
             Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void AnItemOnSaleStaysOnSaleWhenTheGameLoads()
+        {
+            Spawn();
+            var tv = NewItem("Television");
+            tv.transform.position = Scenes.PersonalStorageArea.center - new Vector3(0f, 1f, 0f);
+            EngineLoop.Run(2);
+            tv.ItemData.state = ItemState.Stored; // listed on the web shop
+            SaveManager.Instance.SavePosAndRotOfItems();
+
+            DataAssets.Clear();
+            Spawn();
+            EngineLoop.Run(2);
+            Assert.Equal(ItemState.Stored, Assert.Single(PersonalStorage.Instance._storableObjects).ItemData.state);
+            Assert.Equal(ItemState.Stored, Assert.Single(Data.items).state);
         }
 
         [Fact]
@@ -370,6 +455,25 @@ namespace Game.Tests
             Assert.True(vase == null);
             Assert.Equal(money + 240f, Data.money);
             Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void QWithANonItemInViewLeavesTheHeldItemInHand()
+        {
+            Spawn();
+            Data.quickSellCount = 1;
+            float money = Data.money;
+            var radio = NewItem("Radio");
+            InView(radio);
+            Tap(KeyCode.Mouse0);
+            InView(Find<Bed>(), null, 1f);
+            Tap(KeyCode.Q);
+            Assert.Same(radio.GetComponent<ObjectGrabbable>(), Held);
+            Assert.Equal((money, 1), (Data.money, Data.quickSellCount));
+
+            Tap(KeyCode.Mouse0);
+            Assert.Null(Held);
+            Assert.Null(Scenes.Field<Transform>(radio.GetComponent<ObjectGrabbable>(), "_objectGrabPointTransform"));
         }
 
         [Theory]

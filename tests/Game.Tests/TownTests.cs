@@ -47,7 +47,7 @@ namespace Game.Tests
                 return npc;
             }
 
-            static void Hit(GameObject npc, bool byCar, float speed)
+            internal static void Hit(GameObject npc, bool byCar, float speed)
             {
                 var hitter = new GameObject(byCar ? "Car" : "ThrownItem", typeof(BoxCollider), typeof(Rigidbody));
                 hitter.transform.position = npc.transform.position + Vector3.up;
@@ -303,6 +303,56 @@ namespace Game.Tests
                 Assert.True(item.IsLocked());
                 Assert.Equal(10f, MoneyManager.Instance.GetMoney());
                 Assert.Equal("Not enough money.", Field<Text>(NotificationController.instance, "notificationText").text);
+            }
+
+            [Fact]
+            public void TheCardShowsASlotsAskingPriceAndAClickWithoutTheMoneyLeavesTheHandFree()
+            {
+                Random.InitState(3);
+                LoadGame();
+                EngineLoop.Run(2);
+                SaveManager.Instance.GetGameData().money = 0f;
+                var slot = Slots.First(s => ItemOn(s) != null);
+
+                ItemsTests.InView(ItemOn(slot));
+                EngineLoop.RunSeconds(0.6f);
+                Assert.Contains("$" + Field<float>(slot, "_price").ToString("F0") + "<", ItemsTests.Card("basePriceText").text);
+
+                ItemsTests.Tap(KeyCode.Mouse0);
+                Assert.Equal("Not enough money.", Field<Text>(NotificationController.instance, "notificationText").text);
+                Assert.Null(ItemsTests.Held);
+            }
+
+            [Theory]
+            [InlineData(Rarity.Common, 2f)]
+            [InlineData(Rarity.Rare, 5f)]
+            [InlineData(Rarity.Epic, 8f)]
+            [InlineData(Rarity.Legendary, 8f)]
+            public void ABoughtItemGivesTheYardSaleExpOfItsRarity(Rarity rarity, float exp)
+            {
+                LoadGame();
+                UseItems(("Vase", 0.5f, 0.5f, StoringPriority.Second, rarity));
+                EngineLoop.Run(2);
+
+                Assert.True(Grab(ItemOn(Slots[0])));
+                EngineLoop.Run(2);
+
+                Assert.Equal(exp, SaveManager.Instance.GetGameData().currentExp);
+            }
+
+            [Fact]
+            public void AHitSellerGoesBackToItsPool()
+            {
+                LoadGame();
+                EngineLoop.Run(2);
+                var seller = YardSale.Npc;
+
+                PedestrianTests.Hit(seller, true, 20f);
+                EngineLoop.RunSeconds(5f);
+
+                Assert.Empty(EngineLoop.Exceptions);
+                Assert.False(seller.activeSelf);
+                Assert.Contains(PedestrianTags, tag => ObjectPooler.instance.poolDictionary[tag].Contains(seller));
             }
 
             [Theory]
