@@ -51,6 +51,10 @@ namespace Example
             amount.contentType = InputField.ContentType.DecimalNumber;
             bank.Set("bankPage", form).Set("inputText", amount).Set("getLoanButton", Make("GetLoanButton", form.transform, typeof(Image)).AddComponent<Button>())
                 .Set("backGround", Make("BackGround", bank.transform));
+            // The pay buttons live on the page that shows only while a loan is active.
+            var loan = Make("LoanPage", bank.transform);
+            bank.Set("loanPage", loan).Set("payButton", Make("PayButton", loan.transform, typeof(Image)).AddComponent<Button>())
+                .Set("payAllButton", Make("PayAllButton", loan.transform, typeof(Image)).AddComponent<Button>());
             Placeholders.Fill(bank.gameObject);
             Click(bank, "getLoanButton", "GetLoan");
             Click(bank, "payButton", "PayWeeklyLoan");

@@ -35,6 +35,13 @@ namespace Game.Tests
             EngineLoop.Exceptions.Clear();
         }
 
+        /// <summary>Gives every unit the same auction hours, so a test's units are open together whatever the draw.</summary>
+        protected static void OneWindowForAll()
+        {
+            foreach (var plan in StorageAuctionPlanner.Instance.GetPlans()) plan._time = new Vector2(9f, 15f);
+            StorageAuctionPlanner.Instance.LevelPlanCheck();
+        }
+
         /// <summary>Runs the day clock, a game minute a frame, into the unit's auction hours.</summary>
         protected static void RunClockToItsHours(int id)
         {
@@ -170,6 +177,7 @@ namespace Game.Tests
         public void QuickBuyPaysTheFullValueOnceStopsTheRoundsAndIsOfferedAgainOnTheNextPage()
         {
             LoadGameAndGenerate();
+            OneWindowForAll();
             Data.tradeSkills[(int)TradeSkillProperties.QuickBuy] = true;
             OpenRow(1, 0);
             Assert.Equal("Quick Buy".Localize() + " : $500", Scenes.Field<Text>(_page, "quickBuyText").text);
@@ -431,6 +439,7 @@ namespace Game.Tests
         public void EOpensALiveAuctionOnlyInTheUnitsHoursAndAnOpenZone()
         {
             LoadGameAndGenerate();
+            OneWindowForAll();
             FaceTheBidStarter(1);
             PressE();
             Assert.False(BidCanvas.activeSelf);

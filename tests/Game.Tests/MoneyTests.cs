@@ -26,6 +26,7 @@ namespace Game.Tests
             ComputerButton("BankButton").onClick.Invoke();
             EngineLoop.RunSeconds(0.6f);
             Assert.True(Field<GameObject>(bank, "bankPage").activeSelf);
+            Assert.False(Field<Button>(bank, "payAllButton").gameObject.activeInHierarchy);
 
             TypeLoan(bank, "1000");
             Assert.True(Field<Button>(bank, "getLoanButton").interactable);
