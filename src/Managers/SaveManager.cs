@@ -386,8 +386,8 @@ namespace Managers
 
         /// <summary>
         /// Matches the car's own record: one in the cars list is marked unpurchased and the call
-        /// returns true; one in ownedVehicles is removed and the call returns false. Returning right after Remove keeps
-        /// the loop from going on over a changed list.
+        /// returns true; one in ownedVehicles is removed and the call returns false. Returning
+        /// right after Remove keeps the loop from going on over a changed list.
         /// </summary>
         public bool RemoveCar(Item itemData)
         {
