@@ -61,6 +61,8 @@ public class DemoManager : MonoBehaviour
     public void DemoDone()
     {
         canvas.SetActive(true);
+        // With the HUD hidden neither the tablet nor the pause menu opens over the end screen.
+        MainCanvasManager.Instance.HideHud();
         PlayerController.instance.Sleep();
         // Frees the cursor so the end-screen buttons can be clicked.
         Cursor.lockState = CursorLockMode.Confined;

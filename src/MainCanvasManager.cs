@@ -104,6 +104,15 @@ public class MainCanvasManager : MonoBehaviour
         return hudPanel.activeSelf;
     }
 
+    /// <summary>
+    /// A screen that ends play, such as the demo's end screen, replaces the HUD for good.
+    /// </summary>
+    public void HideHud()
+    {
+        HideKeyInfo();
+        hudPanel.SetActive(false);
+    }
+
     public void ShowSaveAnim()
     {
         CancelInvoke(nameof(HideSaveAnim));

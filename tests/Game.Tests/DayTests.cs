@@ -230,6 +230,10 @@ namespace Game.Tests
             DataAssets.Clear();
             StartGame();
             Assert.Equal(ended, EndScreen.activeSelf);
+            // Neither the tablet nor the pause menu opens over the end screen and frees the player.
+            Tap(KeyCode.Tab);
+            Tap(KeyCode.Escape);
+            Assert.Equal(1f, Time.timeScale);
 
             var player = PlayerController.instance.transform;
             var before = player.position;
