@@ -32,7 +32,7 @@ namespace Example
             var tutorial = AddManager<TutorialManagerScript>().Set("gameData", GameData).Set("tutorialItems", tutorialItems);
             // The steps the player reads and passes with a button: no script advances them.
             foreach (int step in new[] { 1, 2, 8, 10, 12, 15, 19, 21 })
-                Make("NextButton", tutorialItems[step].tutorialObject.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(tutorial, "ChangeCurrentTutorialProgress");
+                GameButton("NextButton", tutorialItems[step].tutorialObject.transform).onClick.AddPersistentListener(tutorial, "ChangeCurrentTutorialProgress");
             var skills = AddManager<SkillManager>().Set("gameData", GameData);
             skills.characterUpgradesData = DataAssets.Load<CharacterUpgradesData>("CharacterUpgradesData");
             skills.tradeUpgradesData = DataAssets.Load<TradeUpgradesData>("TradeUpgradesData");
@@ -49,30 +49,30 @@ namespace Example
             var form = Make("BankForm", bank.transform);
             var amount = Make("InputText", form.transform, typeof(Image)).AddComponent<InputField>();
             amount.contentType = InputField.ContentType.DecimalNumber;
-            bank.Set("bankPage", form).Set("inputText", amount).Set("getLoanButton", Make("GetLoanButton", form.transform, typeof(Image)).AddComponent<Button>())
+            bank.Set("bankPage", form).Set("inputText", amount).Set("getLoanButton", GameButton("GetLoanButton", form.transform))
                 .Set("backGround", Make("BackGround", bank.transform));
             // The pay buttons live on the page that shows only while a loan is active.
             var loan = Make("LoanPage", bank.transform);
-            bank.Set("loanPage", loan).Set("payButton", Make("PayButton", loan.transform, typeof(Image)).AddComponent<Button>())
-                .Set("payAllButton", Make("PayAllButton", loan.transform, typeof(Image)).AddComponent<Button>());
+            bank.Set("loanPage", loan).Set("payButton", GameButton("PayButton", loan.transform))
+                .Set("payAllButton", GameButton("PayAllButton", loan.transform));
             Placeholders.Fill(bank.gameObject);
             Click(bank, "getLoanButton", "GetLoan");
             Click(bank, "payButton", "PayWeeklyLoan");
             Click(bank, "payAllButton", "PayAllLoan");
             amount.onValueChanged.AddPersistentListener(bank, "BankInputChanges");
-            Make("MinButton", form.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(bank, "GetMinLoan");
-            Make("MaxButton", form.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(bank, "GetMaxLoan");
-            Make("CloseButton", Field<GameObject>(bank, "backGround").transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(bank, "Close");
+            GameButton("MinButton", form.transform).onClick.AddPersistentListener(bank, "GetMinLoan");
+            GameButton("MaxButton", form.transform).onClick.AddPersistentListener(bank, "GetMaxLoan");
+            GameButton("CloseButton", Field<GameObject>(bank, "backGround").transform).onClick.AddPersistentListener(bank, "Close");
             // The bank starts closed; the computer's bank button opens it with its limits.
             foreach (var page in new[] { "backGround", "loadingPage", "bankPage", "loanPage" }) Field<GameObject>(bank, page).SetActive(false);
-            Make("BankButton", ComputerCanvas.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(bank, "Refresh");
+            GameButton("BankButton", ComputerCanvas.transform).onClick.AddPersistentListener(bank, "Refresh");
             AddManager<BankManager>().Set("gameData", GameData).Set("bankUiController", bank);
 
             var tools = Make("ToolsPage", ComputerCanvas.transform).AddComponent<ToolsUpgradePageController>()
                 .Set("toolsData", DataAssets.Load<ToolsData>("ToolsData")).Set("gameData", GameData);
             Placeholders.Fill(tools.gameObject);
-            Make("CloseButton", tools.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(tools, "ClosePage");
-            Make("ToolsButton", ComputerCanvas.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(tools.gameObject, "SetActive", true);
+            GameButton("CloseButton", tools.transform).onClick.AddPersistentListener(tools, "ClosePage");
+            GameButton("ToolsButton", ComputerCanvas.transform).onClick.AddPersistentListener(tools.gameObject, "SetActive", true);
             Click(tools, "repairToolUpgradeButton", "UpgradeRepair");
             Click(tools, "scannerToolUpgradeButton", "UpgradeScanner");
 
@@ -81,9 +81,9 @@ namespace Example
             skills.Set("skillData", skillData);
             var skillsPage = Make("SkillsPage", ComputerCanvas.transform);
             for (int i = 0; i < skillData.characterSkills.Count; i++)
-                Make(skillData.characterSkills[i].skillName, skillsPage.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(skills, "BuyCharacterSkill", i);
+                GameButton(skillData.characterSkills[i].skillName, skillsPage.transform).onClick.AddPersistentListener(skills, "BuyCharacterSkill", i);
             for (int i = 0; i < skillData.tradeSkills.Count; i++)
-                Make(skillData.tradeSkills[i].skillName, skillsPage.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(skills, "BuyTradeSkill", i);
+                GameButton(skillData.tradeSkills[i].skillName, skillsPage.transform).onClick.AddPersistentListener(skills, "BuyTradeSkill", i);
         }
 
         /// <summary>The value of a serialized field.</summary>

@@ -84,7 +84,7 @@ namespace Example
             messagePage.gameObject.SetActive(false);
 
             site.Set("itemPageController", itemPage).Set("editePageController", editPage).Set("messagePageController", messagePage);
-            Make("ItemsButton", site.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(site, "ItemListPage");
+            GameButton("ItemsButton", site.transform).onClick.AddPersistentListener(site, "ItemListPage");
         }
     }
 }
