@@ -23,7 +23,7 @@ public class MainMenu : MonoBehaviour
     /// </summary>
     public void Continue()
     {
-        Managers.SaveManager.Instance.SaveSettings();
+        Managers.SaveManager.Instance.WriteData();
         SceneManager.LoadScene(1);
     }
 }

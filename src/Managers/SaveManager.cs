@@ -197,9 +197,7 @@ namespace Managers
 
             gameData.demoDayCount = 0;
 
-            string data = EncryptDecrypt(JsonUtility.ToJson(gameData));
-            File.WriteAllText(Application.persistentDataPath +
-                                      Path.DirectorySeparatorChar + "GameData.txt", data);
+            WriteData();
         }
 
         public void SavePosAndRotOfItems()
@@ -290,17 +288,15 @@ namespace Managers
                 gameData.SaveStorages();
             }
 
-            string data = EncryptDecrypt(JsonUtility.ToJson(gameData));
-            File.WriteAllText(Application.persistentDataPath +
-                                      Path.DirectorySeparatorChar + "GameData.txt", data);
+            WriteData();
         } 
 
         /// <summary>
-        /// The main menu's save: gameData as it was loaded, with the settings changed in the menu,
-        /// which the game scene would otherwise read the file over. The menu holds no items or
-        /// storages, so none are gathered.
+        /// Writes gameData to the save file as it stands: the end of every save, and the main
+        /// menu's save of the settings changed there, which the game scene would otherwise read the
+        /// file over (the menu holds no items or storages to gather).
         /// </summary>
-        public void SaveSettings()
+        public void WriteData()
         {
             string data = EncryptDecrypt(JsonUtility.ToJson(gameData));
             File.WriteAllText(Application.persistentDataPath +
