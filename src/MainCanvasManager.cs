@@ -83,8 +83,7 @@ public class MainCanvasManager : MonoBehaviour
         }
         else if (hudPanel.activeSelf)
         {
-            HideKeyInfo();
-            hudPanel.SetActive(false);
+            HideHud();
             pauseMenu.SetActive(true);
             Time.timeScale = 0;
             UnlockCursor();
