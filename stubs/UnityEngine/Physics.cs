@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
     public enum QueryTriggerInteraction { UseGlobal = 0, Collide = 2 }
-    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Below = 4 }
+    [Flags] public enum CollisionFlags { None = 0, Below = 4 }
 
     /// <summary>A layer mask: bit n stands for layer n.</summary>
     [Serializable]
@@ -152,12 +152,11 @@ namespace UnityEngine
             var target = pos + motion;
             if (motion.y < 0f && target.y < _floorY) target.y = Math.Max(target.y, Math.Min(_floorY, pos.y));
             _grounded = target.y <= _floorY + 1e-5f;
-            bool blocked = PhysicsWorld.Blocks(this, pos, target);
-            if (blocked) { target.x = pos.x; target.z = pos.z; }
+            if (PhysicsWorld.Blocks(this, pos, target)) { target.x = pos.x; target.z = pos.z; }
             transform.position = target;
             float dt = Time.deltaTime;
             _velocity = dt > 0f ? (target - pos) / dt : Vector3.zero;
-            _flags = (_grounded ? CollisionFlags.Below : CollisionFlags.None) | (blocked ? CollisionFlags.Sides : CollisionFlags.None);
+            _flags = _grounded ? CollisionFlags.Below : CollisionFlags.None;
             return _flags;
         }
     }
@@ -258,9 +257,9 @@ namespace UnityEngine
             var end = new Bounds(box.center - cc.transform.position + to, box.size);
             foreach (var c in Colliders)
             {
-                if (!c.IsLive || c.isTrigger || c.attachedRigidbody != null || Under(c.transform, cc.transform)) continue;
+                if (!c.IsLive || c.isTrigger) continue;
                 var b = c.WorldBounds();
-                if (b.Intersects(end) && !b.Intersects(start)) return true;
+                if (b.Intersects(end) && !b.Intersects(start) && c.attachedRigidbody == null && !Under(c.transform, cc.transform)) return true;
             }
             return false;
         }
