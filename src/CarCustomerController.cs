@@ -243,7 +243,7 @@ public class CarCustomerController : MonoBehaviour
         }
         else
         {
-            haggleCount--;
+            if (haggleCount > 0) haggleCount--;
 
             // On the last haggle, any offer up to maxPriceForItem is accepted.
             if (maxPriceForItem >= offer && haggleCount == 0)

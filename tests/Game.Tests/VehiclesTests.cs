@@ -236,6 +236,23 @@ namespace Game.Tests
             Assert.False(Data.cars[0].isPurchased);
         }
 
+        [Fact]
+        public void ABuyerOutOfRoundsWalksAwayInsteadOfPayingAnyPrice()
+        {
+            Random.InitState(5);
+            ListCarZero("1000");
+            Find<CarCustomerController>().Set("possibilities", new List<float> { 100f, 100f, 100f });
+            float money = Data.money;
+            WaitForBuyer().Haggle();
+            var buttons = Object.FindObjectOfType<CarSaleMessagePageController>(true).transform.Find("HaggleButtons").gameObject;
+            // 970 is above the buyer's top step, so each counter only spends a round.
+            for (int i = 0; i < 6 && buttons.activeSelf; i++) Offer(970f);
+
+            Assert.False(buttons.activeSelf);
+            Assert.Equal(money, Data.money);
+            Assert.True(Data.cars[0].isPurchased);
+        }
+
         static Transform FirstPoint => Field<List<Transform>>(Area(0), "npcPoints")[0];
 
         static bool AtFirstPoint(CarSaleNpcController buyer) => Vector3.Distance(buyer.transform.position, FirstPoint.position + Vector3.up) < 0.1f;
