@@ -44,7 +44,7 @@ public class BasicStorage : MonoBehaviour
 
     public bool AddObject(StorableObject storableObject)
     {
-        // A container never holds the object that carries it, nor the one that holds its carrier.
+        // A container never holds the object that carries it, nor one that holds its carrier however deep.
         if (storableObject == _parentStorableObject || storableObject.DoesContainObject(_parentStorableObject))
         {
             return false;
@@ -191,7 +191,7 @@ public class BasicStorage : MonoBehaviour
 
     public bool DoesContainObject(StorableObject storableObject)
     {
-        return _storableObjects.Contains(storableObject);
+        return _storableObjects.Contains(storableObject) || _storableObjects.Exists(x => x && x.DoesContainObject(storableObject));
     }
 
     public int GetStorageIndex()

@@ -174,6 +174,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AStorageRefusesAnObjectThatHoldsItsCarrierTwoLevelsOut()
+        {
+            Spawn();
+            var dresser = NewItem("Dresser");
+            var wardrobe = NewItem("Wardrobe");
+            var cupboard = NewItem("Cupboard");
+            wardrobe.PutInStorage(dresser, 0);
+            cupboard.PutInStorage(wardrobe, 0);
+            Assert.False(Scenes.Field<List<BasicStorage>>(dresser, "basicStorages")[0].AddObject(cupboard));
+        }
+
+        [Fact]
         public void ABoxsItemsLieFreeInItAndEStoresAnItemDroppedIntoIt()
         {
             Random.InitState(4);
