@@ -86,6 +86,13 @@ namespace Example
                 var lockedDoor = Make("LockedDoor", house.transform, typeof(BoxCollider));
                 lockedDoor.transform.localPosition = new Vector3(0f, 1.1f, 1.5f);
                 lockedDoor.GetComponent<BoxCollider>().size = new Vector3(1.2f, 2.2f, 0.1f);
+                // The walls around the bed (blank art), whose front leaves the door the only way in.
+                foreach (var (x, z, width, depth) in new[] { (-1.8f, 1.5f, 2.4f, 0.1f), (1.8f, 1.5f, 2.4f, 0.1f), (0f, -6f, 6.1f, 0.1f), (-3f, -2.25f, 0.1f, 7.6f), (3f, -2.25f, 0.1f, 7.6f) })
+                {
+                    var wall = Make("Wall", house.transform, typeof(BoxCollider));
+                    wall.transform.localPosition = new Vector3(x, 1.5f, z);
+                    wall.GetComponent<BoxCollider>().size = new Vector3(width, 3f, depth);
+                }
                 var unlockedDoor = Make("UnlockedDoor", house.transform);
                 sales.Add(sale.AddComponent<HousePurchasingController>().Set("manager", manager).Set("gameData", GameData)
                     .Set("price", prices[i]).Set("houseIndex", i + 1).Set("collider", sale.GetComponent<BoxCollider>())

@@ -160,6 +160,11 @@ namespace Game.Tests
             Assert.Equal(750f, Data.money);
             Walk(KeyCode.S, 2f);
             Assert.True(player.transform.position.z > lockedDoor.transform.position.z, "the locked door keeps the player out");
+            player.SetPosition(player.transform.position + Vector3.right * 1.5f);
+            Walk(KeyCode.S, 2f);
+            Assert.True(player.transform.position.z > lockedDoor.transform.position.z, "the walls keep the player out");
+            player.SetPosition(player.transform.position - Vector3.right * 1.5f);
+            EngineLoop.Run(1);
 
             Data.money = 20000f;
             Tap(KeyCode.E);
