@@ -16,8 +16,8 @@ namespace Managers
         private static readonly string cilingir = "4672037";
 
         /// <summary>
-        /// Order matters: stale snapshot data is cleared first, then the save is loaded, and only
-        /// then is the saved language applied, or filled in when none was saved.
+        /// Order matters: stale snapshot data is cleared first, then the save is loaded (its vsync
+        /// applied), and only then is the saved language applied, or filled in when none was saved.
         /// </summary>
         private void Awake()
         {
@@ -34,6 +34,7 @@ namespace Managers
             }
 
             LoadData();
+            QualitySettings.vSyncCount = gameData.vsync;
 
             // Language is chosen only when none was saved, mapped from the system language and
             // falling back to English for unlisted ones.

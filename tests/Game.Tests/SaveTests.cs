@@ -36,13 +36,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSavedLanguageIsAppliedAfterARestart()
+        public void TheSavedLanguageAndVsyncAreAppliedAfterARestart()
         {
             LoadGame();
             EngineLoop.Run(2);
             SaveManager.Instance.GetGameData().language = "Turkish";
+            SaveManager.Instance.GetGameData().vsync = 0;
             SaveManager.Instance.SaveData();
             LocalizationManager.Language = "English";
+            QualitySettings.vSyncCount = 1;
             Example.DataAssets.Clear();
 
             try
@@ -51,6 +53,7 @@ namespace Game.Tests
                 EngineLoop.Run(2);
                 Assert.Equal("Turkish", LocalizationManager.Language);
                 Assert.Equal("İngilizce", "English".Localize());
+                Assert.Equal(0, QualitySettings.vSyncCount);
             }
             finally
             {
