@@ -244,8 +244,11 @@ namespace Example
                 door.transform.localPosition = new Vector3(0f, StorageAreaSize.y / 2f, StorageAreaSize.z / 2f);
                 door.GetComponent<BoxCollider>().size = new Vector3(StorageAreaSize.x, StorageAreaSize.y, 0.1f);
                 Make("DoorMesh", door.transform, typeof(MeshRenderer)).transform.localScale = new Vector3(StorageAreaSize.x, StorageAreaSize.y, 0.05f);
+                // The closed front, just behind the door, stops the hand's rays to the unit's contents; a won unit's door,
+                // in front of it, still takes E.
                 var front = Make("FrontStorageCollider", go.transform, typeof(BoxCollider));
-                front.transform.localPosition = door.transform.localPosition + new Vector3(0f, 0f, 0.1f);
+                front.layer = InteractableLayer;
+                front.transform.localPosition = door.transform.localPosition - new Vector3(0f, 0f, 0.1f);
                 front.GetComponent<BoxCollider>().size = new Vector3(StorageAreaSize.x, StorageAreaSize.y, 0.1f);
                 var doorWithAnimation = door.AddComponent<DoorWithAnimation>().Set("animator", door.GetComponent<Animator>())
                     .Set("openStorageInfo", door.GetComponent<Outline>()).Set("interactInfo", door.GetComponent<InteractInfo>())

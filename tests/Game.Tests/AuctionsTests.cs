@@ -472,6 +472,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AClickThroughAClosedFrontReachesNothingInsideAndEOpensTheWonUnitsDoor()
+        {
+            LoadGameAndGenerate();
+            var car = Object.Instantiate(DataAssets.Load<StorableObjectHolder>("StorableObjectHolder").GetCars()[0]);
+            car.transform.SetPositionAndRotation(Door(2).transform.position + new Vector3(0f, -1f, -1.5f), Quaternion.Euler(0f, 90f, 0f));
+            PlayerController.instance.SetPosition(Door(2).transform.position + Vector3.forward);
+            PlayerController.instance.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+            EngineLoop.RunSeconds(1.2f); // the cover takes clicks a second after the car comes
+
+            ItemsTests.Tap(KeyCode.Mouse0);
+            Assert.True(car.GetComponentInChildren<CarMystBlankedController>().gameObject.activeSelf);
+            Assert.Null(ItemsTests.Held);
+
+            new BidData(Storage(2), DataAssets.Load<BidIncreaseAmountHolder>("BidIncreaseAmountHolder")).BidDone(true);
+            PressE();
+            Assert.True(Door(2).IsOpen);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
         public void TheDaysSecondLiveAuctionCanBeStarted()
         {
             LoadGameAndGenerate();
