@@ -278,6 +278,8 @@ namespace DG.Tweening
         public static T SetSpeedBased<T>(this T t, bool isSpeedBased = true) where T : Tween { if (t != null && !t.started) t.speedBased = isSpeedBased; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onUpdate = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onComplete = action; return t; }
+        /// <summary>The target that Kill and Complete find the tween by.</summary>
+        public static T SetTarget<T>(this T t, object target) where T : Tween { if (t != null) t.target = target; return t; }
     }
 
     /// <summary>The control calls on a tween (DOTween's TweenExtensions); a null or finished tween is ignored.</summary>

@@ -311,11 +311,11 @@ namespace Game.Tests
         }
 
         /// <summary>Back while the old grid is cleared (the first 2 s) gives the bet back, back after the deal pays what the
-        /// round has won so far; either way the slot spins again when reopened.</summary>
+        /// round has won so far; either way the slot spins again when reopened, also while the old candies would still pop.</summary>
         [Theory]
-        [InlineData(0.5f, 750f)]
-        [InlineData(4.7f, 741f)]
-        public void ASpinLeftMidwayIsCalledOffAndTheSlotPlaysOn(float leftAfter, float money)
+        [InlineData(0.5f, 750f, 10f)]
+        [InlineData(4.7f, 741f, 0.5f)]
+        public void ASpinLeftMidwayIsCalledOffAndTheSlotPlaysOn(float leftAfter, float money, float away)
         {
             OpenCandyGame(10);
             // 12 purples win 1 when they pop, 4.5 s into the spin.
@@ -327,17 +327,20 @@ namespace Game.Tests
             Application.LogCallback onError = (text, _, type) => { if (type == LogType.Error) errors.Add(text); };
             Application.logMessageReceived += onError;
             _game.transform.Find("BackButton").GetComponent<Button>().onClick.Invoke();
-            EngineLoop.RunSeconds(10f);
+            EngineLoop.RunSeconds(away);
             Application.logMessageReceived -= onError;
             Assert.Equal(money, Money);
             Assert.Empty(errors);
 
             games.OpenCandyGame();
             EngineLoop.RunSeconds(1f);
-            NextDraws(Candies(30, Many(Purple, 7)));
+            NextDraws(Candies(30, Many(Purple, 12)));
             GameButton("spinButton").onClick.Invoke();
+            Assert.True(EngineLoop.RunUntil(() => Rows.All(r => r.AllCandiesCleared())));
+            Assert.True(EngineLoop.RunUntil(() => Rows.All(r => r.AllCandiesPositioned())));
+            NextDraws(Candies(12, Many(Purple, 7)));
             Assert.True(RoundOver());
-            Assert.Equal(money - 10f, Money);
+            Assert.Equal(money - 9f, Money);
             Assert.Empty(EngineLoop.Exceptions);
         }
 

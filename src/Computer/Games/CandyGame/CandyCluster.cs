@@ -190,7 +190,8 @@ namespace Computer.Games.CandyGame
                     _candyRow.CandyPositioned();
                     _active = true;
                 })
-                .SetSpeedBased();
+                .SetSpeedBased()
+                .SetTarget(gameObject.transform);
         }
 
         /// <summary>
@@ -264,7 +265,18 @@ namespace Computer.Games.CandyGame
                     _candyRow.CandyCleared();
                 })
                 .SetSpeedBased()
-                .SetEase(Ease.InCirc);
+                .SetEase(Ease.InCirc)
+                .SetTarget(gameObject.transform);
+        }
+
+        /// <summary>
+        /// Stops every animation of the cluster before it calls back, for a round that is called
+        /// off; a pop or burst so stopped counts as done.
+        /// </summary>
+        public void StopAnimations()
+        {
+            gameObject.transform.DOKill();
+            _popped = true;
         }
 
         /// <summary>

@@ -86,11 +86,14 @@ namespace Computer.Games.CandyGame
             _isAutoSpinning = false;
             // A round left mid-spin is called off, since a hidden panel runs no coroutine to deal
             // its candies: before the deal the bet comes back, after it what it has won so far is
-            // paid. Its animations still running lead to no new deal and no payout.
+            // paid. Its animations are stopped, so none of them reaches a later round.
             if (_isPlaying)
             {
                 _isPlaying = false;
                 TotalCredit += _isDealt ? _winningAmount : _betAmount;
+                foreach (CandyRow row in _candyRows)
+                    row.StopAnimations();
+                DOTween.Kill(this);
             }
             base.CloseGame();
         }
@@ -508,7 +511,8 @@ namespace Computer.Games.CandyGame
                     .OnComplete(() =>
                     {
                         BringNewCandies();
-                    });
+                    })
+                    .SetTarget(this);
             }
         }
 
@@ -528,7 +532,8 @@ namespace Computer.Games.CandyGame
                     .OnComplete(() =>
                     {
                         RoundEnded();
-                    });
+                    })
+                    .SetTarget(this);
             }
         }
 

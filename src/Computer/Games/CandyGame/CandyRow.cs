@@ -69,6 +69,14 @@ namespace Computer.Games.CandyGame
             }
         }
 
+        public void StopAnimations()
+        {
+            foreach (var c in this._candyClusters)
+            {
+                c.StopAnimations();
+            }
+        }
+
         public void ResetAllClusters()
         {
             foreach (var c in this._candyClusters)
