@@ -92,7 +92,9 @@ namespace Computer.Games.CandyGame
                 _isPlaying = false;
                 TotalCredit += _isDealt ? _winningAmount : _betAmount;
                 foreach (CandyRow row in _candyRows)
+                {
                     row.StopAnimations();
+                }
                 DOTween.Kill(this);
             }
             base.CloseGame();
