@@ -135,6 +135,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Upright like Unity's capsule: the box keeps its size whatever the transform's rotation.</summary>
+        internal override Bounds WorldBounds() => new Bounds(transform.TransformPoint(_center), Vector3.Scale(LocalBox.size, transform.lossyScale));
+
         internal override void OnEnabledChanged(bool value)
         {
             if (value) { _hasFloor = false; _grounded = true; }

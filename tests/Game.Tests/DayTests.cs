@@ -163,6 +163,15 @@ namespace Game.Tests
             player.SetPosition(player.transform.position + Vector3.right * 1.5f);
             Walk(KeyCode.S, 2f);
             Assert.True(player.transform.position.z > lockedDoor.transform.position.z, "the walls keep the player out");
+            EngineLoop.RunSeconds(1f); // the walk eases out against the wall
+            Input.SetAxis("Mouse X", 166f);
+            EngineLoop.Run(1);
+            Input.SetAxis("Mouse X", 0f);
+            Walk(KeyCode.W, 2f);
+            Assert.True(player.transform.position.z > lockedDoor.transform.position.z, "turned to the bed beside a wall, the player stays out");
+            Input.SetAxis("Mouse X", -166f);
+            EngineLoop.Run(1);
+            Input.SetAxis("Mouse X", 0f);
             player.SetPosition(player.transform.position - Vector3.right * 1.5f);
             EngineLoop.Run(1);
 
