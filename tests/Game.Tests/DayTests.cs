@@ -164,14 +164,10 @@ namespace Game.Tests
             Walk(KeyCode.S, 2f);
             Assert.True(player.transform.position.z > lockedDoor.transform.position.z, "the walls keep the player out");
             EngineLoop.RunSeconds(1f); // the walk eases out against the wall
-            Input.SetAxis("Mouse X", 166f);
-            EngineLoop.Run(1);
-            Input.SetAxis("Mouse X", 0f);
+            Turn(166f);
             Walk(KeyCode.W, 2f);
             Assert.True(player.transform.position.z > lockedDoor.transform.position.z, "turned to the bed beside a wall, the player stays out");
-            Input.SetAxis("Mouse X", -166f);
-            EngineLoop.Run(1);
-            Input.SetAxis("Mouse X", 0f);
+            Turn(-166f);
             player.SetPosition(player.transform.position - Vector3.right * 1.5f);
             EngineLoop.Run(1);
 
@@ -198,6 +194,13 @@ namespace Game.Tests
             Input.Press(key);
             EngineLoop.RunSeconds(seconds);
             Input.Release(key);
+        }
+
+        static void Turn(float degrees)
+        {
+            Input.SetAxis("Mouse X", degrees);
+            EngineLoop.Run(1);
+            Input.SetAxis("Mouse X", 0f);
         }
 
         [Fact]
