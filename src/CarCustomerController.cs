@@ -32,6 +32,8 @@ public class CarCustomerController : MonoBehaviour
     [SerializeField]
     List<float> possibilities = new List<float>();
 
+    List<float> startPossibilities;
+
     [SerializeField]
     GameObject patienceBar;
 
@@ -120,6 +122,10 @@ public class CarCustomerController : MonoBehaviour
         {
             acceptOffer.Add(item.ToString());
         }
+
+        // Each buyer starts from the chances the first one had, not those lowered by an earlier haggle.
+        if (startPossibilities == null) startPossibilities = new List<float>(possibilities);
+        possibilities = new List<float>(startPossibilities);
 
         generosity = customerData.data.generosity;
 

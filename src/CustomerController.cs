@@ -23,6 +23,7 @@ public class CustomerController : MonoBehaviour
 
     [SerializeField, Range(0, 100)]
     List<float> possibilities = new List<float>();
+    List<float> startPossibilities;
 
 
     [SerializeField]
@@ -89,6 +90,10 @@ public class CustomerController : MonoBehaviour
 
         foreach (var item in customerData.dialogueData.acceptOffer) acceptOffer.Add(item.ToString());
         #endregion
+
+        // Each buyer starts from the chances the first one had, not those lowered by an earlier haggle.
+        if (startPossibilities == null) startPossibilities = new List<float>(possibilities);
+        possibilities = new List<float>(startPossibilities);
 
         generosity = customerData.data.generosity;
         patience = customerData.data.patience;
