@@ -358,6 +358,16 @@ namespace Game.Tests
             EngineLoop.RunSeconds(3);
             Assert.Equal(730f, Money);
             Assert.True(GameButton("spinButton").interactable);
+
+            // Switched on in the pause after a round ends, it charges the round it starts once and keeps the bet shut.
+            NextDraws(Candies(30, Many(Purple, 7)));
+            GameButton("spinButton").onClick.Invoke();
+            Assert.True(EngineLoop.RunUntil(() => !Scenes.Field<bool>(_game, "_isPlaying")));
+            NextDraws(Candies(30, Many(Purple, 7)));
+            GameButton("autoSpinButton").onClick.Invoke();
+            EngineLoop.RunSeconds(1);
+            Assert.Equal(710f, Money);
+            Assert.False(GameButton("spinButton").interactable);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

@@ -300,6 +300,11 @@ namespace Computer.Games.CandyGame
 
         void CheckAutoSpin()
         {
+            // A round already started in the pause, by the auto-spin button, checks again when it
+            // ends.
+            if (_isPlaying)
+                return;
+
             // Buttons come back even if auto-spin then starts a new round, since StartGame
             // disables them again.
             EnableUI();
