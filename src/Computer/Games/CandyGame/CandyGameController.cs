@@ -167,7 +167,7 @@ namespace Computer.Games.CandyGame
             // A grid left empty by a called-off round has nothing to clear.
             CandiesCleared();
 
-            autoSpinButton.image.color = Color.black;
+            autoSpinButton.image.color = _isAutoSpinning ? Color.black : Color.white;
         }
 
         /// <summary>
