@@ -53,7 +53,8 @@ namespace Computer.Games.BlackJack
 
         private void InstanceMaterial(Image CardImage)
         {
-            Material _material = Instantiate(CardImage.material);
+            // A pooled image keeps the copy made on its first draw; only its queue changes.
+            Material _material = CardImage.material == cardPrefab.material ? Instantiate(CardImage.material) : CardImage.material;
             _material.renderQueue = _currentRenderQueue;
             _currentRenderQueue++;
             CardImage.material = _material;
