@@ -500,6 +500,7 @@ public class F2FBidController : MonoBehaviour
         bidButton1x.interactable = false;
         bidButton2x.interactable = false;
         startBidButton.interactable = false;
+        quickBuyButton.interactable = false;
         
         biddersUisParent.SetActive(false);
         timerParent.SetActive(false);

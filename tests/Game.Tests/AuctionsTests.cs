@@ -348,6 +348,7 @@ namespace Game.Tests
         public void ABidderAnswersWithItsAmountShownAndWhenItWinsTheDoorClosesAndTheAuctionEnds()
         {
             LoadGameAndGenerate();
+            Data.tradeSkills[(int)TradeSkillProperties.QuickBuy] = true;
             OpenAuction(1);
             ButtonOf(Auction, "startBidButton").onClick.Invoke();
             var amounts = Scenes.Field<List<Text>>(Auction, "bidderMoneyText");
@@ -362,6 +363,7 @@ namespace Game.Tests
 
             BidUntilSettled(Auction, bid: false);
             Assert.True(Shown(Auction, "losePanel"));
+            Assert.False(ButtonOf(Auction, "quickBuyButton").interactable);
             Assert.Equal(750f, Money);
             Assert.True(Storage(1).BidDone);
             Assert.False(Storage(1).Purchased);
