@@ -645,7 +645,9 @@ public class F2FBidController : MonoBehaviour
         startPanel.SetActive(false);
         CloseEndPanels();
 
-        // Keeps a pending intro from starting a round or the auction sound after the page has closed.
+        // Keeps a pending intro from spawning the rivals, starting a round or the auction sound after
+        // the page has closed.
+        CancelInvoke(nameof(SpawnNpcs));
         CancelInvoke(nameof(RefreshBid));
         CancelInvoke(nameof(PlaySound));
         CancelInvoke(nameof(CloseCam));

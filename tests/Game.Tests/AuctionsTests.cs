@@ -415,13 +415,15 @@ namespace Game.Tests
             Assert.Equal(250f, Money);
         }
 
-        [Fact]
-        public void LeavingTheLiveAuctionThroughTheWarningLosesTheUnitAndSilencesIt()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void LeavingTheLiveAuctionThroughTheWarningLosesTheUnitAndSilencesIt(bool started)
         {
             LoadGameAndGenerate();
             OpenAuction(1);
-            ButtonOf(Auction, "startBidButton").onClick.Invoke();
-            EngineLoop.RunSeconds(1f);
+            if (started) ButtonOf(Auction, "startBidButton").onClick.Invoke();
+            EngineLoop.RunSeconds(started ? 1f : 0.5f);
             BidCanvas.transform.Find("BackButton").GetComponent<Button>().onClick.Invoke();
             Assert.True(Shown(Auction, "warningWindow"));
             BidCanvas.transform.Find("WarningWindow/LeaveButton").GetComponent<Button>().onClick.Invoke();
