@@ -229,6 +229,7 @@ namespace Game.Tests
         public void AnAuctionLeftByClosingTheComputerGoesOnWhenItIsOpenedAgain()
         {
             LoadGameAndGenerate();
+            Data.tradeSkills[(int)TradeSkillProperties.QuickBuy] = true;
             OpenRow(1, 0);
             Start();
             Assert.True(EngineLoop.RunUntil(() => ButtonOf(_page, "bidButton1x").interactable, 5f));
@@ -236,8 +237,10 @@ namespace Game.Tests
             Tap(KeyCode.Escape);
             Assert.False(Scenes.ComputerCanvas.activeSelf);
             EngineLoop.RunSeconds(10f);
+            Data.money = 300f; // spent elsewhere, below the quick-buy price
 
             OpenComputer();
+            Assert.False(ButtonOf(_page, "quickBuyButton").interactable);
             BidUntilSettled(_page);
             Assert.True(Storage(1).BidDone);
             Assert.Empty(EngineLoop.Exceptions);

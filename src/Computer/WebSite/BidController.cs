@@ -310,6 +310,8 @@ namespace Computer.WebSite
             // 100, step 20, money 130 enables 1x (120) but not 2x (140).
             bidButton1x.interactable = _bidData.CurrentValue + _bidData.Bix1XValue <= MoneyManager.Instance.GetMoney() && bidStart;
             bidButton2x.interactable = _bidData.CurrentValue + _bidData.Bix1XValue*2 <= MoneyManager.Instance.GetMoney() && bidStart;
+            // Money spent while the computer was closed can fall below the quick-buy price.
+            quickBuyButton.interactable = _bidData.QuickBuyValue <= MoneyManager.Instance.GetMoney();
             
             UpdateBidderAllUI();
         }
