@@ -96,8 +96,8 @@ public class BidderNpcController : MonoBehaviour
     }
 
     /// <summary>
-    /// Kills running fades and a pending close first so a quick second message restarts the full
-    /// cycle: 2 s shown, 2 s drift and fade, then hidden at 4 s.
+    /// Kills running fades and a pending drift and close first so a quick second message restarts
+    /// the full cycle: 2 s shown, 2 s drift and fade, then hidden at 4 s.
     /// </summary>
     public void GetMessage()
     {
@@ -107,6 +107,7 @@ public class BidderNpcController : MonoBehaviour
         messageText.color = Color.white;
         messageImg.DOFade(1, 0);
         messageBox.transform.localPosition = messageBoxPosition;
+        CancelInvoke("MakeAnim");
         CancelInvoke("CloseMessageBox");
         messageText.text = LocalizationManager.Localize(profileData.dialogues[Random.Range(0, profileData.dialogues.Count)]);
         messageBox.SetActive(true);
