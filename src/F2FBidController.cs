@@ -316,7 +316,7 @@ public class F2FBidController : MonoBehaviour
     void RefreshUI()
     {
         startBidText.text = $"${_bidData.StartValue.ToString("F0")}";
-        timerText.text = ((float)(5 - bidTime)).ToString("F0") + "s";
+        timerText.text = bidTime.ToString("F0") + "s";
         currentValueText.text = $"${_bidData.CurrentValue.ToString("F0")}";
         bidButton1x.onClick.RemoveAllListeners();
         bidButton1x.onClick.AddListener(() =>

@@ -272,9 +272,8 @@ namespace Computer.WebSite
         private void RefreshUI()
         {
             startBidText.text = "$"+_bidData.StartValue.ToString("F0");
-            // Timer label assumes a five-second round; UpdateBidTime shows 5 minus elapsed time,
-            // so it matches the slider only when bidTime is 5.
-            timerText.text = (5 - bidTime).ToString("F0") + "s";
+            // The label shows the full round; UpdateBidTime counts it down with the slider.
+            timerText.text = bidTime.ToString("F0") + "s";
             
             currentValueText.text = "$" + _bidData.CurrentValue.ToString("F0");
             
@@ -359,7 +358,7 @@ namespace Computer.WebSite
         private void UpdateBidTime(float time)
         {
             timerFillSlider.value = 1 - time / bidTime;
-            timerText.text = (5 - time).ToString("F1") + "s";
+            timerText.text = (bidTime - time).ToString("F1") + "s";
         }
         
         private IEnumerator AIBid(Storage.BidderData bidderData)
