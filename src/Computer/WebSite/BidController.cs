@@ -72,6 +72,7 @@ namespace Computer.WebSite
         private Storage.BidderData _currentBidderData;
         
         private bool bidStart = false;
+        private Sprite _snapshotSprite;
 
         // Start is called before the first frame update
         private void Start()
@@ -165,8 +166,13 @@ namespace Computer.WebSite
             var snapshotTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
             snapshotTexture.LoadImage(fileData);
             
-            // Set the storage image's sprite to the screenshot texture
-            storageImage.sprite = Sprite.Create(snapshotTexture,
+            // Set the storage image's sprite to the screenshot texture; the last opening's is freed
+            if (_snapshotSprite != null)
+            {
+                Destroy(_snapshotSprite.texture);
+                Destroy(_snapshotSprite);
+            }
+            storageImage.sprite = _snapshotSprite = Sprite.Create(snapshotTexture,
                 new Rect(0, 0, snapshotTexture.width, snapshotTexture.height), Vector2.zero);
 
 
