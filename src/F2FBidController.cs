@@ -316,7 +316,7 @@ public class F2FBidController : MonoBehaviour
     void RefreshUI()
     {
         startBidText.text = $"${_bidData.StartValue.ToString("F0")}";
-        timerText.text = ((float)(5 - bidTime)).ToString("F0") + "s";
+        timerText.text = bidTime.ToString("F0") + "s";
         currentValueText.text = $"${_bidData.CurrentValue.ToString("F0")}";
         bidButton1x.onClick.RemoveAllListeners();
         bidButton1x.onClick.AddListener(() =>
@@ -500,6 +500,7 @@ public class F2FBidController : MonoBehaviour
         bidButton1x.interactable = false;
         bidButton2x.interactable = false;
         startBidButton.interactable = false;
+        quickBuyButton.interactable = false;
         
         biddersUisParent.SetActive(false);
         timerParent.SetActive(false);
@@ -644,7 +645,9 @@ public class F2FBidController : MonoBehaviour
         startPanel.SetActive(false);
         CloseEndPanels();
 
-        // Keeps a pending intro from starting a round or the auction sound after the page has closed.
+        // Keeps a pending intro from spawning the rivals, starting a round or the auction sound after
+        // the page has closed.
+        CancelInvoke(nameof(SpawnNpcs));
         CancelInvoke(nameof(RefreshBid));
         CancelInvoke(nameof(PlaySound));
         CancelInvoke(nameof(CloseCam));

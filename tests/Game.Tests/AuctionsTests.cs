@@ -229,6 +229,7 @@ namespace Game.Tests
         public void AnAuctionLeftByClosingTheComputerGoesOnWhenItIsOpenedAgain()
         {
             LoadGameAndGenerate();
+            Data.tradeSkills[(int)TradeSkillProperties.QuickBuy] = true;
             OpenRow(1, 0);
             Start();
             Assert.True(EngineLoop.RunUntil(() => ButtonOf(_page, "bidButton1x").interactable, 5f));
@@ -236,8 +237,10 @@ namespace Game.Tests
             Tap(KeyCode.Escape);
             Assert.False(Scenes.ComputerCanvas.activeSelf);
             EngineLoop.RunSeconds(10f);
+            Data.money = 300f; // spent elsewhere, below the quick-buy price
 
             OpenComputer();
+            Assert.False(ButtonOf(_page, "quickBuyButton").interactable);
             BidUntilSettled(_page);
             Assert.True(Storage(1).BidDone);
             Assert.Empty(EngineLoop.Exceptions);
@@ -348,6 +351,7 @@ namespace Game.Tests
         public void ABidderAnswersWithItsAmountShownAndWhenItWinsTheDoorClosesAndTheAuctionEnds()
         {
             LoadGameAndGenerate();
+            Data.tradeSkills[(int)TradeSkillProperties.QuickBuy] = true;
             OpenAuction(1);
             ButtonOf(Auction, "startBidButton").onClick.Invoke();
             var amounts = Scenes.Field<List<Text>>(Auction, "bidderMoneyText");
@@ -362,6 +366,7 @@ namespace Game.Tests
 
             BidUntilSettled(Auction, bid: false);
             Assert.True(Shown(Auction, "losePanel"));
+            Assert.False(ButtonOf(Auction, "quickBuyButton").interactable);
             Assert.Equal(750f, Money);
             Assert.True(Storage(1).BidDone);
             Assert.False(Storage(1).Purchased);
@@ -413,13 +418,15 @@ namespace Game.Tests
             Assert.Equal(250f, Money);
         }
 
-        [Fact]
-        public void LeavingTheLiveAuctionThroughTheWarningLosesTheUnitAndSilencesIt()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void LeavingTheLiveAuctionThroughTheWarningLosesTheUnitAndSilencesIt(bool started)
         {
             LoadGameAndGenerate();
             OpenAuction(1);
-            ButtonOf(Auction, "startBidButton").onClick.Invoke();
-            EngineLoop.RunSeconds(1f);
+            if (started) ButtonOf(Auction, "startBidButton").onClick.Invoke();
+            EngineLoop.RunSeconds(started ? 1f : 0.5f);
             BidCanvas.transform.Find("BackButton").GetComponent<Button>().onClick.Invoke();
             Assert.True(Shown(Auction, "warningWindow"));
             BidCanvas.transform.Find("WarningWindow/LeaveButton").GetComponent<Button>().onClick.Invoke();

@@ -72,6 +72,7 @@ namespace Computer.WebSite
         private Storage.BidderData _currentBidderData;
         
         private bool bidStart = false;
+        private Sprite _snapshotSprite;
 
         // Start is called before the first frame update
         private void Start()
@@ -165,8 +166,13 @@ namespace Computer.WebSite
             var snapshotTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
             snapshotTexture.LoadImage(fileData);
             
-            // Set the storage image's sprite to the screenshot texture
-            storageImage.sprite = Sprite.Create(snapshotTexture,
+            // Set the storage image's sprite to the screenshot texture; the last opening's is freed
+            if (_snapshotSprite != null)
+            {
+                Destroy(_snapshotSprite.texture);
+                Destroy(_snapshotSprite);
+            }
+            storageImage.sprite = _snapshotSprite = Sprite.Create(snapshotTexture,
                 new Rect(0, 0, snapshotTexture.width, snapshotTexture.height), Vector2.zero);
 
 
@@ -272,9 +278,8 @@ namespace Computer.WebSite
         private void RefreshUI()
         {
             startBidText.text = "$"+_bidData.StartValue.ToString("F0");
-            // Timer label assumes a five-second round; UpdateBidTime shows 5 minus elapsed time,
-            // so it matches the slider only when bidTime is 5.
-            timerText.text = (5 - bidTime).ToString("F0") + "s";
+            // The label shows the full round; UpdateBidTime counts it down with the slider.
+            timerText.text = bidTime.ToString("F0") + "s";
             
             currentValueText.text = "$" + _bidData.CurrentValue.ToString("F0");
             
@@ -310,6 +315,8 @@ namespace Computer.WebSite
             // 100, step 20, money 130 enables 1x (120) but not 2x (140).
             bidButton1x.interactable = _bidData.CurrentValue + _bidData.Bix1XValue <= MoneyManager.Instance.GetMoney() && bidStart;
             bidButton2x.interactable = _bidData.CurrentValue + _bidData.Bix1XValue*2 <= MoneyManager.Instance.GetMoney() && bidStart;
+            // Money spent while the computer was closed can fall below the quick-buy price.
+            quickBuyButton.interactable = _bidData.QuickBuyValue <= MoneyManager.Instance.GetMoney();
             
             UpdateBidderAllUI();
         }
@@ -357,7 +364,7 @@ namespace Computer.WebSite
         private void UpdateBidTime(float time)
         {
             timerFillSlider.value = 1 - time / bidTime;
-            timerText.text = (5 - time).ToString("F1") + "s";
+            timerText.text = (bidTime - time).ToString("F1") + "s";
         }
         
         private IEnumerator AIBid(Storage.BidderData bidderData)
