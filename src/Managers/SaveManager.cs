@@ -68,7 +68,8 @@ namespace Managers
                         LocalizationManager.Language = "Korean";
                         break;
                     case SystemLanguage.Spanish:
-                        LocalizationManager.Language = "Korean";
+                        // The sheet has no Spanish column, so Spanish falls back to English too.
+                        LocalizationManager.Language = "English";
                         break;
                     default:
                         LocalizationManager.Language = "English";

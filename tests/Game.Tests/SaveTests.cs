@@ -38,8 +38,12 @@ namespace Game.Tests
         [Fact]
         public void TheSavedLanguageAndVsyncAreAppliedAfterARestart()
         {
+            Application.systemLanguage = SystemLanguage.Spanish;
             LoadGame();
             EngineLoop.Run(2);
+            Application.systemLanguage = SystemLanguage.English;
+            // A first launch on a Spanish system, whose texts the game lacks, starts in English.
+            Assert.Equal("English", SaveManager.Instance.GetGameData().language);
             SaveManager.Instance.GetGameData().language = "Turkish";
             SaveManager.Instance.GetGameData().vsync = 0;
             SaveManager.Instance.SaveData();
