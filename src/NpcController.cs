@@ -119,7 +119,7 @@ public class NpcController : MonoBehaviour
              Invoke("SetPool", 5f);
 
          }
-         if (other.gameObject.layer == 6 && other.TryGetComponent(out Rigidbody body))
+         else if (other.gameObject.layer == 6 && other.TryGetComponent(out Rigidbody body))
          {
              if (body.velocity.magnitude > 4f)
              {

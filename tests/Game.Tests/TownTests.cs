@@ -111,6 +111,16 @@ namespace Game.Tests
                 EngineLoop.RunSeconds(5.5f);
 
                 Assert.Equal(1, Pool(npc).Count(x => x == npc));
+
+                // A fast car on layer 6 meets both hits in one touch.
+                var next = APedestrian();
+                var car = new GameObject("Car", typeof(BoxCollider), typeof(Rigidbody)) { tag = "Car", layer = 6 };
+                car.AddComponent<car>().Speed = 20f;
+                car.GetComponent<Rigidbody>().velocity = Vector3.right * 8f;
+                car.transform.position = next.transform.position + Vector3.up;
+                EngineLoop.RunSeconds(5.5f);
+
+                Assert.Equal(1, Pool(next).Count(x => x == next));
             }
 
             [Fact]
