@@ -177,8 +177,8 @@ public class NpcController : MonoBehaviour
         }
 
         // If nothing lies ahead, chosenWaypoint still holds the last ray result, which may be the
-        // current waypoint; a random candidate is picked then.
-        if (chosenWaypoint != null && (currentWayPoint == chosenWaypoint))
+        // current waypoint or nothing; a random candidate is picked then.
+        if (possibleWaypoints.Count > 0 && (chosenWaypoint == null || currentWayPoint == chosenWaypoint))
         {
             currentWayPoint = possibleWaypoints[Random.Range(0, possibleWaypoints.Count)];
         }else if (chosenWaypoint != null)

@@ -82,6 +82,22 @@ namespace Game.Tests
                 Assert.Empty(EngineLoop.Exceptions);
             }
 
+            [Fact]
+            public void APedestrianWithNoCornerAheadAndNoneBehindTurnsToAnotherCorner()
+            {
+                var npc = APedestrian();
+                var controller = npc.GetComponent<NpcController>();
+                var corner = Object.FindObjectsOfType<Transform>().Single(t => t.name == "WayPoint20");
+                controller.StopAllCoroutines();
+                npc.transform.position = corner.position;
+                controller.Init(corner, controller._tag);
+                // Facing out of the town at its last corner: neither next corner lies ahead, and none lies behind the corner.
+                npc.transform.rotation = Quaternion.LookRotation(new Vector3(1f, 0f, -0.2f));
+                EngineLoop.RunSeconds(1f);
+
+                Assert.NotEqual(corner.position, npc.GetComponent<NavMeshAgent>().destination);
+            }
+
             [Theory]
             [InlineData(true, 10f, false)]
             [InlineData(true, 10.5f, true)]
