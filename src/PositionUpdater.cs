@@ -20,7 +20,7 @@ public class PositionUpdater : MonoBehaviour
     {
         // The offset is rotated by the change from the starting rotation. If the pivot has not
         // turned, it stays the offset from Start.
-        var rotationOffset = Quaternion.Inverse(_rotation) * pivotPoint.transform.rotation * _offset;
+        var rotationOffset = pivotPoint.transform.rotation * Quaternion.Inverse(_rotation) * _offset;
         transform.position = pivotPoint.transform.position + rotationOffset;
     }
 }

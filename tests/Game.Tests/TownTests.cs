@@ -828,6 +828,18 @@ namespace Game.Tests
 
                 Assert.True(Vector3.Distance(new Vector3(7f, 1f, 5f), follower.transform.position) < 1e-4f);
                 Assert.Equal(30f, follower.transform.eulerAngles.y, 3);
+
+                // A pivot that starts turned and then turns about another axis swings the offset about that axis.
+                var turned = new GameObject("Turned");
+                turned.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+                var second = new GameObject("Second").AddComponent<PositionUpdater>();
+                second.pivotPoint = turned;
+                second.transform.position = new Vector3(0f, 0f, 2f);
+                EngineLoop.Run(1);
+                turned.transform.rotation = Quaternion.Euler(90f, 0f, 0f) * turned.transform.rotation;
+                EngineLoop.Run(1);
+
+                Assert.True(Vector3.Distance(new Vector3(0f, -2f, 0f), second.transform.position) < 1e-4f);
             }
 
             [Fact]
