@@ -86,7 +86,7 @@ public class BankUiController : MonoBehaviour
         {
             getLoanButton.interactable = false;
         }
-        else if (float.Parse(text) < min || float.Parse(text) > max)
+        else if (!float.TryParse(text, out float loan) || loan < min || loan > max)
         {
             getLoanButton.interactable = false;
         }
@@ -109,11 +109,11 @@ public class BankUiController : MonoBehaviour
     public void GetLoan()
     {
         string text = inputText.text;
-        if (text == null || text == "")
+        if (!float.TryParse(text, out float loan))
         {
             return;
         }
-        BankManager.Instance.SetLoan(float.Parse(inputText.text));
+        BankManager.Instance.SetLoan(loan);
     }
 
     public void PayWeeklyLoan()

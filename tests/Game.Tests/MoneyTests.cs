@@ -59,6 +59,8 @@ namespace Game.Tests
         [InlineData("5000", true)]
         [InlineData("5001", false)]
         [InlineData("1000x", true)]
+        [InlineData("-", false)]
+        [InlineData(".", false)]
         public void LoanButtonOnlyBetweenTheLimits(string amount, bool enabled)
         {
             LoadGame();
