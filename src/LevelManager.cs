@@ -150,10 +150,9 @@ using Assets.SimpleLocalization.Scripts;
             if (levelUp == true)
             {
                 _level = playerLevelData.levels.Count <= gameData.playerLevel ? playerLevelData.levels.Count - 1 : gameData.playerLevel;                
-                // This tween counts toward the fixed value 100 while the bar fills to full, so the
-                // text matches the threshold only when the old level's exp is 100.
-                DOTween.To(() => oldExp, x => oldExp = x, 100, 0.5f).OnUpdate(() => {
-                    levelProgressText.text = oldExp.ToString("F0") + " / " + playerLevelData.levels[_level].exp;                  
+                // While the bar fills to full, the counter climbs to the old level's threshold.
+                DOTween.To(() => oldExp, x => oldExp = x, playerLvl.exp, 0.5f).OnUpdate(() => {
+                    levelProgressText.text = oldExp.ToString("F0") + " / " + playerLvl.exp;                  
                 });
                 levelBar.DOFillAmount(1, 0.5f).OnComplete(() => { 
                     oldExp = 0;
