@@ -12,8 +12,7 @@ public class ObjectPooler : MonoBehaviour
 
     private void Awake()
     {
-        // A second pooler destroys its GameObject but still builds its own pools below, since
-        // there is no return.
+        // A second pooler destroys its GameObject and builds no pools.
         if (instance == null)
         {
             instance = this;
@@ -21,6 +20,7 @@ public class ObjectPooler : MonoBehaviour
         else
         {
             Destroy(gameObject);
+            return;
         }
 
         poolDictionary = new Dictionary<string, Queue<GameObject>>();
