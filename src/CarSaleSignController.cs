@@ -127,11 +127,12 @@ public class CarSaleSignController : MonoBehaviour
             }
         }
         
-        // An empty price field gives zero, which the sign later shows as the base price.
+        // An empty price field, or a lone sign or point, gives zero, which the sign later shows as
+        // the base price.
         float value = 0;
         if (signText.text != string.Empty)
         {
-            value = float.Parse(signText.text);
+            float.TryParse(signText.text, out value);
         }
         
         // A title is stored only when the name differs from the localized model name.
@@ -182,7 +183,7 @@ public class CarSaleSignController : MonoBehaviour
         
         if (signText.text != string.Empty)
         {
-            value = float.Parse(signText.text.TrimStart('$'));
+            float.TryParse(signText.text.TrimStart('$'), out value);
         }
         
         if (nameText.text != LocalizationManager.Localize(carData.name))

@@ -116,7 +116,7 @@ public class EditePageController : MonoBehaviour
 		if (gameData.tradeSkills[7])
 		{
 			string text = this.price.text;
-			if (text == "" || text == null)
+			if (!float.TryParse(text, out _))
 			{
 				text = "0";
 			}
@@ -178,8 +178,8 @@ public class EditePageController : MonoBehaviour
 		}
 		if (gameData.items[num].state == ItemState.Stored)
 		{
-			// The price is stored only while the item is on sale; empty text counts as 0.
-			gameData.items[num].price = ((price.text == null || price.text == "") ? 0f : float.Parse(price.text));
+			// The price is stored only while the item is on sale; empty text, or a lone sign or point, counts as 0.
+			gameData.items[num].price = (float.TryParse(price.text, out float typed) ? typed : 0f);
 		}
 		// ChangeState reads the state written above, so it has to run after it.
 		ChangeState();

@@ -83,12 +83,11 @@ public class MessagePageController : MonoBehaviour
     /// </summary>
     public void SendOffer()
     {
-        if (offerInput.text == string.Empty)
+        if (!float.TryParse(offerInput.text, out float offer))
         {
             return;
         }
 
-        float offer = float.Parse(offerInput.text);
         offerInput.text = "";
 
         dialogueController.SendMessage(false, "", offer);
