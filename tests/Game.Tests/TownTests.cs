@@ -82,6 +82,22 @@ namespace Game.Tests
                 Assert.Empty(EngineLoop.Exceptions);
             }
 
+            [Fact]
+            public void APedestrianWithNoCornerAheadAndNoneBehindTurnsToAnotherCorner()
+            {
+                var npc = APedestrian();
+                var controller = npc.GetComponent<NpcController>();
+                var corner = Object.FindObjectsOfType<Transform>().Single(t => t.name == "WayPoint20");
+                controller.StopAllCoroutines();
+                npc.transform.position = corner.position;
+                controller.Init(corner, controller._tag);
+                // Facing out of the town at its last corner: neither next corner lies ahead, and none lies behind the corner.
+                npc.transform.rotation = Quaternion.LookRotation(new Vector3(1f, 0f, -0.2f));
+                EngineLoop.RunSeconds(1f);
+
+                Assert.NotEqual(corner.position, npc.GetComponent<NavMeshAgent>().destination);
+            }
+
             [Theory]
             [InlineData(true, 10f, false)]
             [InlineData(true, 10.5f, true)]
@@ -111,6 +127,16 @@ namespace Game.Tests
                 EngineLoop.RunSeconds(5.5f);
 
                 Assert.Equal(1, Pool(npc).Count(x => x == npc));
+
+                // A fast car on layer 6 meets both hits in one touch.
+                var next = APedestrian();
+                var car = new GameObject("Car", typeof(BoxCollider), typeof(Rigidbody)) { tag = "Car", layer = 6 };
+                car.AddComponent<car>().Speed = 20f;
+                car.GetComponent<Rigidbody>().velocity = Vector3.right * 8f;
+                car.transform.position = next.transform.position + Vector3.up;
+                EngineLoop.RunSeconds(5.5f);
+
+                Assert.Equal(1, Pool(next).Count(x => x == next));
             }
 
             [Fact]
@@ -802,6 +828,18 @@ namespace Game.Tests
 
                 Assert.True(Vector3.Distance(new Vector3(7f, 1f, 5f), follower.transform.position) < 1e-4f);
                 Assert.Equal(30f, follower.transform.eulerAngles.y, 3);
+
+                // A pivot that starts turned and then turns about another axis swings the offset about that axis.
+                var turned = new GameObject("Turned");
+                turned.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+                var second = new GameObject("Second").AddComponent<PositionUpdater>();
+                second.pivotPoint = turned;
+                second.transform.position = new Vector3(0f, 0f, 2f);
+                EngineLoop.Run(1);
+                turned.transform.rotation = Quaternion.Euler(90f, 0f, 0f) * turned.transform.rotation;
+                EngineLoop.Run(1);
+
+                Assert.True(Vector3.Distance(new Vector3(0f, -2f, 0f), second.transform.position) < 1e-4f);
             }
 
             [Fact]
