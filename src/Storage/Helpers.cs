@@ -339,8 +339,8 @@ namespace Storage
             var xAxis = boundsData.BackLeft.x + gridSize / 2;
             var zAxis = boundsData.BackLeft.z + gridSize / 2;
 
-            // Create grids.
-            for (; xAxis < boundsData.FrontLeft.x - gridSize / 2; xAxis += gridSize)
+            // Create grids; a last row that fits exactly is kept despite float error.
+            for (; xAxis < boundsData.FrontLeft.x - gridSize / 2 + gridSize / 100; xAxis += gridSize)
             {
                 zAxis = boundsData.BackLeft.z + gridSize / 2;
                 for (; zAxis < boundsData.FrontRight.z; zAxis += gridSize)

@@ -211,6 +211,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEmptiedUnitTakesABlockAsBigAsItsWholeFloor()
+        {
+            LoadGame();
+            Assert.True(EngineLoop.RunUntil(() => StorageManager.Instance.GetStorageDatas().Count == Scenes.StorageUnits.Length, 30f));
+            var grid = Unit(1).GetComponent<GridController>();
+            grid.ClearGrid();
+            Assert.True(grid.CanStore(Helpers.GetBoundsData(Scenes.Field<MeshRenderer>(Unit(1), "areaCube"))));
+        }
+
+        [Fact]
         public void AnItemInTheSecondDrawerIsReloadedIntoTheSecondDrawer()
         {
             LoadGame();
