@@ -121,6 +121,8 @@ namespace Game.Tests
             furniture.PutInStorage(book, 0);
             var opener = Opener(furniture);
             InView(furniture, opener.GetComponent<Collider>());
+            Vector3[] Pose() => opener.GetComponentsInChildren<Transform>().Select(t => t.position + t.forward).ToArray();
+            var shut = Pose();
             Assert.True(book.isHide());
 
             Tap(KeyCode.E);
@@ -136,6 +138,14 @@ namespace Game.Tests
             Assert.True(book.isHide());
             Assert.True(book.IsLocked());
             Assert.Equal(ItemState.InContainer, book.ItemData.state);
+
+            // Shut at once while it opens: it stays shut.
+            Tap(KeyCode.E);
+            opener.ShutInstantly();
+            EngineLoop.RunSeconds(0.6f);
+            Assert.False(opener.IsOpen);
+            Assert.All(shut.Zip(Pose()), p => AssertNear(p.First, p.Second));
+            Assert.True(book.isHide());
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -49,6 +49,7 @@ namespace Storage.Interactables
                 // authored without wrap, since 350→10 would spin the long way.
                 var t = 0f;
                 DOTween.To(() => t, x => t = x, 1f, .5f)
+                    .SetTarget(door1)
                     .OnUpdate(() =>
                     {
                         var newRotation =
@@ -78,9 +79,10 @@ namespace Storage.Interactables
                 // shut.
                 _storableObject.DoorClosed();
                 
-                // This tween has no target, so DOKill on the door transforms in ShutInstantly does
-                // not stop it; the update would keep writing angles.
+                // Both tweens target door1, so DOKill on it in ShutInstantly stops them before
+                // they write more angles.
                 DOTween.To(() => t, x => t = x, 1f, .5f)
+                    .SetTarget(door1)
                     .OnUpdate((() =>
                     {
                         var newRotation
