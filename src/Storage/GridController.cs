@@ -58,9 +58,12 @@ namespace Storage
                 ? Helpers.ObjectStorableInCurrentPosition(_storableObjectGridDatas, _grids, storableObject, _gridSize)
                 : Helpers.ObjectStorableAnywhere(_grids, storableObjectGridData, _gridSize, placeRandomly, objectsCanBeStacked);
             // If no fitting grid is found, the object is neither placed nor reported to the
-            // storage.
+            // storage, and its grid data is dropped.
             if (grid == null)
+            {
+                _storableObjectGridDatas.Remove(storableObjectGridData);
                 return;
+            }
 
             Helpers.StoreObject(_grids, storableObjectGridData, grid, _gridSize, objectsCanBeStacked);
             storage.ObjectStored(storableObject, this);
@@ -82,8 +85,8 @@ namespace Storage
 
         public bool CanStore(StorableObject storableObject)
         {
-            // This also caches grid data for the object, even when CanStore returns false.
-            var storableObjectGridData = GenerateDataForTheObject(storableObject);
+            // Uses throwaway grid data, so nothing is cached for an object not stored.
+            var storableObjectGridData = Helpers.CreateStorableObjectGridData(storableObject, _gridSize);
             
             return Helpers.ObjectStorableAnywhere(_grids, storableObjectGridData, _gridSize, false, objectsCanBeStacked) != null;
         }

@@ -247,11 +247,19 @@ namespace Game.Tests
             box.Init();
             box.InitStorages();
             var stored = new List<Bounds>();
+            var grid = box.GetComponentInChildren<GridController>();
             for (int i = 0; i < 10; i++)
             {
                 var book = Object.Instantiate(holder.GetSpecificStorableObject("Book")).GetComponent<StorableObject>();
                 book.Init();
-                if (!box.StoreInside(book)) break;
+                if (!box.StoreInside(book))
+                {
+                    // A refused book is not held, nor after a search in place that finds no room.
+                    Assert.False(grid.HasObject(book));
+                    grid.AddObject(book, box.GetComponentInChildren<DynamicContainer>(), true);
+                    Assert.False(grid.HasObject(book));
+                    break;
+                }
                 Assert.True(book.isHide());
                 stored.Add(book.GetComponentInChildren<MeshRenderer>().bounds);
             }
