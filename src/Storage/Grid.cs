@@ -46,14 +46,14 @@ namespace Storage
         }
 
         /// <summary>
-        /// The height never falls below the cell's base y.
+        /// The stacked height never falls below zero, the bare cell.
         /// </summary>
         public void DecreaseHeight(float height)
         {
             _height -= height;
-            if (_height <= _defaultHeight)
+            if (_height <= 0)
             {
-                _height = _defaultHeight;
+                _height = 0;
             }
 
             if (_height <= _maxHeight)

@@ -273,6 +273,26 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void AStackingBoxTakesBackABookTakenOutOfItAtTheSamePlace()
+        {
+            LoadGame();
+            var holder = DataAssets.Load<StorableObjectHolder>("StorableObjectHolder");
+            var box = Object.Instantiate(holder.GetCardBoardBox()).GetComponent<StorableObject>();
+            box.GetComponentInChildren<GridController>().Set("objectsCanBeStacked", true);
+            box.transform.position = new Vector3(0f, 2f, 0f);
+            box.Init();
+            box.InitStorages();
+            var book = Object.Instantiate(holder.GetSpecificStorableObject("Book")).GetComponent<StorableObject>();
+            book.Init();
+            Assert.True(box.StoreInside(book));
+            var at = book.transform.position;
+
+            book.CallRemoveObject();
+            Assert.True(box.StoreInside(book));
+            Assert.Equal(at, book.transform.position);
+        }
+
         [Theory]
         [InlineData(0, 80f, 50f, 1, 30f, 1f)]
         [InlineData(0, 0f, 99f, 0, 99f, 0f)]
