@@ -61,9 +61,14 @@ public class StorageSnapShotManager : MonoBehaviour
 
         Texture2D screenShot = new Texture2D(resWidth, resHeight, TextureFormat.ARGB32, false);
 
+        // The camera's texture is the active render target for the read; the previous one is
+        // restored after.
+        RenderTexture previousTarget = RenderTexture.active;
+        RenderTexture.active = snapshotCam.targetTexture;
         Rect regionToReadFrom = new Rect(0, 0, resWidth, resHeight);
         screenShot.ReadPixels(regionToReadFrom, 0, 0);
         screenShot.Apply();
+        RenderTexture.active = previousTarget;
 
         byte[] bytes = screenShot.EncodeToPNG();
 
