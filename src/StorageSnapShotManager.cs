@@ -71,6 +71,7 @@ public class StorageSnapShotManager : MonoBehaviour
         RenderTexture.active = previousTarget;
 
         byte[] bytes = screenShot.EncodeToPNG();
+        Destroy(screenShot);
 
         Directory.CreateDirectory(Path.GetDirectoryName(SnapshotName()));
         File.WriteAllBytes(SnapshotName(), bytes);
