@@ -248,7 +248,7 @@ public class StorableObject : MonoBehaviour
                 storage.AddObject(so);
                 so.SetInContainer();
                 so.FreezeObject();
-                _objectStored = false;
+                so._objectStored = false;
                 so.transform.parent = transform;
                 if(so.HasStorage())
                     so.TransferObjects();
@@ -267,7 +267,7 @@ public class StorableObject : MonoBehaviour
                     basicStorage.AddObject(so);
                     so.SetInContainer();
                     so.FreezeObject();
-                    _objectStored = false;
+                    so._objectStored = false;
                     so.transform.parent = transform;
                     if(so.HasStorage())
                         so.TransferObjects();
@@ -284,7 +284,7 @@ public class StorableObject : MonoBehaviour
                 foreach (var so in storableObjects) {
                     so.transform.parent = null;
                     so.ShowObject();
-                    _objectStored = false;
+                    so._objectStored = false;
                 }
             }
         }
