@@ -68,12 +68,12 @@ namespace Storage
         }
 
         /// <summary>
-        /// Only the translation is applied; the rotation arguments are ignored.
+        /// The cell moves and turns about the container as the container did from the reference pose.
         /// </summary>
         public void UpdatePosition(Vector3 referencePosition, Vector3 currentPosition, Quaternion referenceRotation,
             Quaternion currentRotation)
         {
-            position += currentPosition - referencePosition;
+            position = currentPosition + currentRotation * Quaternion.Inverse(referenceRotation) * (position - referencePosition);
         }
     }
 }
