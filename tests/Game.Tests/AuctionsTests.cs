@@ -205,6 +205,7 @@ namespace Game.Tests
         public void EachZonesFirstRowOpensItsOwnUnit()
         {
             LoadGameAndGenerate();
+            OneWindowForAll();
             for (int zone = 1; zone <= 4; zone++)
             {
                 OpenRow(zone, 0);
@@ -495,6 +496,7 @@ namespace Game.Tests
         public void TheDaysSecondLiveAuctionCanBeStarted()
         {
             LoadGameAndGenerate();
+            OneWindowForAll();
             Data.tradeSkills[(int)TradeSkillProperties.QuickBuy] = true;
             Data.money = 10000f;
             OpenAuction(1);
