@@ -46,14 +46,14 @@ namespace Storage
         }
 
         /// <summary>
-        /// The height never falls below the cell's base y.
+        /// The stacked height never falls below zero, the bare cell.
         /// </summary>
         public void DecreaseHeight(float height)
         {
             _height -= height;
-            if (_height <= _defaultHeight)
+            if (_height <= 0)
             {
-                _height = _defaultHeight;
+                _height = 0;
             }
 
             if (_height <= _maxHeight)
@@ -68,12 +68,12 @@ namespace Storage
         }
 
         /// <summary>
-        /// Only the translation is applied; the rotation arguments are ignored.
+        /// The cell moves and turns about the container as the container did from the reference pose.
         /// </summary>
         public void UpdatePosition(Vector3 referencePosition, Vector3 currentPosition, Quaternion referenceRotation,
             Quaternion currentRotation)
         {
-            position += currentPosition - referencePosition;
+            position = currentPosition + currentRotation * Quaternion.Inverse(referenceRotation) * (position - referencePosition);
         }
     }
 }

@@ -211,6 +211,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEmptiedUnitTakesABlockAsBigAsItsWholeFloor()
+        {
+            LoadGame();
+            Assert.True(EngineLoop.RunUntil(() => StorageManager.Instance.GetStorageDatas().Count == Scenes.StorageUnits.Length, 30f));
+            var grid = Unit(1).GetComponent<GridController>();
+            grid.ClearGrid();
+            Assert.True(grid.CanStore(Helpers.GetBoundsData(Scenes.Field<MeshRenderer>(Unit(1), "areaCube"))));
+        }
+
+        [Fact]
         public void AnItemInTheSecondDrawerIsReloadedIntoTheSecondDrawer()
         {
             LoadGame();
@@ -237,11 +247,19 @@ namespace Game.Tests
             box.Init();
             box.InitStorages();
             var stored = new List<Bounds>();
+            var grid = box.GetComponentInChildren<GridController>();
             for (int i = 0; i < 10; i++)
             {
                 var book = Object.Instantiate(holder.GetSpecificStorableObject("Book")).GetComponent<StorableObject>();
                 book.Init();
-                if (!box.StoreInside(book)) break;
+                if (!box.StoreInside(book))
+                {
+                    // A refused book is not held, nor after a search in place that finds no room.
+                    Assert.False(grid.HasObject(book));
+                    grid.AddObject(book, box.GetComponentInChildren<DynamicContainer>(), true);
+                    Assert.False(grid.HasObject(book));
+                    break;
+                }
                 Assert.True(book.isHide());
                 stored.Add(book.GetComponentInChildren<MeshRenderer>().bounds);
             }
@@ -253,6 +271,26 @@ namespace Game.Tests
                 Assert.True(b.min.x >= inside.min.x - 1e-4f && b.max.x <= inside.max.x + 1e-4f && b.min.z >= inside.min.z - 1e-4f && b.max.z <= inside.max.z + 1e-4f);
                 Assert.Equal(1, stored.Count(o => o.min.x < b.max.x - 1e-4f && b.min.x < o.max.x - 1e-4f && o.min.z < b.max.z - 1e-4f && b.min.z < o.max.z - 1e-4f));
             }
+        }
+
+        [Fact]
+        public void AStackingBoxTakesBackABookTakenOutOfItAtTheSamePlace()
+        {
+            LoadGame();
+            var holder = DataAssets.Load<StorableObjectHolder>("StorableObjectHolder");
+            var box = Object.Instantiate(holder.GetCardBoardBox()).GetComponent<StorableObject>();
+            box.GetComponentInChildren<GridController>().Set("objectsCanBeStacked", true);
+            box.transform.position = new Vector3(0f, 2f, 0f);
+            box.Init();
+            box.InitStorages();
+            var book = Object.Instantiate(holder.GetSpecificStorableObject("Book")).GetComponent<StorableObject>();
+            book.Init();
+            Assert.True(box.StoreInside(book));
+            var at = book.transform.position;
+
+            book.CallRemoveObject();
+            Assert.True(box.StoreInside(book));
+            Assert.Equal(at, book.transform.position);
         }
 
         [Theory]
