@@ -10,7 +10,6 @@ namespace Storage
         private Vector3 position;
         public bool isOccupied;
         private readonly float _maxHeight;
-        private readonly float _defaultHeight;
 
         private float _height;
 
@@ -26,7 +25,6 @@ namespace Storage
             position = pos;
             isOccupied = false;
             _maxHeight = maxHeight;
-            _defaultHeight = pos.y;
         }
 
         /// <summary>
