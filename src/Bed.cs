@@ -24,7 +24,7 @@ public class Bed : MonoBehaviour
 	}
 	public void DeActive()
 	{
-		base.gameObject.layer = 0;
+		gameObject.layer = 0;
 	}
 	public void FixLayer()
 	{
@@ -33,6 +33,6 @@ public class Bed : MonoBehaviour
 	}
 	public void ChangeLayer()
 	{
-		base.gameObject.layer = 8;
+		gameObject.layer = 8;
 	}
 }

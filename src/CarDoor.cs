@@ -27,6 +27,6 @@ public class CarDoor : MonoBehaviour
 		{
 			normalized = Vector3.up * -1f;
 		}
-		base.transform.DOLocalRotate(normalized * num, 1.5f);
+		transform.DOLocalRotate(normalized * num, 1.5f);
 	}
 }

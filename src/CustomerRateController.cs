@@ -47,7 +47,7 @@ public class CustomerRateController : MonoBehaviour
 		}
 		else
 		{
-			Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 		currentItem = 0;
 	}
