@@ -11,22 +11,22 @@ public class CarDoor : MonoBehaviour
 	{
 		// Target angle is -90 when opening and 0 when closing. A door flagged neither way turns on
 		// X with the sign flipped, so it opens to +90.
-		int num = ((!isOpen) ? (-90) : 0);
+		int angle = !isOpen ? -90 : 0;
 		isOpen = !isOpen;
-		Vector3 normalized = Vector3.left;
+		Vector3 axis = Vector3.left;
 		if (!isRightDoor && !isLeftDoor)
 		{
-			normalized = Vector3.left;
-			num *= -1;
+			axis = Vector3.left;
+			angle *= -1;
 		}
 		else if (isRightDoor)
 		{
-			normalized = Vector3.up;
+			axis = Vector3.up;
 		}
 		else if (isLeftDoor)
 		{
-			normalized = Vector3.up * -1f;
+			axis = Vector3.up * -1f;
 		}
-		transform.DOLocalRotate(normalized * num, 1.5f);
+		transform.DOLocalRotate(axis * angle, 1.5f);
 	}
 }

@@ -265,11 +265,11 @@ public class CarSaleAreaController : MonoBehaviour
     public void CarSold()
     {
         // RemoveCar's result decides whether the car object is destroyed or only hidden.
-        bool control = Managers.SaveManager.Instance.RemoveCar(sign.carData);
+        bool isGalleryModel = Managers.SaveManager.Instance.RemoveCar(sign.carData);
 
         //destroy the car on the area
         VehicleManager.Instance.RemoveCarToOwnedVehicles(_car);
-        if (!control)
+        if (!isGalleryModel)
         {
             Destroy(_car);
         }

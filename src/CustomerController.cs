@@ -65,9 +65,9 @@ public class CustomerController : MonoBehaviour
         #region Set Texts Datas
         refuseToBuyTexts.Clear();
         // Both the stored and working price are capped at basePrice times the rarity multiplier.
-        float _multiplier = CustomerRateController.Instance.priceMultipliers[itemRarity];
-        _price = Mathf.Clamp(price, 0, basePrice * _multiplier);
-        price = Mathf.Clamp(price, 0, basePrice * _multiplier);
+        float priceMultiplier = CustomerRateController.Instance.priceMultipliers[itemRarity];
+        _price = Mathf.Clamp(price, 0, basePrice * priceMultiplier);
+        price = Mathf.Clamp(price, 0, basePrice * priceMultiplier);
         _basePrice = basePrice;
         
         foreach (var item in customerData.dialogueData.refuseToSellTexts) refuseToBuyTexts.Add(item.ToString());
@@ -106,7 +106,7 @@ public class CustomerController : MonoBehaviour
         // 2 to 4 rounds, since the int upper bound is exclusive.
         haggleCount = Random.Range(2, 5);
 
-        float result = price / basePrice;
+        float priceRatio = price / basePrice;
         currentPatience = patience;
 
         // Reused here as the percent markup over base, at least 35; later it scales patience loss
@@ -122,7 +122,7 @@ public class CustomerController : MonoBehaviour
         // Quick accept when the markup ratio is within maxAcceptableRise * generosity / 10000;
         // e.g. 15 and 50 allow 7.5%, so 1075 over 1000 passes. Zero generosity makes the bound
         // zero.
-        if ((result - 1 <= maxAcceptableRise / (100 / generosity) / 100))
+        if ((priceRatio - 1 <= maxAcceptableRise / (100 / generosity) / 100))
         {
             currentOffer = price;
             
@@ -131,10 +131,10 @@ public class CustomerController : MonoBehaviour
             return;
         }
 
-        // E.g. price 1600, base 800: result 2, (1600-800)/2 = 400, step 80, three rounds give 320
+        // E.g. price 1600, base 800: ratio 2, (1600-800)/2 = 400, step 80, three rounds give 320
         // and an opening offer of 1280.
         maxPriceForItem = price - basePrice;
-        maxPriceForItem /= result;
+        maxPriceForItem /= priceRatio;
         maxAcceptablePrice = (int)maxPriceForItem / 5;
         priceIncrease = maxAcceptablePrice;
         maxAcceptablePrice = maxAcceptablePrice * (haggleCount + 1);
@@ -160,11 +160,11 @@ public class CustomerController : MonoBehaviour
 
     private string GetMessage()
     {
-        float _result =currentPatience/100;
+        float percentage = currentPatience / 100;
         int index = 10;
         // Low patience selects later tradeMessages groups; an index of 10 is swapped for the
         // second-to-last group.
-        index = System.Convert.ToInt32(Mathf.Lerp(tradeMessages.Count-1, 0, _result));
+        index = System.Convert.ToInt32(Mathf.Lerp(tradeMessages.Count-1, 0, percentage));
 
         if (index == 10)
         {

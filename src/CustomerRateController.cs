@@ -100,11 +100,11 @@ public class CustomerRateController : MonoBehaviour
 		// Any existing timer for this id is cancelled first, so rescheduling replaces it.
 		RemoveToCustomerOrder(id);
 		Item item = null;
-		foreach (Item item2 in gameData.items)
+		foreach (Item storedItem in gameData.items)
 		{
-			if (item2.id == id)
+			if (storedItem.id == id)
 			{
-				item = item2;
+				item = storedItem;
 				break;
 			}
 		}
@@ -114,10 +114,10 @@ public class CustomerRateController : MonoBehaviour
 		}
 
 		// Items priced at 500 or more wait an extra bigPriceTimer seconds.
-		float _time = ((item.price < 500f) ? 0f : bigPriceTimer);
+		float delay = item.price < 500f ? 0f : bigPriceTimer;
 
 		float reducer = 0f;
-		float price = GetPrice(item.basePrice, item.situationType);
+		float fairPrice = GetPrice(item.basePrice, item.situationType);
 		float price2 = item.price;
 		// Each owned trade skill (0, 1 and 6) shortens the wait by its upgrade amount.
 		reducer -= (gameData.tradeSkills[0] ? SkillManager.Instance.tradeUpgradesData.firstCustomerRateUpgrade : 0f);
@@ -127,19 +127,19 @@ public class CustomerRateController : MonoBehaviour
 		// 800. At price 1300 the markup is 500, which is at least 400, so the wait is 20–25 s (the
 		// +5 applies since the price is 500 or more). At price 1000 the markup is 200, so the wait
 		// is 10–20 s. A markup above 5x fair value schedules no customer.
-		float num = price2 - price;
-		if (num >= price / 2f && num <= price * 5f)
+		float markup = price2 - fairPrice;
+		if (markup >= fairPrice / 2f && markup <= fairPrice * 5f)
 		{
 			startToSetCustomersIds.Add(item.id);
-			_time = Random.Range(_time + minHighPriceCustomerTime, _time + maxHighPriceCustomerTime) + reducer;
-			coroutines.Add(StartCoroutine(SetCustomer(_time, item.id)));
+			delay = Random.Range(delay + minHighPriceCustomerTime, delay + maxHighPriceCustomerTime) + reducer;
+			coroutines.Add(StartCoroutine(SetCustomer(delay, item.id)));
 			return;
 		}
-		if (num <= price / 2f)
+		if (markup <= fairPrice / 2f)
 		{
 			startToSetCustomersIds.Add(item.id);
-			_time = Random.Range(_time + minLowPriceCustomerTime, _time + maxLowPriceCustomerTime) + reducer;
-			coroutines.Add(StartCoroutine(SetCustomer(_time, item.id)));
+			delay = Random.Range(delay + minLowPriceCustomerTime, delay + maxLowPriceCustomerTime) + reducer;
+			coroutines.Add(StartCoroutine(SetCustomer(delay, item.id)));
 		}
 	}
 	/// <summary>

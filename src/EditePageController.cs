@@ -84,23 +84,23 @@ public class EditePageController : MonoBehaviour
 		// value.
 		if (item.isScanned)
 		{
-			float price = customerRateController.GetPrice(item.basePrice, item.situationType);
-			basePriceText.text = "$" + price;
-			this.price.text = ((item.price == 0f) ? price.ToString() : item.price.ToString());
+			float fairPrice = customerRateController.GetPrice(item.basePrice, item.situationType);
+			basePriceText.text = "$" + fairPrice;
+			this.price.text = ((item.price == 0f) ? fairPrice.ToString() : item.price.ToString());
 		}
 		else
 		{
 			basePriceText.text = "$???";
 			this.price.text = ((item.price == 0f) ? "0" : item.price.ToString());
 		}
-		int num = (int)item.situationType;
+		int conditionIndex = (int)item.situationType;
 		Color color = Color.white;
 		// Condition values past the end of the colour list reuse the last colour.
-		color = ((conditionColors.Count - 1 < num) ? conditionColors[conditionColors.Count - 1] : conditionColors[num]);
+		color = ((conditionColors.Count - 1 < conditionIndex) ? conditionColors[conditionColors.Count - 1] : conditionColors[conditionIndex]);
 		conditionText.color = color;
 		conditionText.text = LocalizationManager.Localize(item.situationType.ToString());
 		// Only the four rarities are mapped; any other value throws.
-		string text = item.rarity switch
+		string colorTag = item.rarity switch
 		{
 			Rarity.Common => "<color=grey>", 
 			Rarity.Rare => "<color=blue>", 
@@ -108,7 +108,7 @@ public class EditePageController : MonoBehaviour
 			Rarity.Legendary => "<color=orange>", 
 			_ => throw new System.Runtime.CompilerServices.SwitchExpressionException(item.rarity), 
 		};
-		rarityText.text = text + LocalizationManager.Localize(item.rarity.ToString()) + "</color>";
+		rarityText.text = colorTag + LocalizationManager.Localize(item.rarity.ToString()) + "</color>";
 		typeText.text = LocalizationManager.Localize(item.itemType.ToString());
 	}
 	public void OnPriceChange()
@@ -142,44 +142,44 @@ public class EditePageController : MonoBehaviour
 	}
 	public void Save(bool sale)
 	{
-		int num = -1;
+		int index = -1;
 		// Index of the stored item with this id; if several match, the last one wins.
-		foreach (Item item in gameData.items)
+		foreach (Item storedItem in gameData.items)
 		{
-			if (this.item.id == item.id)
+			if (this.item.id == storedItem.id)
 			{
-				num = gameData.items.IndexOf(item);
+				index = gameData.items.IndexOf(storedItem);
 			}
 		}
 		// The item is gone (sold meanwhile): nothing is edited.
-		if (num == -1)
+		if (index == -1)
 		{
 			webSiteController.ItemListPage();
 			return;
 		}
-		_ = gameData.items[num];
+		_ = gameData.items[index];
 		// The title is saved only when it differs from the localized name, so an untouched title
 		// keeps following the language.
 		if (LocalizationManager.Localize(item.name) != titleText.text)
 		{
-			gameData.items[num].title = titleText.text;
+			gameData.items[index].title = titleText.text;
 		}
-		gameData.items[num].description = description.text;
+		gameData.items[index].description = description.text;
 		// An item already FarFromGarrage keeps that state. Otherwise sale sets Stored (on sale) and
 		// !sale sets InStorage.
-		if (gameData.items[num].state != ItemState.FarFromGarrage)
+		if (gameData.items[index].state != ItemState.FarFromGarrage)
 		{
-			gameData.items[num].state = (sale ? ItemState.Stored : ItemState.InStorage);
+			gameData.items[index].state = (sale ? ItemState.Stored : ItemState.InStorage);
 			this.item.state = (sale ? ItemState.Stored : ItemState.InStorage);
 			if (sale && !SaveManager.Instance.GetGameData().tutorialPlayed && SaveManager.Instance.GetGameData().tutorialIndex == 17)
 			{
 				TutorialManagerScript.Instance.ChangeCurrentTutorialProgress();
 			}
 		}
-		if (gameData.items[num].state == ItemState.Stored)
+		if (gameData.items[index].state == ItemState.Stored)
 		{
 			// The price is stored only while the item is on sale; empty text, or a lone sign or point, counts as 0.
-			gameData.items[num].price = (float.TryParse(price.text, out float typed) ? typed : 0f);
+			gameData.items[index].price = (float.TryParse(price.text, out float typed) ? typed : 0f);
 		}
 		// ChangeState reads the state written above, so it has to run after it.
 		ChangeState();

@@ -49,14 +49,14 @@ public class ItemRowControlller : MonoBehaviour
 
         typeText.text = LocalizationManager.Localize(item.itemType.ToString());
         situationText.text = LocalizationManager.Localize(item.situationType.ToString());
-        int num;
+        int conditionIndex;
         Color color = Color.white;
         // Situation types beyond the colour list reuse its last colour; an empty list would throw
         // here.
-        num = (int)item.situationType;
-        if (conditionColors.Count - 1 >= num)
+        conditionIndex = (int)item.situationType;
+        if (conditionColors.Count - 1 >= conditionIndex)
         {
-            color = conditionColors[num];
+            color = conditionColors[conditionIndex];
         }
         else
         {
