@@ -160,7 +160,7 @@ public class CarSaleAreaController : MonoBehaviour
 
             if ((angle > 80 && angle < 100) || (angle > 260 && angle < 280))
             {
-                if (Vector3.Distance(_car.transform.transform.position, transform.position) < 1)
+                if (Vector3.Distance(_car.transform.position, transform.position) < 1)
                 {                   
                     areaFrame.DOComplete();
                     areaFrame.localScale = Vector3.one;

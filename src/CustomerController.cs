@@ -332,7 +332,6 @@ public class CustomerController : MonoBehaviour
         
         patienceFillImg.DOFillAmount(currentPatience / 100, 0.5f);
         
-        Color _color = Color.Lerp(Color.red, Color.green, currentPatience / 100);
-        patienceFillImg.DOColor(_color, 0.5f);
+        patienceFillImg.DOColor(Color.Lerp(Color.red, Color.green, currentPatience / 100), 0.5f);
     }
 }

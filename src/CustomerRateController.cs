@@ -118,7 +118,6 @@ public class CustomerRateController : MonoBehaviour
 
 		float reducer = 0f;
 		float fairPrice = GetPrice(item.basePrice, item.situationType);
-		float price2 = item.price;
 		// Each owned trade skill (0, 1 and 6) shortens the wait by its upgrade amount.
 		reducer -= (gameData.tradeSkills[0] ? SkillManager.Instance.tradeUpgradesData.firstCustomerRateUpgrade : 0f);
 		reducer -= (gameData.tradeSkills[1] ? SkillManager.Instance.tradeUpgradesData.secondCustomerRateUpgrade : 0f);
@@ -127,7 +126,7 @@ public class CustomerRateController : MonoBehaviour
 		// 800. At price 1300 the markup is 500, which is at least 400, so the wait is 20–25 s (the
 		// +5 applies since the price is 500 or more). At price 1000 the markup is 200, so the wait
 		// is 10–20 s. A markup above 5x fair value schedules no customer.
-		float markup = price2 - fairPrice;
+		float markup = item.price - fairPrice;
 		if (markup >= fairPrice / 2f && markup <= fairPrice * 5f)
 		{
 			startToSetCustomersIds.Add(item.id);

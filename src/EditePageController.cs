@@ -157,7 +157,6 @@ public class EditePageController : MonoBehaviour
 			webSiteController.ItemListPage();
 			return;
 		}
-		_ = gameData.items[index];
 		// The title is saved only when it differs from the localized name, so an untouched title
 		// keeps following the language.
 		if (LocalizationManager.Localize(item.name) != titleText.text)

@@ -130,9 +130,6 @@ public class ItemPageController : MonoBehaviour
         settedCustomer.customerId = 30;
         settedCustomerList.Add(settedCustomer);
 
-        // This lookup result is not used below.
-        Item item = gameData.items.Where(x => x.id == id).FirstOrDefault();
-
         // With auto-sell on, the item is sold at once at the buyer's price scaled by rarity, e.g.
         // a price of 100 with a multiplier of 1.5 pays 150.
         if (gameData.tradeSkills[8] == true && gameData.autoSell == true)

@@ -29,9 +29,8 @@ public class NpcDestroyer : MonoBehaviour
                 {
                     if ((playerTransform.position - npc.transform.position).magnitude > manager.npcDestroyDistance)
                     {
-                        var go = npc;
                         manager.npcs.Remove(npc);
-                        go.GetComponent<NpcController>().Destroy();
+                        npc.GetComponent<NpcController>().Destroy();
                     }
                 }
             }

@@ -11,8 +11,7 @@ public class SellerData : ScriptableObject
     /// </summary>
     public SellerData Clone()
     {
-        var newCloneSellerClass = (SellerData)MemberwiseClone();
-        return newCloneSellerClass;
+        return (SellerData)MemberwiseClone();
     }
 
     public DialogueData dialogueData;
