@@ -73,12 +73,6 @@ public class EditePageController : MonoBehaviour
 		titleText.text = ((item.title == null || item.title == "") ? LocalizationManager.Localize(item.name) : item.title);
 		nameText.text = LocalizationManager.Localize(item.name);
 		description.text = ((item.description == null || item.description == "") ? "" : LocalizationManager.Localize(item.description));
-		List<string> list = new List<string>();
-		for (int i = 0; i <= 2; i++)
-		{
-			list.Add(((ItemState)i).ToString());
-		}
-		list.Clear();
 		image.sprite = _item.img;
 		// Unscanned items hide the fair value, and an unpriced one starts at 0 instead of the fair
 		// value.
