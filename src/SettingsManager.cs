@@ -95,7 +95,7 @@ public class SettingsManager : MonoBehaviour
         // index throws.
         if (carButtons.Count > 0)
         {
-            List<Item> cars = VehicleManager.Instance.GetActiveCarCount();
+            List<Item> cars = VehicleManager.Instance.GetGalleryCars();
             for (int i = 0; i < cars.Count; i++)
             {
                 carButtons[i].SetActive(cars[i].isPurchased);

@@ -91,7 +91,7 @@ public class VehicleManager : MonoBehaviour
     /// <summary>
     /// The gallery models, in gameData.cars order; isPurchased tells the owned ones.
     /// </summary>
-    public List<Item> GetActiveCarCount()
+    public List<Item> GetGalleryCars()
     {
         return gameData.cars;
     }
