@@ -181,9 +181,9 @@ namespace Computer.WebSite
             
             // Trade skill slot 4 unlocks quick buy; without it the button is hidden and the price
             // is masked.
-            quickBuyButton.gameObject.SetActive(data.tradeSkills[4]);
+            quickBuyButton.gameObject.SetActive(data.tradeSkills[(int)TradeSkillProperties.QuickBuy]);
 
-            if (data.tradeSkills[4])
+            if (data.tradeSkills[(int)TradeSkillProperties.QuickBuy])
             {
                 quickBuyText.text = LocalizationManager.Localize("Quick Buy") + " : $" + _bidData.QuickBuyValue.ToString("F0");
             }
