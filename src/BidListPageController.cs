@@ -121,7 +121,7 @@ public class BidListPageController : MonoBehaviour
 		// Deactivating the object stops the LoadPage coroutine started above, so the loading page
 		// is hidden here directly.
 		loadinPage.SetActive(value: false);
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(value: false);
 	}
 	private IEnumerator LoadPage()
 	{

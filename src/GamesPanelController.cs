@@ -39,7 +39,7 @@ public class GamesPanelController : MonoBehaviour
 	{
 		BackCandyButton();
 		BackBlackJackButton();
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(value: false);
 	}
 	public void CloseLoadingPanel()
 	{
