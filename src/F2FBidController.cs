@@ -126,13 +126,12 @@ public class F2FBidController : MonoBehaviour
         }
         foreach (var bidder in _bidders)
         {
-            var bidderProfileData = new BidderProfileData();
             // The integer Random.Range excludes its upper bound, so x is always a valid index
             // while the list is non-empty.
             int x = Random.Range(0, npcs.Count);
             var npc = npcs[x];
 
-            bidderProfileData =npc.GetComponent<BidderNpcController>().profileData;
+            var bidderProfileData = npc.GetComponent<BidderNpcController>().profileData;
             
             bidder.bidderName = bidderProfileData.profileName[Random.Range(0, bidderProfileData.profileName.Count)];
             bidder.bidderImage = bidderProfileData.profileImage;

@@ -130,8 +130,7 @@ namespace Computer.WebSite
             }
             foreach (var bidder in _bidders)
             {
-                BidderProfileData bidderProfileData = new BidderProfileData();
-                bidderProfileData = copyBidderProfileDatas[Random.Range(0, copyBidderProfileDatas.Count)];
+                BidderProfileData bidderProfileData = copyBidderProfileDatas[Random.Range(0, copyBidderProfileDatas.Count)];
                 bidder.bidderName = bidderProfileData.profileName[Random.Range(0,bidderProfileData.profileName.Count)];
                 bidder.bidderImage = bidderProfileData.profileImage;
                 copyBidderProfileDatas.Remove(bidderProfileData);
