@@ -82,18 +82,17 @@ public class BidListPageController : MonoBehaviour
 		storageEmptyText.SetActive(list.Count <= 0);
 		for (int i = 0; i < list.Count; i++)
 		{
-			GameObject gameObject = Object.Instantiate(storageRowPrefab);
-			gameObject.transform.SetParent(storageRowParent);
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localEulerAngles = Vector3.zero;
+			GameObject row = Object.Instantiate(storageRowPrefab);
+			row.transform.SetParent(storageRowParent);
+			row.transform.localScale = Vector3.one;
+			row.transform.localPosition = Vector3.zero;
+			row.transform.localEulerAngles = Vector3.zero;
 			// Only StartValue of this BidData is used here.
 			Storage.BidData bidData = new Storage.BidData(list[i], bidIncreaseAmountHolder, 40f);
 			AuctionPlan auctionPlan = plans.Where((AuctionPlan c) => c._storageId == list[i].Id).FirstOrDefault();
-			BidRowController component = gameObject.GetComponent<BidRowController>();
-			int id = list[i].Id;
-			component.SetProperties(id.ToString(), list[i].Rarity, list[i].StorageZone, bidData.StartValue, i, auctionPlan, list[i].StorageController.transform.position);
-			storages.Add(gameObject);
+			BidRowController rowController = row.GetComponent<BidRowController>();
+			rowController.SetProperties(list[i].Id.ToString(), list[i].Rarity, list[i].StorageZone, bidData.StartValue, i, auctionPlan, list[i].StorageController.transform.position);
+			storages.Add(row);
 		}
 	}
 	public void OpenBidPage(int index, Sprite sprite)
