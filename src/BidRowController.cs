@@ -33,7 +33,6 @@ public class BidRowController : MonoBehaviour
 	public void SetProperties(string _name, Rarity rarity, StorageZone zone, float startBid, int index, AuctionPlan plan, Vector3 position)
 	{
 		nameText.text = "No : " + _name;
-		int length = System.Enum.GetValues(typeof(Rarity)).Length;
 		// Fill and colour scale with startBid up to 3000 and clamp above it. For example, 1500
 		// gives fill 0.55 and a colour halfway between red and green.
 		rarityImage.fillAmount = Mathf.Lerp(0.1f, 1f, startBid / 3000f);
@@ -43,14 +42,14 @@ public class BidRowController : MonoBehaviour
 		quickBuyText.text = "???";
 		this.index = index;
 		// Only the start hour is zero-padded: 9 to 17 shows "09:00 - 17:00".
-		string text = ((plan._time.x < 10f) ? "0" : "");
-		timeText.text = text + plan._time.x + ":00 - " + plan._time.y + ":00";
+		string zero = plan._time.x < 10f ? "0" : "";
+		timeText.text = zero + plan._time.x + ":00 - " + plan._time.y + ":00";
 		// Open for start <= Clock.time < end; the end hour itself counts as closed.
-		bool flag = Clock.time >= plan._time.x && Clock.time < plan._time.y;
-		timeText.gameObject.SetActive(!flag);
-		availableObject.SetActive(flag);
+		bool isOpen = Clock.time >= plan._time.x && Clock.time < plan._time.y;
+		timeText.gameObject.SetActive(!isOpen);
+		availableObject.SetActive(isOpen);
 		endText.text = "End :" + plan._time.y + ":00";
-		endText.gameObject.SetActive(flag);
+		endText.gameObject.SetActive(isOpen);
 		storagePosition = position;
 	}
 	public void SetDestination()
