@@ -373,7 +373,7 @@ public class F2FBidController : MonoBehaviour
     private void UpdateBidderAllUI()
     {
         // 30 is a sentinel for "leader not among rivals". It falls back to slot 4.
-        var _playerBidderIndex = 30;
+        var leaderIndex = 30;
         
         for (int i = 0; i < _bidders.Count; i++)
         {
@@ -382,20 +382,20 @@ public class F2FBidController : MonoBehaviour
 
             if (_bidders[i] == _currentBidderData)
             {
-                _playerBidderIndex = i;
+                leaderIndex = i;
             }
         }
         // Slot 4 belongs to the player, so rivals can fill at most slots 0 to 3.
         nameTexts[4].text = MainCanvasManager.Instance.profileName;
         bidderImages[4].sprite = MainCanvasManager.Instance.profileImage;
-        if (_playerBidderIndex == 30)
+        if (leaderIndex == 30)
         {
-            _playerBidderIndex = 4;
+            leaderIndex = 4;
         }
         
         for (int i = 0; i < bidderImages.Count; i++)
         {
-            if (i == _playerBidderIndex)
+            if (i == leaderIndex)
             {
                 if (i!=bidderImages.Count-1)
                 {
@@ -432,11 +432,11 @@ public class F2FBidController : MonoBehaviour
             }
         }
 
-        if (_currentBidderData != null && _playerBidderIndex!=4)
+        if (_currentBidderData != null && leaderIndex!=4)
         {
             winnerText.text=(Assets.SimpleLocalization.Scripts.LocalizationManager.Localize("Winner") + " : " +Assets.SimpleLocalization.Scripts.LocalizationManager.Localize(_currentBidderData.bidderName));
         }
-        else if (_currentBidderData != null && _playerBidderIndex == 4)
+        else if (_currentBidderData != null && leaderIndex == 4)
         {
             winnerText.text=( Assets.SimpleLocalization.Scripts.LocalizationManager.Localize("Winner") + " : "+ MainCanvasManager.Instance.profileName);
         }

@@ -324,7 +324,7 @@ namespace Computer.WebSite
         {
             // 30 marks "no AI leads"; it then falls back to slot 4, the player's, so nameTexts and
             // bidderImages need at least five entries.
-            int currentCount = 30;
+            int leaderIndex = 30;
             for (int i = 0; i < _bidders.Count; i++)
             {
                 nameTexts[i].text = LocalizationManager.Localize(_bidders[i].bidderName);
@@ -332,18 +332,18 @@ namespace Computer.WebSite
                 
                 if (_bidders[i] == _currentBidderData)
                 {
-                    currentCount = i;
+                    leaderIndex = i;
                 }
             }
             
             nameTexts[4].text = "YOU";
             
-            if (currentCount == 30)
-                currentCount = 4;
+            if (leaderIndex == 30)
+                leaderIndex = 4;
             
             for (int i = 0; i < bidderImages.Count; i++)
             {
-                if (i == currentCount)
+                if (i == leaderIndex)
                 {
                     bidderImages[i].transform.DOScale(1.2f, 0.2f);
                     
