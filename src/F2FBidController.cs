@@ -119,17 +119,17 @@ public class F2FBidController : MonoBehaviour
         
         // A working copy, so a picked NPC can't be drawn twice for this auction while bidderNpcs
         // stays intact. There must be at least as many bidderNpcs as bidders.
-        List<GameObject> npcs = new List<GameObject>();
+        List<GameObject> freeNpcs = new List<GameObject>();
         foreach (var item in bidderNpcs)
         {
-            npcs.Add(item);
+            freeNpcs.Add(item);
         }
         foreach (var bidder in _bidders)
         {
             // The integer Random.Range excludes its upper bound, so x is always a valid index
             // while the list is non-empty.
-            int x = Random.Range(0, npcs.Count);
-            var npc = npcs[x];
+            int x = Random.Range(0, freeNpcs.Count);
+            var npc = freeNpcs[x];
 
             var bidderProfileData = npc.GetComponent<BidderNpcController>().profileData;
             
@@ -143,7 +143,7 @@ public class F2FBidController : MonoBehaviour
             bidder.npcController = bidder.npc.GetComponent<BidderNpcController>();
             bidder.npcController.currentName = bidder.bidderName;
             // Removes the template by index, not the clone just made.
-            npcs.Remove(npcs[x]);
+            freeNpcs.Remove(freeNpcs[x]);
         }
 
         // The player's entry is never part of _bidders. Who won is decided by comparing references
