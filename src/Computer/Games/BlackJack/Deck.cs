@@ -26,11 +26,11 @@ namespace Computer.Games.BlackJack
         public void Init()
         {
             Image cardImage = GetComponent<Image>();
-            Material _material = Instantiate(cardImage.material);
+            Material material = Instantiate(cardImage.material);
             // The deck image sits at 3900, above card queues until 890 cards have been drawn
             // without a reset.
-            _material.renderQueue = 3900;
-            cardImage.material = _material;
+            material.renderQueue = 3900;
+            cardImage.material = material;
         }
 
         public void ResetRenderQueue()
@@ -41,23 +41,23 @@ namespace Computer.Games.BlackJack
         public CardData DrawCard(CardSuit cardSuit = CardSuit.None, CardValue cardValue = CardValue.None)
         {
             CardData cardData = cardSuit == CardSuit.None ? cardHolder.GetARandomCard() : cardHolder.GetSpecificCard(cardSuit, cardValue);
-            Image CardImage = GetImage();
-            cardData.SetCardImage(CardImage);
+            Image cardImage = GetImage();
+            cardData.SetCardImage(cardImage);
 
             // The image's material is copied before its renderQueue is changed, so the new queue
             // applies to this image only and is not shared.
-            InstanceMaterial(CardImage);
+            InstanceMaterial(cardImage);
             
             return cardData;
         }
 
-        private void InstanceMaterial(Image CardImage)
+        private void InstanceMaterial(Image cardImage)
         {
             // A pooled image keeps the copy made on its first draw; only its queue changes.
-            Material _material = CardImage.material == cardPrefab.material ? Instantiate(CardImage.material) : CardImage.material;
-            _material.renderQueue = _currentRenderQueue;
+            Material material = cardImage.material == cardPrefab.material ? Instantiate(cardImage.material) : cardImage.material;
+            material.renderQueue = _currentRenderQueue;
             _currentRenderQueue++;
-            CardImage.material = _material;
+            cardImage.material = material;
         }
 
         public void DiscardCard(CardData cardData)
