@@ -145,13 +145,13 @@ namespace Computer.Games.BlackJack
             // Example: balance 1500 gives 750; balance 10000 gives 5000, capped at 2000. Uses a
             // fixed 50 rather than maxBetPercentage, so the label can differ from the real limit
             // if that field is changed.
-            float dafaultBet = _currentBalance;
-            dafaultBet = (int)(dafaultBet / 100f * 50f);
-            if(dafaultBet > 2000f)
+            float maxBet = _currentBalance;
+            maxBet = (int)(maxBet / 100f * 50f);
+            if(maxBet > 2000f)
             {
-                dafaultBet = 2000;
+                maxBet = 2000;
             }
-            maxBetText.text = LocalizationManager.Localize("MaxBet") + " : $" + dafaultBet.ToString();
+            maxBetText.text = LocalizationManager.Localize("MaxBet") + " : $" + maxBet.ToString();
             _isGameStarted = false;
         }
 
