@@ -12,7 +12,7 @@ namespace Computer.Games.BlackJack
         [SerializeField] private List<ChipData> chips;
         [SerializeField] private Button readyButton;
         private BlackJackController _blackJackController;
-        private int _currentBalance;
+        private int _betAllowance;
         private System.Action _playerReady;
         private BlackJackPlayer _blackJackPlayer;
         private float _maxBetPercentage;
@@ -44,10 +44,10 @@ namespace Computer.Games.BlackJack
             gameObject.SetActive(true);
             // Allowance is the given share of balance, capped at 2000; example 50 percent of 3000
             // gives 1500.
-            _currentBalance = (int)(currentBalance / 100f * _maxBetPercentage);
-            if (_currentBalance > 2000)
+            _betAllowance = (int)(currentBalance / 100f * _maxBetPercentage);
+            if (_betAllowance > 2000)
             {
-                _currentBalance = 2000;
+                _betAllowance = 2000;
             }
             UpdateChips();
             this._blackJackPlayer.EnableChips();
@@ -55,7 +55,7 @@ namespace Computer.Games.BlackJack
 
         public void ChipRetrieved(ChipType chipType) {
             // A returned chip frees that much allowance again.
-            this._currentBalance += BlackJackHelpers.GetChipValue(chipType);
+            this._betAllowance += BlackJackHelpers.GetChipValue(chipType);
             UpdateChips();
         }
         private void UpdateChips()
@@ -63,7 +63,7 @@ namespace Computer.Games.BlackJack
             foreach (var chipData in chips)
             {
                 // Chips worth more than the remaining allowance are disabled.
-                if (BlackJackHelpers.GetChipValue(chipData.ChipType) > _currentBalance)
+                if (BlackJackHelpers.GetChipValue(chipData.ChipType) > _betAllowance)
                 {
                     chipData.DisableChipButton();
                 }
@@ -84,7 +84,7 @@ namespace Computer.Games.BlackJack
         private void BuyChip(ChipData chipData)
         {
             var chipValue = BlackJackHelpers.GetChipValue(chipData.ChipType);
-            this._currentBalance -= chipValue;
+            this._betAllowance -= chipValue;
             this._blackJackController.AddChip(chipData.ChipType);
             UpdateChips();
         }
