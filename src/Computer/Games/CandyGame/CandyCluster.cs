@@ -150,11 +150,11 @@ namespace Computer.Games.CandyGame
                 {
                     Vector3 endPos = gameObject.transform.localPosition;
 
-                    (float newValue, BounceCount bounceCount) newValue = EaseOutBounce(value);
+                    (float newValue, BounceCount bounceCount) bounce = EaseOutBounce(value);
 
                     // Squashes once per bounce phase; the local bounceCount makes each squash fire
                     // only on the first frame of that phase, not every update.
-                    if (newValue.bounceCount == BounceCount.One && bounceCount == BounceCount.None)
+                    if (bounce.bounceCount == BounceCount.One && bounceCount == BounceCount.None)
                     {
                         Vector3 targetScale = new Vector3(1, 0.7f, 1);
                         gameObject.transform.DOScale(targetScale, 0.08f)
@@ -166,7 +166,7 @@ namespace Computer.Games.CandyGame
                             });
                         bounceCount = BounceCount.One;
                     }
-                    else if (newValue.bounceCount == BounceCount.Two && bounceCount == BounceCount.One)
+                    else if (bounce.bounceCount == BounceCount.Two && bounceCount == BounceCount.One)
                     {
                         Vector3 targetScale = new Vector3(1, 0.9f, 1);
                         gameObject.transform.DOScale(targetScale, 0.05f)
@@ -180,7 +180,7 @@ namespace Computer.Games.CandyGame
                     }
                     // The eased value goes above 1 only at phase boundaries, so y lands on the
                     // slot at the ends of the phases and rises back up between them.
-                    endPos.y = Mathf.Lerp(startPos.y, _defaultPosition.y, newValue.newValue);
+                    endPos.y = Mathf.Lerp(startPos.y, _defaultPosition.y, bounce.newValue);
 
                     gameObject.transform.localPosition = endPos;
                 })
