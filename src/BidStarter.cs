@@ -32,9 +32,9 @@ public class BidStarter : MonoBehaviour
     {
         bidId = _bidId;
 
-        var aList = StorageManager.Instance.GetStorageDatas().Where(s => !s.BidDone).ToList();
+        var openStorages = StorageManager.Instance.GetStorageDatas().Where(s => !s.BidDone).ToList();
 
-        storageData = aList.Where(s => s.Id == _bidId).FirstOrDefault();
+        storageData = openStorages.Where(s => s.Id == _bidId).FirstOrDefault();
 
         // If no open storage has this id, storageData is null here.
         bidData = new BidData(storageData, amountHolder, 40f);
