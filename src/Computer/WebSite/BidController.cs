@@ -141,7 +141,7 @@ namespace Computer.WebSite
             _currentBidderData = null;
 
             // No default arm: a zone outside the four throws SwitchExpressionException.
-            var gridName = _bidData.Zone switch
+            var zoneKey = _bidData.Zone switch
             {
                 StorageZone.First => "Storage1",
                 StorageZone.Second => "Storage2",
@@ -149,7 +149,7 @@ namespace Computer.WebSite
                 StorageZone.Fourth => "Storage4"
             };
             
-            title.text = LocalizationManager.Localize(gridName) + " : " + _bidData.StorageDataId;
+            title.text = LocalizationManager.Localize(zoneKey) + " : " + _bidData.StorageDataId;
             
             InitiateBid();
             
