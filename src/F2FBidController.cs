@@ -119,20 +119,19 @@ public class F2FBidController : MonoBehaviour
         
         // A working copy, so a picked NPC can't be drawn twice for this auction while bidderNpcs
         // stays intact. There must be at least as many bidderNpcs as bidders.
-        List<GameObject> npcs = new List<GameObject>();
+        List<GameObject> freeNpcs = new List<GameObject>();
         foreach (var item in bidderNpcs)
         {
-            npcs.Add(item);
+            freeNpcs.Add(item);
         }
         foreach (var bidder in _bidders)
         {
-            var bidderProfileData = new BidderProfileData();
             // The integer Random.Range excludes its upper bound, so x is always a valid index
             // while the list is non-empty.
-            int x = Random.Range(0, npcs.Count);
-            var npc = npcs[x];
+            int x = Random.Range(0, freeNpcs.Count);
+            var npc = freeNpcs[x];
 
-            bidderProfileData =npc.GetComponent<BidderNpcController>().profileData;
+            var bidderProfileData = npc.GetComponent<BidderNpcController>().profileData;
             
             bidder.bidderName = bidderProfileData.profileName[Random.Range(0, bidderProfileData.profileName.Count)];
             bidder.bidderImage = bidderProfileData.profileImage;
@@ -144,7 +143,7 @@ public class F2FBidController : MonoBehaviour
             bidder.npcController = bidder.npc.GetComponent<BidderNpcController>();
             bidder.npcController.currentName = bidder.bidderName;
             // Removes the template by index, not the clone just made.
-            npcs.Remove(npcs[x]);
+            freeNpcs.Remove(freeNpcs[x]);
         }
 
         // The player's entry is never part of _bidders. Who won is decided by comparing references
@@ -374,7 +373,7 @@ public class F2FBidController : MonoBehaviour
     private void UpdateBidderAllUI()
     {
         // 30 is a sentinel for "leader not among rivals". It falls back to slot 4.
-        var _playerBidderIndex = 30;
+        var leaderIndex = 30;
         
         for (int i = 0; i < _bidders.Count; i++)
         {
@@ -383,20 +382,20 @@ public class F2FBidController : MonoBehaviour
 
             if (_bidders[i] == _currentBidderData)
             {
-                _playerBidderIndex = i;
+                leaderIndex = i;
             }
         }
         // Slot 4 belongs to the player, so rivals can fill at most slots 0 to 3.
         nameTexts[4].text = MainCanvasManager.Instance.profileName;
         bidderImages[4].sprite = MainCanvasManager.Instance.profileImage;
-        if (_playerBidderIndex == 30)
+        if (leaderIndex == 30)
         {
-            _playerBidderIndex = 4;
+            leaderIndex = 4;
         }
         
         for (int i = 0; i < bidderImages.Count; i++)
         {
-            if (i == _playerBidderIndex)
+            if (i == leaderIndex)
             {
                 if (i!=bidderImages.Count-1)
                 {
@@ -433,11 +432,11 @@ public class F2FBidController : MonoBehaviour
             }
         }
 
-        if (_currentBidderData != null && _playerBidderIndex!=4)
+        if (_currentBidderData != null && leaderIndex!=4)
         {
             winnerText.text=(Assets.SimpleLocalization.Scripts.LocalizationManager.Localize("Winner") + " : " +Assets.SimpleLocalization.Scripts.LocalizationManager.Localize(_currentBidderData.bidderName));
         }
-        else if (_currentBidderData != null && _playerBidderIndex == 4)
+        else if (_currentBidderData != null && leaderIndex == 4)
         {
             winnerText.text=( Assets.SimpleLocalization.Scripts.LocalizationManager.Localize("Winner") + " : "+ MainCanvasManager.Instance.profileName);
         }

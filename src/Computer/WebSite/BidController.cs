@@ -130,8 +130,7 @@ namespace Computer.WebSite
             }
             foreach (var bidder in _bidders)
             {
-                BidderProfileData bidderProfileData = new BidderProfileData();
-                bidderProfileData = copyBidderProfileDatas[Random.Range(0, copyBidderProfileDatas.Count)];
+                BidderProfileData bidderProfileData = copyBidderProfileDatas[Random.Range(0, copyBidderProfileDatas.Count)];
                 bidder.bidderName = bidderProfileData.profileName[Random.Range(0,bidderProfileData.profileName.Count)];
                 bidder.bidderImage = bidderProfileData.profileImage;
                 copyBidderProfileDatas.Remove(bidderProfileData);
@@ -142,7 +141,7 @@ namespace Computer.WebSite
             _currentBidderData = null;
 
             // No default arm: a zone outside the four throws SwitchExpressionException.
-            var gridName = _bidData.Zone switch
+            var zoneKey = _bidData.Zone switch
             {
                 StorageZone.First => "Storage1",
                 StorageZone.Second => "Storage2",
@@ -150,7 +149,7 @@ namespace Computer.WebSite
                 StorageZone.Fourth => "Storage4"
             };
             
-            title.text = LocalizationManager.Localize(gridName) + " : " + _bidData.StorageDataId;
+            title.text = LocalizationManager.Localize(zoneKey) + " : " + _bidData.StorageDataId;
             
             InitiateBid();
             
@@ -181,9 +180,9 @@ namespace Computer.WebSite
             
             // Trade skill slot 4 unlocks quick buy; without it the button is hidden and the price
             // is masked.
-            quickBuyButton.gameObject.SetActive(data.tradeSkills[4]);
+            quickBuyButton.gameObject.SetActive(data.tradeSkills[(int)TradeSkillProperties.QuickBuy]);
 
-            if (data.tradeSkills[4])
+            if (data.tradeSkills[(int)TradeSkillProperties.QuickBuy])
             {
                 quickBuyText.text = LocalizationManager.Localize("Quick Buy") + " : $" + _bidData.QuickBuyValue.ToString("F0");
             }
@@ -325,7 +324,7 @@ namespace Computer.WebSite
         {
             // 30 marks "no AI leads"; it then falls back to slot 4, the player's, so nameTexts and
             // bidderImages need at least five entries.
-            int currentCount = 30;
+            int leaderIndex = 30;
             for (int i = 0; i < _bidders.Count; i++)
             {
                 nameTexts[i].text = LocalizationManager.Localize(_bidders[i].bidderName);
@@ -333,18 +332,18 @@ namespace Computer.WebSite
                 
                 if (_bidders[i] == _currentBidderData)
                 {
-                    currentCount = i;
+                    leaderIndex = i;
                 }
             }
             
             nameTexts[4].text = "YOU";
             
-            if (currentCount == 30)
-                currentCount = 4;
+            if (leaderIndex == 30)
+                leaderIndex = 4;
             
             for (int i = 0; i < bidderImages.Count; i++)
             {
-                if (i == currentCount)
+                if (i == leaderIndex)
                 {
                     bidderImages[i].transform.DOScale(1.2f, 0.2f);
                     
