@@ -52,7 +52,7 @@ namespace YardSale
         {
             // A fresh SellerData instance lets the slots get their own copy of the haggling values
             // instead of the serialized asset.
-            SellerData initYardSaleData = (SellerData)ScriptableObject.CreateInstance<SellerData>();
+            SellerData initYardSaleData = ScriptableObject.CreateInstance<SellerData>();
             initYardSaleData.dialogueData = ScriptableObject.CreateInstance<DialogueData>();
             initYardSaleData.data.patience = _seller.data.patience;
             initYardSaleData.data.generosity = _seller.data.generosity;
