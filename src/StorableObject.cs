@@ -102,8 +102,7 @@ public class StorableObject : MonoBehaviour
         // asset. A situationType above 4 is reset to Perfect.
         if (item != null)
         {
-            var _img = storableObjectData.itemData.img;
-            item.img = _img;
+            item.img = storableObjectData.itemData.img;
             item.basePrice = storableObjectData.itemData.basePrice;
             if ((int)item.situationType > 4)
                 item.situationType = SituationType.Perfect;
