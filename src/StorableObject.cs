@@ -104,7 +104,7 @@ public class StorableObject : MonoBehaviour
         {
             item.img = storableObjectData.itemData.img;
             item.basePrice = storableObjectData.itemData.basePrice;
-            if ((int)item.situationType > 4)
+            if (item.situationType > SituationType.Perfect)
                 item.situationType = SituationType.Perfect;
             _itemData = item;
             return;
