@@ -241,7 +241,6 @@ public class StorableObject : MonoBehaviour
         //Single doors -> 1 storage
         if (basicStorages.Count == 1) {
             var storage = basicStorages[0];
-            int totalObjectCount = dynamicContainers.Sum(dynamicContainer => dynamicContainer.GetObjectsCount());
             var objects = dynamicContainers.SelectMany(dynamicContainer => dynamicContainer.ReleaseObjects()).ToList();
             foreach (var so in objects) {
                 storage.AddObject(so);
@@ -259,7 +258,6 @@ public class StorableObject : MonoBehaviour
             for (int i = 0; i < dynamicContainers.Count; i++) {
                 var basicStorage = basicStorages[i];
                 var dynamicContainer = dynamicContainers[i];
-                int containerObjectCount = dynamicContainer.GetObjectsCount();
 
                 var storableObjects = dynamicContainer.ReleaseObjects();
                 foreach (var so in storableObjects) {
