@@ -320,9 +320,9 @@ namespace Storage
                     // way it faces.
                     objectTransform.eulerAngles = new Vector3(0, 90 * Random.Range(0, 4), 0);
                     objectTransform.SetParent(transform);
-                    var localPosition = objectTransform.localEulerAngles;
-                    localPosition.y = 0;
-                    objectTransform.localEulerAngles = localPosition;
+                    var localAngles = objectTransform.localEulerAngles;
+                    localAngles.y = 0;
+                    objectTransform.localEulerAngles = localAngles;
                     objectTransform.parent = null;
                     // An object that does not fit is reported back to its ratio so the ratio can
                     // count it as not stored.
@@ -357,9 +357,9 @@ namespace Storage
                         var cardBoardBoxTransform = cardBoardBox.transform;
                         cardBoardBoxTransform.eulerAngles = new Vector3(0, 0, 0);
                         cardBoardBoxTransform.SetParent(transform);
-                        var localPosition = cardBoardBoxTransform.localEulerAngles;
-                        localPosition.y = 0;
-                        cardBoardBoxTransform.localEulerAngles = localPosition;
+                        var localAngles = cardBoardBoxTransform.localEulerAngles;
+                        localAngles.y = 0;
+                        cardBoardBoxTransform.localEulerAngles = localAngles;
                         cardBoardBoxTransform.parent = null;
                         if (!Store(cardBoardBoxStorableObject, false, true))
                         {
@@ -477,9 +477,9 @@ namespace Storage
                 var junkTransform = junk.transform;
                 junkTransform.eulerAngles = new Vector3(0, 0, 0);
                 junkTransform.SetParent(transform);
-                var localPosition = junkTransform.localEulerAngles;
-                localPosition.y = 0;
-                junkTransform.localEulerAngles = localPosition;
+                var localAngles = junkTransform.localEulerAngles;
+                localAngles.y = 0;
+                junkTransform.localEulerAngles = localAngles;
                 junkTransform.parent = null;
                 if (!Store(junkStorableObject, false, true))
                 {
@@ -517,9 +517,9 @@ namespace Storage
                     var objectTransform = storableObject.transform;
                     objectTransform.eulerAngles = new Vector3(0, 0, 0);
                     objectTransform.SetParent(transform);
-                    var localPosition = objectTransform.localEulerAngles;
-                    localPosition.y = 0;
-                    objectTransform.localEulerAngles = localPosition;
+                    var localAngles = objectTransform.localEulerAngles;
+                    localAngles.y = 0;
+                    objectTransform.localEulerAngles = localAngles;
                     objectTransform.parent = null;
                     if (!Store(storableObject, false, true))
                     {
@@ -550,9 +550,9 @@ namespace Storage
                         var cardBoardBoxTransform = cardBoardBox.transform;
                         cardBoardBoxTransform.eulerAngles = new Vector3(0, 0, 0);
                         cardBoardBoxTransform.SetParent(transform);
-                        var localPosition = cardBoardBoxTransform.localEulerAngles;
-                        localPosition.y = 0;
-                        cardBoardBoxTransform.localEulerAngles = localPosition;
+                        var localAngles = cardBoardBoxTransform.localEulerAngles;
+                        localAngles.y = 0;
+                        cardBoardBoxTransform.localEulerAngles = localAngles;
                         cardBoardBoxTransform.parent = null;
                         if (!Store(cardBoardBoxStorableObject, false, true))
                         {
