@@ -504,7 +504,7 @@ namespace Storage
         }
 
 
-        private IEnumerator StoreFirstPriorityObjects1(IEnumerable<StorageFillRatio> ratios, CoroutineFinishChecker coroutineFinishChecker)
+        private IEnumerator StoreFirstPriorityObjectsRoutine(IEnumerable<StorageFillRatio> ratios, CoroutineFinishChecker coroutineFinishChecker)
         {
             bool boxesSpawned = false;
 
