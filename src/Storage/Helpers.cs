@@ -486,16 +486,16 @@ namespace Storage
 
             // Index 1 is the object list; an empty list yields an empty string here and returns no
             // entries.
-            var ss = saveData.Split(SAVE_ID_SEPARATOR);
+            var parts = saveData.Split(SAVE_ID_SEPARATOR);
 
-            var id = int.Parse(ss[0]);
+            var id = int.Parse(parts[0]);
 
-            if (string.IsNullOrEmpty(ss[1]))
+            if (string.IsNullOrEmpty(parts[1]))
             {
                 return returnValue;
             }
 
-            var datas = ss[1].Split(SAVE_OBJECT_SEPARATOR);
+            var datas = parts[1].Split(SAVE_OBJECT_SEPARATOR);
 
             foreach (var objectSaveData in datas)
             {
