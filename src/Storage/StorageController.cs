@@ -119,7 +119,7 @@ namespace Storage
         }
 
         /// <summary>
-        /// Used to get all of the storable objects save data. Uses SerializeHelper.
+        /// Used to get all of the storable objects save data. Uses Helpers.GetStorageSaveData.
         /// </summary>
         /// <returns>A string that contains serialized version of all of the objects stored in this storage.</returns>
         public string GetSaveText()
@@ -827,8 +827,8 @@ namespace Storage
 
         private List<StorageFillRatio> GetRatios()
         {
-            // Each ratio gets its cost range from the building price, so ratio budgets scale with
-            // the unit value.
+            // SetCostValues only clears each ratio's picks and count; the building price and
+            // ranges passed to it are not used.
             var storageFillRatios = _storageFillRatioHolder.GetStorageFillRatios();
 
             foreach (var ratio in storageFillRatios)
