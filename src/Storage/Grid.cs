@@ -15,9 +15,8 @@ namespace Storage
 
         public Vector3 GetPosition()
         {
-            float height = position.y;
             // The stacked height is added on top of the cell's base height.
-            return new Vector3(position.x, height + _height, position.z);
+            return new Vector3(position.x, position.y + _height, position.z);
         }
 
         public Grid(Vector3 pos, float maxHeight)
