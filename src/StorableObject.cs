@@ -102,10 +102,9 @@ public class StorableObject : MonoBehaviour
         // asset. A situationType above 4 is reset to Perfect.
         if (item != null)
         {
-            var _img = storableObjectData.itemData.img;
-            item.img = _img;
+            item.img = storableObjectData.itemData.img;
             item.basePrice = storableObjectData.itemData.basePrice;
-            if ((int)item.situationType > 4)
+            if (item.situationType > SituationType.Perfect)
                 item.situationType = SituationType.Perfect;
             _itemData = item;
             return;
@@ -242,7 +241,6 @@ public class StorableObject : MonoBehaviour
         //Single doors -> 1 storage
         if (basicStorages.Count == 1) {
             var storage = basicStorages[0];
-            int totalObjectCount = dynamicContainers.Sum(dynamicContainer => dynamicContainer.GetObjectsCount());
             var objects = dynamicContainers.SelectMany(dynamicContainer => dynamicContainer.ReleaseObjects()).ToList();
             foreach (var so in objects) {
                 storage.AddObject(so);
@@ -260,7 +258,6 @@ public class StorableObject : MonoBehaviour
             for (int i = 0; i < dynamicContainers.Count; i++) {
                 var basicStorage = basicStorages[i];
                 var dynamicContainer = dynamicContainers[i];
-                int containerObjectCount = dynamicContainer.GetObjectsCount();
 
                 var storableObjects = dynamicContainer.ReleaseObjects();
                 foreach (var so in storableObjects) {
