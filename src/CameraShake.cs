@@ -15,7 +15,7 @@ public class CameraShake : MonoBehaviour
 		}
 		else
 		{
-			UnityEngine.Object.Destroy (base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 	private void Start()
