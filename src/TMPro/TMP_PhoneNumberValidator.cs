@@ -27,7 +27,7 @@ namespace TMPro
                         {
                             // The first digit opens the bracket, giving "(1" with the caret at 2.
                             if (i == length)
-                                text = "(" + (char)ch;
+                                text = "(" + ch;
 
                             pos = 2;
                             break;
@@ -35,7 +35,7 @@ namespace TMPro
                     case 1: // Validate 2nd character.
                         {
                             if (i == length)
-                                text += (char)ch;
+                                text += ch;
 
                             pos = 2;
                             break;
@@ -43,7 +43,7 @@ namespace TMPro
                     case 2: // Validate 3rd character.
                         {
                             if (i == length)
-                                text += (char)ch;
+                                text += ch;
 
                             pos = 3;
                             break;
@@ -53,7 +53,7 @@ namespace TMPro
                             // The third digit closes the area code, giving "(123) " with the caret
                             // at 6.
                             if (i == length)
-                                text += (char)ch + ") ";
+                                text += ch + ") ";
 
                             pos = 6;
                             break;
@@ -63,7 +63,7 @@ namespace TMPro
                             // Cases 1, 4, 5 and 9 append only when the text has exactly that
                             // length. For example, "(123" plus a digit becomes "(123) 4".
                             if (i == length)
-                                text += ") " + (char)ch;
+                                text += ") " + ch;
 
                             pos = 7;
                             break;
@@ -71,7 +71,7 @@ namespace TMPro
                     case 5: // Validate 6th character.
                         {
                             if (i == length)
-                                text += " " + (char)ch;
+                                text += " " + ch;
 
                             pos = 7;
                             break;
@@ -79,7 +79,7 @@ namespace TMPro
                     case 6: // Validate 7th character.
                         {
                             if (i == length)
-                                text += (char)ch;
+                                text += ch;
 
                             pos = 7;
                             break;
@@ -87,7 +87,7 @@ namespace TMPro
                     case 7: // Validate 8.
                         {
                             if (i == length)
-                                text += (char)ch;
+                                text += ch;
 
                             pos = 8;
                             break;
@@ -97,7 +97,7 @@ namespace TMPro
                             // The sixth digit adds the dash, giving "(123) 456-" with the caret at
                             // 10.
                             if (i == length)
-                                text += (char)ch + "-";
+                                text += ch + "-";
 
                             pos = 10;
                             break;
@@ -105,7 +105,7 @@ namespace TMPro
                     case 9: // Validate 10.
                         {
                             if (i == length)
-                                text += "-" + (char)ch;
+                                text += "-" + ch;
 
                             pos = 11;
                             break;
@@ -113,7 +113,7 @@ namespace TMPro
                     case 10: // Validate 11.
                         {
                             if (i == length)
-                                text += (char)ch;
+                                text += ch;
 
                             pos = 11;
                             break;
@@ -121,7 +121,7 @@ namespace TMPro
                     case 11:
                         {
                             if (i == length)
-                                text += (char)ch;
+                                text += ch;
 
                             pos = 12;
                             break;
@@ -129,7 +129,7 @@ namespace TMPro
                     case 12: // Validate 13.
                         {
                             if (i == length)
-                                text += (char)ch;
+                                text += ch;
                             pos = 13;
                             break;
                         }
@@ -138,7 +138,7 @@ namespace TMPro
                             // At a length of 14 or more, no case appends, so further digits leave
                             // the text unchanged and the caret at 14.
                             if (i == length)
-                                text += (char)ch;
+                                text += ch;
 
                             pos = 14;
                             break;
@@ -146,7 +146,7 @@ namespace TMPro
                 }
             }
 
-            return (char)ch;
+            return ch;
         }
     }
 }
