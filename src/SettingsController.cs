@@ -24,15 +24,15 @@ public class SettingsController : MonoBehaviour
         // Read first: setting a slider runs OnValueChanged, which stores both sliders' values.
         float carCamSensitivity = gameData.carCamSensitivity;
         sensitivitySlider.value = gameData.mouseSensitivity;
-        float num = sensitivitySlider.value;
-        sensitivityText.text = num.ToString("0.#");
+        float sliderValue = sensitivitySlider.value;
+        sensitivityText.text = sliderValue.ToString("0.#");
 
         carCamSensitivitySlider.value = carCamSensitivity;
-        num = carCamSensitivitySlider.value;
-        // num minus its absolute value is never positive, so this always turns num into
-        // Mathf.Abs(num). A negative slider value shows without its sign.
-        if (num - Mathf.Abs(num) < 0.1f) num = Mathf.Abs(num);
-        carCamsensitivityText.text = num.ToString("0.#");
+        sliderValue = carCamSensitivitySlider.value;
+        // sliderValue minus its absolute value is never positive, so this always turns it into
+        // Mathf.Abs(sliderValue). A negative slider value shows without its sign.
+        if (sliderValue - Mathf.Abs(sliderValue) < 0.1f) sliderValue = Mathf.Abs(sliderValue);
+        carCamsensitivityText.text = sliderValue.ToString("0.#");
 
 
         // The dropdown reads the live quality setting, not gameData.vsync.
@@ -42,12 +42,12 @@ public class SettingsController : MonoBehaviour
 
     public void OnValueChanged()
     {
-        float num = sensitivitySlider.value;
-        sensitivityText.text = num.ToString("0.#");
+        float sliderValue = sensitivitySlider.value;
+        sensitivityText.text = sliderValue.ToString("0.#");
         gameData.mouseSensitivity = sensitivitySlider.value;
 
-        num = carCamSensitivitySlider.value;
-        carCamsensitivityText.text = num.ToString("0.#");
+        sliderValue = carCamSensitivitySlider.value;
+        carCamsensitivityText.text = sliderValue.ToString("0.#");
         gameData.carCamSensitivity = carCamSensitivitySlider.value;
     }
 
