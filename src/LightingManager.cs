@@ -68,15 +68,15 @@ public class LightingManager : MonoBehaviour
                 currentTime = 0;
             }
             TimeOfDay = Mathf.Lerp(0, 24, currentTime / oneDayTime);
-            int _t = Mathf.FloorToInt(TimeOfDay);
+            int hour = Mathf.FloorToInt(TimeOfDay);
             // Fraction of the hour turned into minutes; the division by 1.01 keeps the rounded
             // value below 60.
-            float minutes = ((TimeOfDay - _t) / 1.01f) * 60;
+            float minutes = ((TimeOfDay - hour) / 1.01f) * 60;
 
             // Pads one-digit minutes; 9.5 is used because F0 rounds, so 9.6 prints as "10".
             string zero = minutes < 9.5f ? "0" : "";
 
-            Clock.currentTime = _t.ToString() + " : " + zero + minutes.ToString("F0");
+            Clock.currentTime = hour.ToString() + " : " + zero + minutes.ToString("F0");
 
             Clock.time = TimeOfDay;
 
