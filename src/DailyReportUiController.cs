@@ -265,8 +265,8 @@ public class DailyReportUiController : MonoBehaviour
                 // red once the counter goes below zero, e.g. a -250 total shows as red -$250.
                 string totalDesc = currentTotalIncome == 0 ? "<color=white> " :
                                    currentTotalIncome < 0 ? "<color=red> -$" : "<color=green> +$";
-                float y = currentTotalIncome < 0 ? Mathf.Abs(currentTotalIncome) : currentTotalIncome;
-                totalText.text = LocalizationManager.Localize("Profit") + totalDesc + y.ToString("F0") + "</Color>";
+                float shownTotal = currentTotalIncome < 0 ? Mathf.Abs(currentTotalIncome) : currentTotalIncome;
+                totalText.text = LocalizationManager.Localize("Profit") + totalDesc + shownTotal.ToString("F0") + "</Color>";
             }).OnComplete(() =>
                 {
                     animating = false;
