@@ -375,9 +375,9 @@ namespace Managers
             return gameData.PersonalStorageSave;
         }
 
-        public void SetPersonalStorageSave(string saveName)
+        public void SetPersonalStorageSave(string saveText)
         {
-            gameData.SavePersonalStorage(saveName);
+            gameData.SavePersonalStorage(saveText);
         }
 
         #endregion
