@@ -163,15 +163,15 @@ public class PlayerController : MonoBehaviour
     {
         // Smoothed axes under 0.2 are treated as zero, so small leftovers from input smoothing do
         // not start the head bob or movement.
-        float horizontalAxisRaw = Input.GetAxis("Horizontal");
-        float verticalAxisRaw = Input.GetAxis("Vertical");
+        float horizontalAxis = Input.GetAxis("Horizontal");
+        float verticalAxis = Input.GetAxis("Vertical");
 
-        if (Mathf.Abs(horizontalAxisRaw) < 0.2f)
-            horizontalAxisRaw = 0;
-        if (Mathf.Abs(verticalAxisRaw) < 0.2f)
-            verticalAxisRaw = 0;
+        if (Mathf.Abs(horizontalAxis) < 0.2f)
+            horizontalAxis = 0;
+        if (Mathf.Abs(verticalAxis) < 0.2f)
+            verticalAxis = 0;
 
-        if(new Vector2(horizontalAxisRaw, verticalAxisRaw).magnitude == 0)
+        if(new Vector2(horizontalAxis, verticalAxis).magnitude == 0)
         {
             headBobController.ChangeEnabled(false);
         }
@@ -182,12 +182,12 @@ public class PlayerController : MonoBehaviour
 
         // Each frame starts a new 0.2 second tween toward the current input, so _moveX and _moveZ
         // ease in rather than jump.
-        DOTween.To(() => _moveX, x => _moveX = x, horizontalAxisRaw, 0.2f);
-        DOTween.To(() => _moveZ, x => _moveZ = x, verticalAxisRaw, 0.2f);
+        DOTween.To(() => _moveX, x => _moveX = x, horizontalAxis, 0.2f);
+        DOTween.To(() => _moveZ, x => _moveZ = x, verticalAxis, 0.2f);
 
         // Sprint starts only on the frame Shift goes down while moving in a positive direction
         // (right or forward). Strafing left or walking back does not start it.
-        if (Input.GetKeyDown(KeyCode.LeftShift) && (horizontalAxisRaw > 0 || verticalAxisRaw > 0))
+        if (Input.GetKeyDown(KeyCode.LeftShift) && (horizontalAxis > 0 || verticalAxis > 0))
         {
 
                 // Sprint speed is 1.7 times moveSpeed: with the default 20 this is 34.
@@ -195,7 +195,7 @@ public class PlayerController : MonoBehaviour
             cameraFov.ChangeFov(SPEED_FOV);
             headBobController.Running(true);
         }
-        else if (Input.GetKeyUp(KeyCode.LeftShift) || (horizontalAxisRaw == 0 && verticalAxisRaw == 0))
+        else if (Input.GetKeyUp(KeyCode.LeftShift) || (horizontalAxis == 0 && verticalAxis == 0))
         {
             DOTween.To(() => currentMoveSpeed, x => currentMoveSpeed = x, moveSpeed, 0.2f);
             cameraFov.ChangeFov(NORMAL_FOV);
