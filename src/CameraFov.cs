@@ -17,7 +17,7 @@ public class CameraFov : MonoBehaviour
 	/// </summary>
 	public void ChangeFov(float fov)
 	{
-		DOTween.To(() => vcam.m_Lens.FieldOfView, delegate(float x)
+		DOTween.To(() => vcam.m_Lens.FieldOfView, x =>
 		{
 			vcam.m_Lens.FieldOfView = x;
 		}, fov, 0.2f);
