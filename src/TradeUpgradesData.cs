@@ -4,7 +4,8 @@ using UnityEngine;
 public class TradeUpgradesData : ScriptableObject
 {
     /// <summary>
-    /// The defaults are 1, which suggests multipliers, though nothing here applies them.
+    /// The customer rate upgrades are seconds taken off a customer's wait while their trade
+    /// skill is owned.
     /// </summary>
     public float firstCustomerRateUpgrade = 1;
     public float secondCustomerRateUpgrade = 1;
