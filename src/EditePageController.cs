@@ -109,13 +109,10 @@ public class EditePageController : MonoBehaviour
 	{
 		if (gameData.tradeSkills[7])
 		{
-			string text = this.price.text;
-			if (!float.TryParse(text, out _))
-			{
-				text = "0";
-			}
+			// Empty text, or a lone sign or point, reads as 0.
+			float.TryParse(this.price.text, out float typed);
 			float price = CustomerRateController.Instance.GetPrice(item.basePrice, item.situationType);
-			float num = float.Parse(text) - price;
+			float num = typed - price;
 			// Maps markup to a meter step: 0 or less gives 0, under 10% of fair value gives 0.125,
 			// under 50% gives 0.375, up to 100% gives 0.625, and above that gives 1. Example: fair
 			// value 800 and price 1000 gives a markup of 200, under 400, so 0.375.
