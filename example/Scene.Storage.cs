@@ -241,11 +241,11 @@ namespace Example
                 var door = Make("Door", go.transform, typeof(BoxCollider), typeof(Animator), typeof(Outline), typeof(InteractInfo));
                 door.layer = InteractableLayer;
                 door.GetComponent<InteractInfo>().Set("key", KeyCode.E);
-                door.transform.localPosition = new Vector3(0f, StorageAreaSize.y / 2f, StorageAreaSize.z / 2f);
+                door.transform.localPosition = new Vector3(0f, StorageAreaSize.y / 2f, StorageAreaSize.z / 2f + 0.2f);
                 door.GetComponent<BoxCollider>().size = new Vector3(StorageAreaSize.x, StorageAreaSize.y, 0.1f);
                 Make("DoorMesh", door.transform, typeof(MeshRenderer)).transform.localScale = new Vector3(StorageAreaSize.x, StorageAreaSize.y, 0.05f);
-                // The closed front, just behind the door, stops the hand's rays to the unit's contents; a won unit's door,
-                // in front of it, still takes E.
+                // The closed front, just behind the door and clear of the area (a car's cover reaches 0.05 past its front edge),
+                // stops the hand's rays to the unit's contents; a won unit's door, in front of it, still takes E.
                 var front = Make("FrontStorageCollider", go.transform, typeof(BoxCollider));
                 front.layer = InteractableLayer;
                 front.transform.localPosition = door.transform.localPosition - new Vector3(0f, 0f, 0.1f);

@@ -485,12 +485,16 @@ namespace Game.Tests
             LoadGameAndGenerate();
             var car = Object.Instantiate(DataAssets.Load<StorableObjectHolder>("StorableObjectHolder").GetCars()[0]);
             car.transform.SetPositionAndRotation(Door(2).transform.position + new Vector3(0f, -1f, -1.5f), Quaternion.Euler(0f, 90f, 0f));
+            // A second car lying lengthwise against the area's front edge (a 6 m deep floor, a 4.5 m Car1), raised into the ray as the first.
+            var carAtFront = Object.Instantiate(DataAssets.Load<StorableObjectHolder>("StorableObjectHolder").GetCars()[0]);
+            carAtFront.transform.position = Unit(2).transform.position + new Vector3(0f, 0.5f, 3f - 2.25f);
             PlayerController.instance.SetPosition(Door(2).transform.position + Vector3.forward);
             PlayerController.instance.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
             EngineLoop.RunSeconds(1.2f); // the cover takes clicks a second after the car comes
 
             ItemsTests.Tap(KeyCode.Mouse0);
             Assert.True(car.GetComponentInChildren<CarMystBlankedController>().gameObject.activeSelf);
+            Assert.True(carAtFront.GetComponentInChildren<CarMystBlankedController>(true).gameObject.activeSelf);
             Assert.Null(ItemsTests.Held);
 
             new BidData(Storage(2), DataAssets.Load<BidIncreaseAmountHolder>("BidIncreaseAmountHolder")).BidDone(true);
