@@ -483,10 +483,11 @@ namespace Game.Tests
         public void AClickThroughAClosedFrontReachesNothingInsideAndEOpensTheWonUnitsDoor()
         {
             LoadGameAndGenerate();
-            var car = Object.Instantiate(DataAssets.Load<StorableObjectHolder>("StorableObjectHolder").GetCars()[0]);
+            var carPrefab = DataAssets.Load<StorableObjectHolder>("StorableObjectHolder").GetCars()[0];
+            var car = Object.Instantiate(carPrefab);
             car.transform.SetPositionAndRotation(Door(2).transform.position + new Vector3(0f, -1f, -1.5f), Quaternion.Euler(0f, 90f, 0f));
             // A second car lying lengthwise against the area's front edge (a 6 m deep floor, a 4.5 m Car1), raised into the ray as the first.
-            var carAtFront = Object.Instantiate(DataAssets.Load<StorableObjectHolder>("StorableObjectHolder").GetCars()[0]);
+            var carAtFront = Object.Instantiate(carPrefab);
             carAtFront.transform.position = Unit(2).transform.position + new Vector3(0f, 0.5f, 3f - 2.25f);
             PlayerController.instance.SetPosition(Door(2).transform.position + Vector3.forward);
             PlayerController.instance.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
